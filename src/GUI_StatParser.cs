@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses HintParser's behaviour unchanged for statistics text.
+/// </summary>
+public class GUI_StatParser : HintParser
+{
+}
