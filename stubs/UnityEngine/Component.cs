@@ -66,7 +66,7 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool awoken, started, onEnableCalled, startQueued;
+		internal bool awoken, started, onEnableCalled, startQueued, live;
 
 		public bool useGUILayout { get; set; }
 		public static void print(object message) { Debug.Log(message); }

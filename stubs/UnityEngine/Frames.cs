@@ -239,7 +239,9 @@ namespace UnityEngine
 				if (!b.started && !b.startQueued && !b.destroyed) { b.startQueued = true; startQueue.Add(b); }
 			}
 			else if (!on && b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); }
-			if (!b.go.activeInHierarchy) StopCoroutines(b, c => true);
+			bool live = b.go.activeInHierarchy;
+			if (b.live && !live) StopCoroutines(b, c => true);   // deactivating the object stops its coroutines
+			b.live = live;
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
@@ -258,12 +260,14 @@ namespace UnityEngine
 		}
 		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
 		{
-			foreach (Coroutine c in coroutines.ToArray())
-				if ((object)c.owner == owner && which(c)) { c.done = true; coroutines.Remove(c); }
+			foreach (Coroutine c in coroutines)
+				if ((object)c.owner == owner && which(c)) c.done = true;
+			coroutines.RemoveAll(c => c.done);
 		}
 		static bool Ready(Coroutine c)
 		{
 			object w = c.wait;
+			if (Time.frameCount < c.frame) return false;
 			if (w is WaitForSeconds) return Time.time >= c.until;
 			if (w is Coroutine) return ((Coroutine)w).done;
 			if (w is WWW) return ((WWW)w).isDone;
@@ -314,7 +318,7 @@ namespace UnityEngine
 			{
 				if (!invokes.Contains(i)) continue;
 				if (i.owner.destroyed) { invokes.Remove(i); continue; }
-				if (i.at > Time.time + 1e-5f || !i.owner.go.activeInHierarchy) continue;
+				if (i.at > Time.time + 1e-5f) continue;
 				if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
 				MethodInfo m = Messages.All(i.owner.GetType(), i.method).FirstOrDefault(x => x.GetParameters().Length == 0);
 				if (m == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
