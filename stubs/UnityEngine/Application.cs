@@ -17,7 +17,6 @@ namespace UnityEngine
 		Ukrainian, Vietnamese, Unknown, Hungarian = Hugarian
 	}
 	public enum LogType { Error, Assert, Warning, Log, Exception }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public sealed class Application
 	{
@@ -53,11 +52,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string unityVersion { get { return "4.6.9f1"; } }
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static SystemLanguage systemLanguage
 		{
 			get
@@ -69,7 +64,6 @@ namespace UnityEngine
 
 		// GAME_DATA_PATH (read each time), else <temp>/game-data; created on demand.
 		public static string persistentDataPath { get { return Folder("GAME_DATA_PATH", "game-data"); } }
-		public static string temporaryCachePath { get { return Folder("GAME_CACHE_PATH", "game-cache"); } }
 		// On Android this is the package archive: GAME_APP_DATA_PATH may name such a file; else a folder of its own.
 		public static string dataPath
 		{
@@ -79,7 +73,6 @@ namespace UnityEngine
 				return !string.IsNullOrEmpty(p) && File.Exists(p) ? p : Folder("GAME_APP_DATA_PATH", "game-app");
 			}
 		}
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 		static string Folder(string variable, string fallback)
 		{
 			string p = Environment.GetEnvironmentVariable(variable);
@@ -160,17 +153,10 @@ namespace UnityEngine
 		public static void Break() { }
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
-
 	public sealed class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 800;
-		public static float dpi { get { return 160; } }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; } = true;
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static int width { get { return 1280; } }
+		public static int height { get { return 800; } }
 	}
 
 	public sealed class SystemInfo
@@ -184,11 +170,6 @@ namespace UnityEngine
 					return string.Concat(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName)).Select(b => b.ToString("x2")));
 			}
 		}
-		public static string deviceModel { get { return "Stand-in device"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public sealed class Profiler

@@ -123,7 +123,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray()) if (go.t.parent == null) DestroyNow(go);
+			for (int pass = 0; pass < 3 && objects.Count > 0; pass++)   // OnDestroy may make new objects
+				foreach (GameObject go in objects.ToArray()) if (go.t.parent == null) DestroyNow(go);
 			objects.Clear();
 			coroutines.Clear();
 			invokes.Clear();
