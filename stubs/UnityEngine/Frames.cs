@@ -55,17 +55,13 @@ namespace UnityEngine
 				list.AddRange(t.GetMethods(Flags).Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition));
 			return cache[(type, name)] = list.ToArray();
 		}
-		// The most derived method of that name that takes no argument or one that fits the value.
+		// The most derived method of that name that takes the value (when one is given), else one that takes no argument,
+		// else one whose single parameter gets the value or its default.
 		internal static MethodInfo Find(Type type, string name, object value = null)
 		{
-			MethodInfo any = null;
-			foreach (MethodInfo m in All(type, name))
-			{
-				ParameterInfo[] p = m.GetParameters();
-				if (p.Length == 1 && value != null && p[0].ParameterType.IsInstanceOfType(value)) return m;
-				if (any == null && (p.Length == 0 || value == null || p[0].ParameterType.IsInstanceOfType(value))) any = m;
-			}
-			return any;
+			MethodInfo[] all = All(type, name);
+			Func<MethodInfo, bool> fits = m => m.GetParameters().Length == 1 && (value == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
+			return (value != null ? all.FirstOrDefault(fits) : null) ?? all.FirstOrDefault(m => m.GetParameters().Length == 0) ?? all.FirstOrDefault(fits);
 		}
 		internal static object Call(object target, MethodInfo m, object[] args)
 		{
