@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 
-using LBPlatform;
 
 public class GUI_Info : BaseGuiControl
 {

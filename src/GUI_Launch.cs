@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using Lean;
 
 public class GUI_Launch : MonoBehaviour {
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.Assertions;
 
 public class GUI_LeadersTable: MonoBehaviour 
 {

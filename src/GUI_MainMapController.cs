@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-#if UNITY_ANDROID
-using GooglePlayGames.BasicApi;
-#endif
 using UnityEngine;
 
 public class GUI_MainMapController : MonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 
-using P31RestKit;
 
 /// <summary>
 /// Game service whose calls all do nothing and which never reports being available.

@@ -1,6 +1,6 @@
 using System;
 
-using P31RestKit;
+using UnityEngine;
 
 /// <summary>
 /// Game service backed by Amazon GameCircle client calls.

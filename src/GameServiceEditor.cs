@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using P31RestKit;
 
 /// <summary>
 /// Game service whose authentication succeeds at once, with no platform calls.

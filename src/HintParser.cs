@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using SpriteFontTextControl;
 
 /// <summary>
 /// Lays out rich-text hints as SpriteText and sprite children of the output object, wrapping lines

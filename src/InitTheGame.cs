@@ -1,7 +1,4 @@
 using UnityEngine;
-using ExitGames.Client.Photon;
-using GameModeData = BattleModesDataManager.GameModeData;
-using SimpleJSON;
 
 public class InitTheGame : MonoBehaviour
 {

@@ -1,10 +1,6 @@
 using UnityEngine;
 using System;
-using PixelSnap;
 
-using GooglePlayGames;
-using GooglePlayGames.BasicApi;
-using DigitalOpus.UnityNativeShare;
 
 /// <summary>
 /// Gamecenter

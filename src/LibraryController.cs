@@ -1,5 +1,4 @@
 using System.Collections;
-using INFINITY;
 using UnityEngine;
 
 public class LibraryController : MonoBehaviour

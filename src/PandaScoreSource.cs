@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LitJson;
 
 /// <summary>
 /// Fetches scores through pandaScore_ and writes every non-null response to Leaderboard.json. When

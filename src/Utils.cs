@@ -9,7 +9,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 using UnityEngine;
 
-using dm = DisplayMetricsAndroid;
 
 using ICSharpCode.SharpZipLib.Zip;
 
