@@ -1,6 +1,5 @@
 using System;
 
-using UnityEngine;
 
 /// <summary>
 /// Game service backed by Amazon GameCircle client calls.
