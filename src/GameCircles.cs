@@ -1,6 +1,5 @@
 using System;
 
-using P31RestKit;
 
 /// <summary>
 /// Game service backed by Amazon GameCircle client calls.
