@@ -1,0 +1,93 @@
+// Stand-in for the EZ GUI sprite and GUI kit: SpriteText, a text label whose size follows its text (fixed advance per character, words wrapped at maxWidth).
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+
+public class SpriteText : MonoBehaviour
+{
+	public enum Alignment_Type { Left, Center, Right }
+
+	/// <summary>Width of a character as a share of the character size.</summary>
+	public const float CharacterAdvance = 0.5f;
+	const float lineSpacing = 1.1f;
+
+	public string text = string.Empty;
+	public float characterSize = 1f;
+	public float maxWidth;
+	public Alignment_Type alignment = Alignment_Type.Left;
+	public Color color = Color.white;
+
+	static readonly Regex colorTag = new Regex(@"\[#[0-9A-Fa-f]{6}([0-9A-Fa-f]{2})?\]");
+
+	public string Text
+	{
+		get { return text; }
+		set { text = value ?? string.Empty; UpdateBounds(); }
+	}
+
+	/// <summary>The text without its colour tags ([#RRGGBB] or [#RRGGBBAA]).</summary>
+	public string PlainText { get { return colorTag.Replace(text ?? string.Empty, string.Empty); } }
+
+	public Color Color
+	{
+		get { return color; }
+		set { SetColor(value); }
+	}
+
+	public void SetColor(Color c) { color = c; }
+
+	public void SetCharacterSize(float size) { characterSize = size; UpdateBounds(); }
+
+	public void SetAlignment(Alignment_Type a) { alignment = a; }
+
+	/// <summary>Width of the widest line once wrapped at maxWidth.</summary>
+	public float TotalWidth
+	{
+		get
+		{
+			float w = 0;
+			foreach (string line in Lines())
+				w = Mathf.Max(w, lineWidth(line));
+			return w;
+		}
+	}
+
+	float lineWidth(string line) { return line.Length * characterSize * CharacterAdvance; }
+
+	/// <summary>The plain text split at line breaks and wrapped between words at maxWidth.</summary>
+	List<string> Lines()
+	{
+		List<string> lines = new List<string>();
+		foreach (string para in PlainText.Split('\n'))
+		{
+			string line = string.Empty;
+			foreach (string word in para.Split(' '))
+			{
+				string longer = line.Length == 0 ? word : line + " " + word;
+				if (maxWidth > 0 && line.Length > 0 && lineWidth(longer) > maxWidth)
+				{
+					lines.Add(line);
+					line = word;
+				}
+				else
+					line = longer;
+			}
+			lines.Add(line);
+		}
+		return lines;
+	}
+
+	void Start() { UpdateBounds(); }
+
+	/// <summary>Gives the object's renderer the text's extent, as the text mesh would.</summary>
+	void UpdateBounds()
+	{
+		if (renderer == null)
+			return;
+		int count = Lines().Count;
+		float h = characterSize + (count - 1) * characterSize * lineSpacing;
+		float w = TotalWidth;
+		// Anchored at the upper left, as the kit's labels are by default.
+		renderer.bounds = new Bounds(transform.position + new Vector3(w / 2, -h / 2, 0), new Vector3(w, h, 0));
+	}
+}
