@@ -39,10 +39,10 @@ public abstract class AutoSpriteBase : SpriteBase
 	public int defaultAnim;
 	public bool playAnimOnStart;
 
-	protected UVAnimation curAnim;
-	protected int curFrame;
-	protected bool animating;
-	protected bool paused;
+	UVAnimation curAnim;
+	int curFrame;
+	bool animating;
+	bool paused;
 	float frameTimer;
 	int cyclesLeft;
 
@@ -154,9 +154,8 @@ public abstract class AutoSpriteBase : SpriteBase
 		playAnimOnStart = a.playAnimOnStart;
 	}
 
-	protected override void Start()
+	protected virtual void Start()
 	{
-		base.Start();
 		if (playAnimOnStart && curAnim == null)
 			PlayAnim(defaultAnim);
 	}

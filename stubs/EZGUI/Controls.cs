@@ -67,14 +67,14 @@ static class EZMethodCall
 
 public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 {
-	bool controlEnabled = true;
+	[SerializeField] bool m_controlIsEnabled = true;
 	EZInputDelegate inputDelegates;
 	EZValueChangedDelegate changeDelegates;
 
 	public bool controlIsEnabled
 	{
-		get { return controlEnabled; }
-		set { controlEnabled = value; }
+		get { return m_controlIsEnabled; }
+		set { m_controlIsEnabled = value; }
 	}
 
 	public object Data { get; set; }
@@ -92,14 +92,16 @@ public abstract class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	}
 
 	/// <summary>
-	/// Stand-in only: the pointer event evt on this control. UIManager's pointer listeners hear it
-	/// first; an enabled control on an active object then passes it to its input delegates and
-	/// handles it.
+	/// Stand-in only: the pointer event evt on this control, if its object is active. UIManager's
+	/// pointer listeners hear it first; an enabled control then passes it to its input delegates
+	/// and handles it.
 	/// </summary>
 	public void SimulateInput(POINTER_INFO.INPUT_EVENT evt)
 	{
+		if (!gameObject.activeInHierarchy)
+			return;
 		POINTER_INFO ptr = UIManager.instance.SimulatePointer(evt, this);
-		if (!controlIsEnabled || !gameObject.activeInHierarchy)
+		if (!controlIsEnabled)
 			return;
 		if (inputDelegates != null)
 			inputDelegates(ref ptr);

@@ -1,6 +1,11 @@
 // Stand-in for the EZ GUI sprite and GUI kit: SpriteRoot, SpriteBase and the static Sprite (size, colour, plane, offset, hiding; nothing is drawn).
 using UnityEngine;
 
+/// <summary>
+/// A quad of width x height on its plane, centred on its offset; its mesh carries that extent so
+/// the renderer's bounds are the sprite's.
+/// </summary>
+[RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
 public abstract class SpriteRoot : MonoBehaviour
 {
 	public enum SPRITE_PLANE { XY, XZ }
@@ -12,11 +17,10 @@ public abstract class SpriteRoot : MonoBehaviour
 	public Vector2 pixelDimensions;
 	public bool autoResize = true;
 
-	protected Vector3 offset;
-	protected Vector2 lowerLeftPixel;
-	protected Rect uvRect = new Rect(0, 0, 1, 1);
-	protected bool hidden;
-	Camera renderCamera;
+	[SerializeField] protected Vector3 offset;
+	[SerializeField] protected Vector2 lowerLeftPixel;
+	[SerializeField] protected Rect uvRect = new Rect(0, 0, 1, 1);
+	[SerializeField] Camera renderCamera;
 
 	public Camera RenderCamera
 	{
@@ -57,19 +61,15 @@ public abstract class SpriteRoot : MonoBehaviour
 
 	public void SetUVs(Rect uv) { uvRect = uv; }
 
-	// UVs and the camera's pixel mapping only shape the drawn mesh, and nothing is drawn.
+	// UVs only map the texture, and nothing is drawn.
 	public void UpdateUVs() { }
 
-	public void UpdateCamera() { }
+	/// <summary>Rebuilds the sprite's mesh from its fields (width, height set directly too).</summary>
+	public void UpdateCamera() { UpdateBounds(); }
 
-	public virtual void Hide(bool tf)
-	{
-		hidden = tf;
-		if (renderer != null)
-			renderer.enabled = !tf;
-	}
+	public virtual void Hide(bool tf) { renderer.enabled = !tf; }
 
-	/// <summary>Back to a blank sprite: no size, white, no offset, shown.</summary>
+	/// <summary>Back to a blank sprite: no size, white, no offset.</summary>
 	public virtual void Clear()
 	{
 		width = height = 0;
@@ -77,8 +77,6 @@ public abstract class SpriteRoot : MonoBehaviour
 		offset = Vector3.zero;
 		pixelDimensions = lowerLeftPixel = Vector2.zero;
 		uvRect = new Rect(0, 0, 1, 1);
-		if (hidden)
-			Hide(false);
 		UpdateBounds();
 	}
 
@@ -97,15 +95,13 @@ public abstract class SpriteRoot : MonoBehaviour
 		UpdateBounds();
 	}
 
-	protected virtual void Start() { UpdateBounds(); }
+	protected virtual void Awake() { UpdateBounds(); }
 
-	/// <summary>Gives the object's renderer the sprite's extent, as the sprite's mesh would.</summary>
 	protected void UpdateBounds()
 	{
-		if (renderer == null)
-			return;
-		Vector3 size = plane == SPRITE_PLANE.XY ? new Vector3(width, height, 0) : new Vector3(width, 0, height);
-		renderer.bounds = new Bounds(transform.position + offset, size);
+		float w = width / 2, h = height / 2;
+		Vector3 right = new Vector3(w, 0, 0), up = plane == SPRITE_PLANE.XY ? new Vector3(0, h, 0) : new Vector3(0, 0, h);
+		GetComponent<MeshFilter>().mesh.vertices = new[] { offset - right - up, offset - right + up, offset + right + up, offset + right - up };
 	}
 }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
+[RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
 public class SpriteText : MonoBehaviour
 {
 	public enum Alignment_Type { Left, Center, Right }
@@ -77,17 +78,12 @@ public class SpriteText : MonoBehaviour
 		return lines;
 	}
 
-	void Start() { UpdateBounds(); }
+	void Awake() { UpdateBounds(); }
 
-	/// <summary>Gives the object's renderer the text's extent, as the text mesh would.</summary>
+	/// <summary>The text's mesh spans its lines, from its upper left corner (the object's origin).</summary>
 	void UpdateBounds()
 	{
-		if (renderer == null)
-			return;
-		int count = Lines().Count;
-		float h = characterSize + (count - 1) * characterSize * lineSpacing;
-		float w = TotalWidth;
-		// Anchored at the upper left, as the kit's labels are by default.
-		renderer.bounds = new Bounds(transform.position + new Vector3(w / 2, -h / 2, 0), new Vector3(w, h, 0));
+		float h = characterSize + (Lines().Count - 1) * characterSize * lineSpacing, w = TotalWidth;
+		GetComponent<MeshFilter>().mesh.vertices = new[] { Vector3.zero, new Vector3(w, 0, 0), new Vector3(w, -h, 0), new Vector3(0, -h, 0) };
 	}
 }

@@ -66,12 +66,16 @@ public class SuperSpriteAnim
 		}
 		if (owner != null)
 			owner.show(s);
+		UVAnimation uv = s.GetAnim(spriteAnims[index].animName);
+		// A sprite without that animation has nothing to play, so the step ends at once.
+		if (uv == null)
+		{
+			onElementDone(s);
+			return;
+		}
 		s.frameChanged = onFrame;
 		s.animCompleted = onElementDone;
-		s.PlayAnim(s.GetAnim(spriteAnims[index].animName), frame);
-		// A sprite without that animation has nothing to play, so the step ends at once.
-		if (s.GetCurAnim() == null || s.GetAnim(spriteAnims[index].animName) == null)
-			onElementDone(s);
+		s.PlayAnim(uv, frame);
 	}
 
 	void unhook(AutoSpriteBase s)
@@ -124,8 +128,16 @@ public class SuperSprite : MonoBehaviour
 	AutoSpriteBase currentSprite;
 	AnimCompleteDelegate completeDelegate;
 
-	/// <summary>The sprite showing the current animation.</summary>
-	public SpriteRoot CurrentSprite { get { return currentSprite; } }
+	/// <summary>The sprite showing the current animation (before any plays, the first animation's).</summary>
+	public SpriteRoot CurrentSprite
+	{
+		get
+		{
+			if (currentSprite == null && animations.Length > 0 && animations[0].spriteAnims.Length > 0)
+				return animations[0].spriteAnims[0].sprite;
+			return currentSprite;
+		}
+	}
 
 	void Awake()
 	{
@@ -136,10 +148,7 @@ public class SuperSprite : MonoBehaviour
 			a.owner = this;
 	}
 
-	/// <summary>
-	/// Makes one animation of each animation of the given sprites, named after it; settings of an
-	/// animation of that name that was here before (loopCycles) are kept.
-	/// </summary>
+	/// <summary>Makes one animation (played once) of each animation of the given sprites, named after it.</summary>
 	public void initFromSprites(List<PackedSprite> sprites)
 	{
 		if (curAnim != null)
@@ -151,10 +160,8 @@ public class SuperSprite : MonoBehaviour
 		{
 			foreach (UVAnimation uv in s.animations)
 			{
-				SuperSpriteAnim old = GetAnim(uv.name);
 				SuperSpriteAnim a = new SuperSpriteAnim();
 				a.name = uv.name;
-				a.loopCycles = old != null ? old.loopCycles : 0;
 				a.spriteAnims = new[] { new SuperSpriteAnimElement { sprite = s, animName = uv.name } };
 				a.owner = this;
 				anims.Add(a);
@@ -177,8 +184,6 @@ public class SuperSprite : MonoBehaviour
 		anim.owner = this;
 		anim.Play(frame);
 	}
-
-	public void PlayAnim(string name) { PlayAnim(GetAnim(name), 0); }
 
 	public int GetCurrentAnimationFrame()
 	{

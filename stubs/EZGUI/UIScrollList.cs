@@ -42,10 +42,7 @@ public class UIScrollList : ControlBase
 	/// <summary>Adds the object (as a UIListItemContainer when it holds no list item) at the end.</summary>
 	public IUIListObject AddItem(GameObject itemGO)
 	{
-		IUIListObject item = null;
-		foreach (MonoBehaviour b in itemGO.GetComponents<MonoBehaviour>())
-			if (item == null)
-				item = b as IUIListObject;
+		IUIListObject item = itemGO.GetComponent<IUIListObject>();
 		if (item == null)
 			item = itemGO.AddComponent<UIListItemContainer>();
 		itemGO.transform.parent = transform;
