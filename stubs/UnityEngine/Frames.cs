@@ -55,17 +55,13 @@ namespace UnityEngine
 				list.AddRange(t.GetMethods(Flags).Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition));
 			return cache[(type, name)] = list.ToArray();
 		}
-		// The most derived method of that name that takes no argument or one that fits the value.
+		// The most derived method of that name that takes the value (when one is given), else one that takes no argument,
+		// else one whose single parameter gets the value or its default.
 		internal static MethodInfo Find(Type type, string name, object value = null)
 		{
-			MethodInfo any = null;
-			foreach (MethodInfo m in All(type, name))
-			{
-				ParameterInfo[] p = m.GetParameters();
-				if (p.Length == 1 && value != null && p[0].ParameterType.IsInstanceOfType(value)) return m;
-				if (any == null && (p.Length == 0 || value == null || p[0].ParameterType.IsInstanceOfType(value))) any = m;
-			}
-			return any;
+			MethodInfo[] all = All(type, name);
+			Func<MethodInfo, bool> fits = m => m.GetParameters().Length == 1 && (value == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(value));
+			return (value != null ? all.FirstOrDefault(fits) : null) ?? all.FirstOrDefault(m => m.GetParameters().Length == 0) ?? all.FirstOrDefault(fits);
 		}
 		internal static object Call(object target, MethodInfo m, object[] args)
 		{
@@ -123,7 +119,8 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray()) if (go.t.parent == null) DestroyNow(go);
+			for (int pass = 0; pass < 3 && objects.Count > 0; pass++)   // OnDestroy may make new objects
+				foreach (GameObject go in objects.ToArray()) if (go.t.parent == null) DestroyNow(go);
 			objects.Clear();
 			coroutines.Clear();
 			invokes.Clear();
@@ -239,7 +236,9 @@ namespace UnityEngine
 				if (!b.started && !b.startQueued && !b.destroyed) { b.startQueued = true; startQueue.Add(b); }
 			}
 			else if (!on && b.onEnableCalled) { b.onEnableCalled = false; Messages.Send(b, "OnDisable"); }
-			if (!b.go.activeInHierarchy) StopCoroutines(b, c => true);
+			bool live = b.go.activeInHierarchy;
+			if (b.live && !live) StopCoroutines(b, c => true);   // deactivating the object stops its coroutines
+			b.live = live;
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
@@ -258,12 +257,14 @@ namespace UnityEngine
 		}
 		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
 		{
-			foreach (Coroutine c in coroutines.ToArray())
-				if ((object)c.owner == owner && which(c)) { c.done = true; coroutines.Remove(c); }
+			foreach (Coroutine c in coroutines)
+				if ((object)c.owner == owner && which(c)) c.done = true;
+			coroutines.RemoveAll(c => c.done);
 		}
 		static bool Ready(Coroutine c)
 		{
 			object w = c.wait;
+			if (Time.frameCount < c.frame) return false;
 			if (w is WaitForSeconds) return Time.time >= c.until;
 			if (w is Coroutine) return ((Coroutine)w).done;
 			if (w is WWW) return ((WWW)w).isDone;
@@ -314,7 +315,7 @@ namespace UnityEngine
 			{
 				if (!invokes.Contains(i)) continue;
 				if (i.owner.destroyed) { invokes.Remove(i); continue; }
-				if (i.at > Time.time + 1e-5f || !i.owner.go.activeInHierarchy) continue;
+				if (i.at > Time.time + 1e-5f) continue;
 				if (i.repeat > 0) i.at += i.repeat; else invokes.Remove(i);
 				MethodInfo m = Messages.All(i.owner.GetType(), i.method).FirstOrDefault(x => x.GetParameters().Length == 0);
 				if (m == null) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
