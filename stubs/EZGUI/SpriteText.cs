@@ -9,7 +9,7 @@ public class SpriteText : MonoBehaviour
 	public enum Alignment_Type { Left, Center, Right }
 
 	/// <summary>Width of a character as a share of the character size.</summary>
-	public const float CharacterAdvance = 0.5f;
+	const float CharacterAdvance = 0.5f;
 	const float lineSpacing = 1.1f;
 
 	public string text = string.Empty;
