@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 using P31RestKit;
 
