@@ -1,0 +1,5 @@
+public interface IDeviceInformation
+{
+	InternalIPhoneGeneration iPhoneGeneration {get;}
+	int screenHeight {get;}
+}

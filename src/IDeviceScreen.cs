@@ -1,0 +1,5 @@
+public interface IDeviceScreen
+{
+	int screenWidth {get;}
+	int screenHeight {get;}
+}

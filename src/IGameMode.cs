@@ -1,0 +1,9 @@
+/// <summary>
+/// Difficulty multipliers of the game mode.
+/// </summary>
+public interface IGameMode
+{
+	float enemyHealthMultiplier {get;}
+	int applyEnemyHealthMultiplierFromLevel {get;}
+	float skillPriceMultiplier {get;}
+}

@@ -1,0 +1,4 @@
+public interface ILocator<T>
+{
+	T byName(string name);
+}

@@ -1,0 +1,5 @@
+public interface IPlatformRandomizer
+{
+	float random();
+	int randomIndex(int minimum, int maximum);
+}

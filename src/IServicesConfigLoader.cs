@@ -1,0 +1,6 @@
+using System;
+
+public interface IServicesConfigLoader
+{
+	void getConfig(Action<ServicesConfig> onConfigLoad);
+}

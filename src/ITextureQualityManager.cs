@@ -1,0 +1,4 @@
+public interface ITextureQualityManager
+{
+	int correctTextureSize(int textureSize);
+}

@@ -1,0 +1,4 @@
+public interface IUnitGroupCalculator
+{
+	float weightCalculator(GameGenerator.UnitGroup unitGroup);
+}

@@ -1,0 +1,7 @@
+using System;
+
+public interface IWatchDog
+{
+	Action timeoutEvent {get; set;}
+	void disable();
+}

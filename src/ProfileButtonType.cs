@@ -1,0 +1,6 @@
+public enum ProfileButtonType
+{
+	ProfileButton,
+	NewProfileButton,
+	ProfileDownloadingButton
+}
