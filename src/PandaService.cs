@@ -9,6 +9,10 @@ public interface IPandaScore
 	Action onPushTokenRegisterationFailed {get; set;}
 	Action<IEnumerable<PandaScore>> onTopScore {get; set;}
 	Action<string> onTopScoreFailed {get; set;}
+
+	void setScoreForLevel(int level, int score, bool isUpdate, Action<string> callback);
+	void getTopScore(SocialNetwork network, int level, string[] friendsId, Action<IEnumerable<PandaScore>> callback);
+	void getLeaders(SocialNetwork network, string[] friendsId, Action<IEnumerable<LevelLeader>> callback);
 }
 
 public interface IPandaService : IPandaScore
@@ -19,14 +23,12 @@ public interface IPandaService : IPandaScore
 	void register(PandaRegistrationContext context);
 	void registerPushToken(string pushToken);
 	void updateUser(string fb_id, string gc_id);
-	void setScoreForLevel(int level, int score, bool isUpdate, Action<string> callback);
-	void getTopScore(SocialNetwork network, int level, string[] friendsId, Action<IEnumerable<PandaScore>> callback);
 }
 
 public class PandaService : IPandaService
 {
 	private const string RegisterPath = "/social/application";
-	private const string AndroidPaymentVerifyPath = "/social/android/payment_verify";
+	public const string AndroidPaymentVerifyPath = "/social/android/payment_verify";
 	private const string PushTokenPath = "/social/device/push_token";
 	private const string UpdateUserData = "/user/update";
 	private const string SetScoreForLevel = "/user/set_level_score";
