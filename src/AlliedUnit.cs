@@ -176,7 +176,7 @@ public class AlliedUnit : HumanBase
 		returnPoint_ = position;
 		// Keeps the unit from picking new targets while it is on its way to the new point.
 		dontTarget_ = true;
-		stopFighting (setupIdleState:true);
+		stopFighting (returnToDutyFlag:true);
 	}
 
 	public void teleportToRallyPoint(Vector3 position)
@@ -186,7 +186,7 @@ public class AlliedUnit : HumanBase
 		// Toggling the NavMeshAgent makes it take up the new transform position after the jump.
 		navMeshAgent_.enabled = false;
   		navMeshAgent_.enabled = true;
-		stopFighting(setupIdleState:false);
+		stopFighting(returnToDutyFlag:false);
 		changeState(UnitState.WaitingForOpponent, true);
 	}
 		

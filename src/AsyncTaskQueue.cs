@@ -86,6 +86,11 @@ public class AsyncTaskQueue
 		                 null );
 	}
 	
+	public void executeAsyncTask(Action<object> taskMethod, object taskParameters)
+	{
+		executeAsyncTask(taskMethod, taskParameters, null, null);
+	}
+	
 	public void executeAsyncTask(Action<object> taskMethod, object taskParameters,
 	                             Action<object>resultMethod, object resultParameters)
 	{

@@ -218,7 +218,7 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-    public void playSound(string audioClipName, GameObject soundParent, bool loop, bool sound2d = false, Vector3 position = new Vector3())
+    public void playSound(string audioClipName, GameObject soundParent, bool loop = false, bool sound2d = false, Vector3 position = new Vector3())
     {
         object obj = null;
         if (soundsMap_.TryGetValue(audioClipName, out obj))

@@ -222,7 +222,7 @@ public class Fader : MonoBehaviour
 
 	/// </param>
 
-	public void FadeOut(float fadePeriod)
+	public void FadeOut(float fadePeriod = 1.0f)
 	{
 		UpdateCamPosition(); // update position
 

@@ -289,7 +289,7 @@ public class GUI_BuildMenu : GUI_InGame {
     private void castLandmarkAbility(GUI_Build_Landmark_MenuButton button) {
         LandmarkAbility ability = button.userData as LandmarkAbility;
         Landmark landmark = ability.landmark;
-        if (landmark.state != Landmark.State.Idle) {
+        if (landmark.state != Landmark.State.Ready) {
             return;
         }
 
@@ -700,7 +700,7 @@ public class GUI_BuildMenu : GUI_InGame {
             bool showCooldown = landmark.state != Landmark.State.Casting;
             // Every button in the list is cast to LandmarkAbility, so this is only valid while a
             // landmark menu is open.
-            if ((GameSettings.instance.money < ((LandmarkAbility)castButton.userData).landmarkAbilityCost) && (landmark.state == Landmark.State.Idle)) {
+            if ((GameSettings.instance.money < ((LandmarkAbility)castButton.userData).landmarkAbilityCost) && (landmark.state == Landmark.State.Ready)) {
                 newValue = landmark.cooldown;
                 showCooldown = false;
             }

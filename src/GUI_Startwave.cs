@@ -97,7 +97,7 @@ public class GUI_Startwave : GUI_InGame {
         bool res = false;
         // Needs no units left to spawn in the running wave; NoEnemies and DontShow also wait until
         // no live enemies remain.
-        res = WavesManager.instance.inProgressWave.leftWaveUnits == 0 && (nextWave.showButton == Wave.ShowButtonCondition.InstantAndNoEnemies || ((nextWave.showButton == Wave.ShowButtonCondition.NoEnemies || nextWave.showButton == Wave.ShowButtonCondition.DontShow) && UnitsLayer.instance.GetUnits<HumanBase>(UnitsLayer.liveEnemies).Length == 0));
+        res = WavesManager.instance.inProgressWave.leftWaveUnits == 0 && (nextWave.showButton == Wave.ShowButtonCondition.PrevWaveOut || ((nextWave.showButton == Wave.ShowButtonCondition.NoEnemies || nextWave.showButton == Wave.ShowButtonCondition.DontShow) && UnitsLayer.instance.GetUnits(UnitsLayer.liveEnemies).Length == 0));
 
         return res;
     }

@@ -16,6 +16,9 @@ public class GameSettings : MonoBehaviour {
 	public bool towerIsBuilded { get; set; }
 	public bool abilityIsCast { get; set; }
 	
+	// The mode ids 0 to 4 of the Softcore modes (GameHelper).
+	public enum Modes { Normal, Veteran, Hard, Insane, Impossible };
+	
 	public static GameModeSettings modeSettings
 	{
 		get

@@ -17,7 +17,7 @@ public class PhotoLoader {
         set {
             // Only FB is handled. Any other value keeps the current loader.
             switch (value) {
-                case LeaderboardAggregator.Network.FB:
+                case LeaderboardAggregator.Network.Facebook:
                     _photoLoader = new FacebookPhotoLoader();
                     break;
             }

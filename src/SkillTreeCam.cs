@@ -42,7 +42,7 @@ public class SkillTreeCam : Zoom {
             // Horizontal-dominant scrolls pick the notch in the scroll direction; otherwise the
             // nearest notch is used.
             nearLeftNotchIdx = Utils.getNearestIdx(horizontalNotchs.ToArray(), currentCamLeft + scrollTranslate.x,
-                Mathf.Abs(scrollTranslate.x) > Mathf.Abs(scrollTranslate.y) ? (scrollTranslate.x > 0 ? Utils.AttachMod.Down : Utils.AttachMod.Up) : Utils.AttachMod.NearestInt, true);
+                Mathf.Abs(scrollTranslate.x) > Mathf.Abs(scrollTranslate.y) ? (scrollTranslate.x > 0 ? Utils.AttachMod.NearDesc : Utils.AttachMod.NearAsc) : Utils.AttachMod.Near, true);
 
             scrollTranslate.x = horizontalNotchs[nearLeftNotchIdx] - currentCamLeft;
         }

@@ -394,7 +394,7 @@ public class StatisticsController : IStatisticsController
 	/// <summary>
 	/// Does nothing when no profile is selected. The string overload below has no such check.
 	/// </summary>
-	public void addOtherCounter(Counters ident, int count)
+	public void addOtherCounter(Counters ident, int count = 1)
 	{
 		if (selectedProfile != null)
 		{
@@ -402,7 +402,7 @@ public class StatisticsController : IStatisticsController
 		}
 	}
 
-	public void addOtherCounter(string ident, int val)
+	public void addOtherCounter(string ident, int val = 1)
 	{
 		incrementCounter(selectedProfile.counters, ident, val);
 	}

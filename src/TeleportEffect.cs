@@ -19,7 +19,7 @@ public class TeleportEffect
 		mode = newMode;
 	}
 	
-	public void teleportUnit(HumanBase unit, float distance, bool stopFighting = true)
+	public void teleportUnit(HumanBase unit, float distance = 0, bool stopFighting = true)
 	{
 		// Dead units are left untouched.
 		if( unit.State == HumanBase.UnitState.Die )

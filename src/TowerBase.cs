@@ -38,8 +38,8 @@ public class TowerBase : ObjectWithState
 
 	public DamageRange Damage = new DamageRange(0,0);
 	public float armorignore = 0;
-    public HumanBase.DamageType damageType = HumanBase.DamageType.Default;
-    public HumanBase.DamageTypeExt damageTypeExtended = HumanBase.DamageTypeExt.None;
+    public HumanBase.DamageType damageType = HumanBase.DamageType.Physical;
+    public HumanBase.DamageTypeExt damageTypeExtended = HumanBase.DamageTypeExt.Default;
 
     public int Cost;
 

@@ -132,7 +132,7 @@ public class OptionalHumanEffect : HumanEffect
 
 public class WaterEffect : HumanEffect
 {
-    public WaterEffect(MobsEffects.EffectType? mobEffectType_) : base(mobEffectType_, EffectType.WaterEffect)
+    public WaterEffect(MobsEffects.EffectType? mobEffectType_ = null) : base(mobEffectType_, EffectType.WaterEffect)
     {
         SpeedMultiplier = 0.5f;
     }

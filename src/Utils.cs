@@ -138,6 +138,14 @@ public static class Utils
     }
 
     /// <summary>
+    /// Height of the camera's view in pixels, to turn screen points (y up) into GUI rects (y down).
+    /// </summary>
+    public static float GetScreenHeight(this Camera camera)
+    {
+        return camera.pixelHeight;
+    }
+
+    /// <summary>
     /// BinaryFormatter needs every type in the graph to be [Serializable], or this throws.
     /// </summary>
     public static T DeepClone<T>(T obj)
@@ -155,7 +163,7 @@ public static class Utils
     /// <summary>
     /// Visits depth-first, parent before children.
     /// </summary>
-    public static void applyToAllObjectsRecursively(Transform parent, Action<Transform> method)
+    public static void applyToAllObjectsRecursively(this Transform parent, Action<Transform> method)
     {
         method(parent);
         int childCount = parent.transform.GetChildCount();
@@ -166,7 +174,7 @@ public static class Utils
         }
     }
 
-    public static T bindObject<T>(Transform obj) where T : Component
+    public static T bindObject<T>(this Transform obj) where T : Component
     {
         if (obj != null)
         {
@@ -175,7 +183,7 @@ public static class Utils
         return null;
     }
 
-    public static T bindObject<T>(GameObject obj) where T : Component
+    public static T bindObject<T>(this GameObject obj) where T : Component
     {
         T retComponent = null;
         if (obj != null)
@@ -237,7 +245,7 @@ public static class Utils
         return executeRandomAction_(minValue, maxValue, condition);
     }
 
-    public static GameObject getFirstGameObjectInChilds(GameObject parentObject, string searchedObjectName)
+    public static GameObject getFirstGameObjectInChilds(this GameObject parentObject, string searchedObjectName)
     {
         if (parentObject.name == searchedObjectName)
         {

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 using UnityEngine;
 
-using Utils;
 using System;
 using Prime31;
 

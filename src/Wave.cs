@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 
-using Utils;
 
 /// <summary>
 /// A group of divisions started together; leftWaveUnits counts units still to be spawned.

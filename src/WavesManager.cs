@@ -464,7 +464,7 @@ public class WavesManager : MonoBehaviour {
     /// </summary>
     void Update()
     {
-        if (State == StateType.Playing && Time.time >= nextWaveTime_ && waves[currentWave].startCondition == Wave.StartCondition.TimeOut)
+        if (State == StateType.Playing && Time.time >= nextWaveTime_ && waves[currentWave].startCondition == Wave.WaveStartCondition.Immediately)
 			StartWaveNow();
     }
 

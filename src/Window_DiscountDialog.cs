@@ -49,7 +49,7 @@ public class Window_DiscountDialog : Window
 	/// <summary>
 	/// withAnimate is ignored. Without a MaterialLoader the dialog stays inactive.
 	/// </summary>
-	public override void Show(bool withAnimate)
+	public override void Show(bool withAnimate = true)
 	{
 		BackButton.instance.isEnable = false;
 		gameObject.SetActive(false);
