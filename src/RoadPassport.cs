@@ -1,30 +1,28 @@
 using UnityEngine;
 
 /// <summary>
-/// Marks a road area of the level: the box of its BoxCollider (the road-layer collider the tap and
-/// unit code cast down onto). roadId tells apart roads that do not join.
+/// Marks a road area of the level by its collider (the road-layer collider that taps and units
+/// cast down onto). roadId tells apart roads that do not join.
 /// </summary>
 public class RoadPassport : MonoBehaviour
 {
 	public int roadId;
 
 	/// <summary>
-	/// The road area straight under the position, as a ray cast down would find it, or null off the
-	/// road. The box is taken axis-aligned: size scaled by the object's scale around its position.
+	/// The road area straight under the position, as a ray cast down finds it: the position lies
+	/// within the collider's bounds on the ground plane and not below them. Null off the road.
 	/// </summary>
 	public static RoadPassport getRoad(Vector3 position)
 	{
 		foreach (RoadPassport road in FindObjectsOfType(typeof(RoadPassport)))
 		{
-			var box = road.GetComponent<BoxCollider>();
-			if (box == null || !box.enabled)
+			var area = road.collider;
+			if (area == null || !area.enabled)
 				continue;
-			Vector3 centre = road.transform.position;
-			Vector3 scale = road.transform.localScale;
-			Vector3 half = new Vector3(box.size.x * scale.x, box.size.y * scale.y, box.size.z * scale.z) / 2;
-			if (Mathf.Abs(position.x - centre.x) <= Mathf.Abs(half.x) &&
-				Mathf.Abs(position.z - centre.z) <= Mathf.Abs(half.z) &&
-				position.y >= centre.y - Mathf.Abs(half.y))
+			Bounds bounds = area.bounds;
+			if (position.x >= bounds.min.x && position.x <= bounds.max.x &&
+				position.z >= bounds.min.z && position.z <= bounds.max.z &&
+				position.y >= bounds.min.y)
 				return road;
 		}
 		return null;
