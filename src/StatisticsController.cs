@@ -342,9 +342,9 @@ public class StatisticsController : IStatisticsController
 	}
 	
 	/// <summary>
-	/// A missing key starts at 0. The achievement check receives the old value and the increment
-	/// before the new total is stored; for example, old 3 plus count 2 passes (3, 2) and then
-	/// stores 5.
+	/// A missing key starts at 0. The new total is stored before the achievement check, which
+	/// receives the old value and the increment: old 3 plus count 2 stores 5 and passes (3, 2), so
+	/// an award that adds to the same counter adds to the new total.
 	/// </summary>
 	private void incrementCounter(Dictionary<string, int> dict, string ident, int count)
 	{
@@ -353,9 +353,9 @@ public class StatisticsController : IStatisticsController
 		{
 			dict.Add(ident, val);
 		}
-		Achievements.instance.completeAchieve(ident, val, count);
-
 		dict[ident] = val + count;
+
+		Achievements.instance.completeAchieve(ident, val, count);
 	}
 
 	/// <summary>
@@ -544,7 +544,7 @@ public class StatisticsController : IStatisticsController
 		{
 			if (sharedData_ != null && sharedData_.firstStart.HasValue)
 			{
-				return sharedData_.firstStart.Value - DateTime.Now;
+				return DateTime.Now - sharedData_.firstStart.Value;
 			}
 			return new TimeSpan();
 		}

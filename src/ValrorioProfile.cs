@@ -83,7 +83,7 @@ public class LevelRecord
 {
     const int MAX_MODE_COUNT = 5;
     public string ident;
-	      int grade;
+	public int grade;
     public int[] grades = new int[MAX_MODE_COUNT];
     
     public void TransferGrade()
