@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
 // What a new start of the game gives the tests: an empty scene at time 0, a data folder of its own,
@@ -26,7 +27,14 @@ static class GameTest
 			foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!field.IsLiteral && !field.IsInitOnly)
 					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			type.TypeInitializer?.Invoke(null, null);
+			// Reflection's Invoke no longer runs a type initializer that has run (.NET 9+); a direct call does.
+			if (type.TypeInitializer != null)
+			{
+				var cctor = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+				cctor.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
+				cctor.GetILGenerator().Emit(OpCodes.Ret);
+				cctor.Invoke(null, null);
+			}
 		}
 	}
 
