@@ -158,7 +158,7 @@ public class EasyPlay : MonoBehaviour
 			maxDamage_ = hardDamageRange.getByPercent(bottomPercent);
 			mode_ = Mode.Hard;
 		}
-		else if (normalTop <= points_ && points_ < topBorderPoints) {
+		else if (normalTop <= points_ && points_ <= topBorderPoints) {
 			float topPercent = (points_ - normalTop) / (topBorderPoints - normalTop);
 			minDamage_ = easyDamageRange.getByPercent(topPercent);
 			mode_ = Mode.Easy;

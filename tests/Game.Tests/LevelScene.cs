@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+// A level scene's objects as the engine makes them from the scene file: each object inactive while its
+// components get the fields the scene sets, then activated (Awake, OnEnable), Start on the first frame.
+// Open loads the level (Application.LoadLevel, as SceneLoader does) and builds: camera, "Settings",
+// "WavesManager" with its Wave and Division children, spawn points with waypoints, "UnitsLayer",
+// "Placeholders", the HUD objects the play path calls, "Tips" and "AsyncLoader".
+static class LevelScene
+{
+	// One wave: seconds before it starts, its early-start gold, and the library paths of its units
+	// (one division on the spawn point, one unit a second).
+	public class WaveSpec
+	{
+		public float timeToStart = 10;
+		public int waveCost;
+		public string[] units;
+		public WaveSpec(float timeToStart, int waveCost, params string[] units)
+		{
+			this.timeToStart = timeToStart;
+			this.waveCost = waveCost;
+			this.units = units;
+		}
+	}
+
+	public const string Peasant = "Objects/Enemies/Peasant/Peasant";
+	public const string Berserker = "Objects/Enemies/Berserker/Berserker";
+
+	// The path: spawn at the first waypoint, walk 100 units to the last.
+	public static readonly Vector3[] Path = { new Vector3(0, 0, 0), new Vector3(60, 0, 0), new Vector3(60, 0, 40) };
+
+	public static int maxHealth;
+	public static WaveSpec[] waves;
+	// More scene objects a later set-up adds (towers, landmarks...), made after the ones here.
+	public static Action extras;
+
+	// Statics of the game classes a level touches, as a new process has them.
+	public static readonly Type[] Singletons =
+	{
+		typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(Achievements),
+		typeof(SkillTreeController), typeof(GameSettings), typeof(WavesManager), typeof(UnitsLayer),
+		typeof(Placeholders), typeof(PoolsAggregator), typeof(DepthCorrectionFast), typeof(Awards), typeof(EasyPlay),
+		typeof(AIParameters), typeof(GUI_InGame), typeof(GUI_Info), typeof(GUI_Startwave), typeof(GUI_Abilities),
+		typeof(Abilities), typeof(GUI_TipsPanel), typeof(GUI_BuildMenu), typeof(Tips), typeof(AsyncLoader),
+		typeof(TimewrapEffect), typeof(AudioManager), typeof(Fader), typeof(TimeTracking), typeof(ProfileWatcher),
+		typeof(BackButton), typeof(HomeThreadHelper),
+	};
+
+	static LevelScene() { Frames.SceneLoading += level => { if (level.StartsWith("Level_") && waves != null) Build(); }; }
+
+	// A fresh start (new data folder, the singletons as a new process has them, Normal mode), then the level
+	// with this health and these waves; the first frame runs the scene's Start calls.
+	public static void Open(string level, int health, Action moreObjects, params WaveSpec[] levelWaves)
+	{
+		var data = GameTest.Restart(Singletons);
+		// The package archive the game reads its assets from (none of them here).
+		var apk = System.IO.Path.Combine(data, "game.apk");
+		System.IO.Compression.ZipFile.Open(apk, System.IO.Compression.ZipArchiveMode.Create).Dispose();
+		Environment.SetEnvironmentVariable("GAME_APP_DATA_PATH", apk);
+		GameSettings.modeSettings = TheGame.gameModeSettings[0];
+		maxHealth = health;
+		extras = moreObjects;
+		waves = levelWaves;
+		Load(level);
+	}
+
+	// Loads the level scene again (as SceneLoader does), keeping the player's data.
+	public static void Load(string level)
+	{
+		Application.LoadLevel(level);
+		Frames.Run(1);
+	}
+
+	public static EnemyBase[] Enemies()
+	{
+		return UnitsLayer.instance.GetUnits(UnitsLayer.liveEnemies).Cast<EnemyBase>().ToArray();
+	}
+
+	public static GameObject Make(string name, Action<GameObject> setup, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		foreach (var c in components)
+			go.AddComponent(c);
+		if (setup != null)
+			setup(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	static GameObject Child(GameObject parent, string name, Vector3 position, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.position = position;
+		foreach (var c in components)
+			go.AddComponent(c);
+		return go;
+	}
+
+	// A prefab the scene refers to: an inactive object its copies are made from.
+	static GameObject Asset(string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		foreach (var c in components)
+			go.AddComponent(c);
+		return go;
+	}
+
+	static SpriteText Label(GameObject parent, string name)
+	{
+		return Child(parent, name, Vector3.zero, typeof(SpriteText)).GetComponent<SpriteText>();
+	}
+
+	static void Build()
+	{
+		Make("HomeThreadHelper", null, typeof(HomeThreadHelper));
+		Make("GameSchedulerHelper", null, typeof(GameSchedulerHelper));
+		Make("Main_Camera_Prod", go => go.tag = "MainCamera", typeof(Camera), typeof(Zoom), typeof(InputController));
+		Make("GUI_Camera", go => go.tag = "GUICamera", typeof(Camera));
+		Make("Settings", go =>
+		{
+			var s = go.GetComponent<GameSettings>();
+			s.maxHealth = maxHealth;
+			s.moneyAtTheBeginnig = 100;
+			s.UseSkilltree = false;
+			s.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>("Objects/Towers/GunTower/GunTower_lvl1") };
+		}, typeof(GameSettings));
+
+		var spawn = Make("SpawnPoint_1", go =>
+		{
+			go.GetComponent<SpawnPoint>().waypoints = Path.Select((p, i) => Child(go, "Waypoint_" + (i + 1), p).transform).ToArray();
+		}, typeof(SpawnPoint)).GetComponent<SpawnPoint>();
+
+		Make("WavesManager", go =>
+		{
+			go.GetComponent<WavesManager>().waves = waves.Select((spec, i) =>
+			{
+				var wave = Child(go, "Wave_" + (i + 1), Vector3.zero, typeof(Wave)).GetComponent<Wave>();
+				wave.timeToStart = spec.timeToStart;
+				wave.waveCost = spec.waveCost;
+				var division = Child(wave.gameObject, "Division_1", Vector3.zero, typeof(Division)).GetComponent<Division>();
+				division.spawnPoint = spawn;
+				division.units = spec.units.Select(p => TheGame.instance.objectsLibrary.getObjectByPath(p)).ToArray();
+				wave.divisions = new[] { division };
+				return wave;
+			}).ToArray();
+		}, typeof(WavesManager));
+
+		Make("UnitsLayer", go => go.GetComponent<UnitsLayer>().inivisibleUnitsPosition = Child(go, "InvisibleUnits", new Vector3(-1000, 0, -1000)).transform, typeof(UnitsLayer));
+		Make("Placeholders", null, typeof(Placeholders));
+		Make("AsyncLoader", null, typeof(AsyncLoader), typeof(ExecutionManager));
+		Make("Tips", null, typeof(Tips));
+		Make("GUI_Info", go =>
+		{
+			var info = go.GetComponent<GUI_Info>();
+			info.labelHp = Label(go, "Label_HP").gameObject;
+			info.labelGold = Label(go, "Label_Gold").gameObject;
+			info.labelWave = Label(go, "Label_Wave").gameObject;
+			Child(go, "Stats_HP", Vector3.zero);
+			Child(go, "Stats_Gold", Vector3.zero);
+			var wave = Child(go, "Wave", Vector3.zero);
+			foreach (var n in new[] { "Pause", "Rewind", "Boost", "Panel_Wave" })
+				Child(wave, n, Vector3.zero);
+			Child(wave.transform.Find("Boost").gameObject, "Last", Vector3.zero);
+			Child(wave.transform.Find("Boost").gameObject, "Normal", Vector3.zero);
+			wave.AddComponent<GUI_WavePanel>();
+		}, typeof(GUI_Info));
+		Make("Abilities", null, typeof(Abilities));
+		Make("GUI_Abilities", null, typeof(GUI_Abilities));
+		Make("GUI_Tips", null, typeof(GUI_TipsPanel));
+		Make("GUI_BuildMenu", go =>
+		{
+			// The menu circle, range circle and hint window the scene gives it (prefabs there).
+			var menu = go.GetComponent<GUI_BuildMenu>();
+			menu.menuCircle = Asset("MenuCircle", typeof(PackedSprite));
+			menu.towerRangeCircle = Asset("RangeCircle");
+			menu.towersHintWindow = Asset("HintWindow");
+		}, typeof(GUI_BuildMenu));
+		Make("GUI_InGame", null, typeof(GUI_InGame));
+		Make("GUI_Startwave", null, typeof(GUI_Startwave));
+		if (extras != null)
+			extras();
+	}
+
+	// Logged errors and exceptions while the action runs.
+	public static List<string> Errors(Action action)
+	{
+		var errors = new List<string>();
+		Application.LogCallback log = (m, s, t) => { if (t == LogType.Error || t == LogType.Exception) errors.Add(m + "\n" + s); };
+		Application.logMessageReceived += log;
+		try { action(); }
+		finally { Application.logMessageReceived -= log; }
+		return errors;
+	}
+}
