@@ -29,7 +29,7 @@ static class LevelScene
 	public const string Berserker = "Objects/Enemies/Berserker/Berserker";
 
 	// The path: spawn at the first waypoint, walk 100 units to the last.
-	public static readonly Vector3[] Path = { new Vector3(0, 0, 0), new Vector3(60, 0, 0), new Vector3(60, 0, 40) };
+	public static readonly Vector3[] Path = { new Vector3(0, 0, 0), new Vector3(80, 0, 0), new Vector3(80, 0, 20) };
 
 	public static int maxHealth;
 	public static WaveSpec[] waves;

@@ -14,6 +14,13 @@ public class LevelTests
 		Assert.True(Frames.RunUntil(done, seconds));
 	}
 
+	// A first win completes achievements; their banner loads its art on a worker thread and shows on a later
+	// frame: wait for it, so that its call does not land in the next test.
+	static void AchievementShown()
+	{
+		RunUntil(() => GameObject.Find("SoulsCount") != null && GameObject.Find("SoulsCount").GetComponent<SpriteText>().Text != "", 5);
+	}
+
 	// What the next process finds on disk.
 	static StatisticsController Reloaded()
 	{
@@ -43,6 +50,7 @@ public class LevelTests
 			Assert.Equal(122, settings.money);
 			Assert.True(TheGame.instance.levelComplete);
 			Assert.Equal(3, TheGame.lastMissionStarsCount);
+			AchievementShown();
 		});
 		Assert.Empty(errors);
 
@@ -54,5 +62,163 @@ public class LevelTests
 		Assert.Equal(1, saved.getCounterValue(StatisticsController.Counters.LiveSpend));
 		Assert.Equal(1, saved.getCounterValue(StatisticsController.Counters.Wins));
 		Assert.Equal(-3f, saved.easyPlayPoints);
+	}
+
+	// The wave button (GUI_Startwave) starts the wave early and pays 1 + waveCost x time left / time to start;
+	// a wave that starts on its timer pays nothing, and only later waves count as early starts.
+	[Fact]
+	public void EarlyWaveStartPaysForTheTimeLeft()
+	{
+		Open("Level_2_1", 20, null, new WaveSpec(20, 30, Peasant), new WaveSpec(4, 30, Peasant));
+		Frames.RunFor(5);
+		var button = GameObject.Find("Startwave_Button(Clone)_SpawnPoint_1").GetComponentInChildren<UIButton>();
+		button.SimulateClick();
+		Assert.Equal(100 + 1 + 22, settings.money);                   // 15 s of 20 left: 1 + floor(30 x 0.75)
+		RunUntil(() => Enemies().Length == 1, 0.1f);
+		Assert.Equal(23, stats.getCounterValue(StatisticsController.Counters.GoldGainFromPrewave));
+		Assert.Equal(0, stats.getCounterValue(StatisticsController.Counters.PrewaveCount));
+
+		RunUntil(() => WavesManager.instance.State == WavesManager.StateType.NoMoreWaves);
+		Assert.Equal(123, settings.money);
+	}
+
+	// Health lost is the enemy's power; at exactly 0 the level is lost: time stops, the defeat dialog opens,
+	// half souls are paid and the adaptive points move towards easier.
+	[Fact]
+	public void LevelIsLostWhenHealthReachesZero()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 3, null, new WaveSpec(1, 0, Peasant, Berserker));
+			RunUntil(() => settings.health < 3);
+			Assert.Equal(2, settings.health);
+			Assert.False(TheGame.instance.levelComplete);
+
+			RunUntil(() => settings.health < 2);
+			Assert.Equal(0, settings.health);
+			Assert.True(TheGame.instance.levelComplete);
+			Assert.True(TheGame.pause);
+			Assert.Equal(0f, Time.timeScale);
+			RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(Menu_Defeat)) != null, 5);
+		});
+		Assert.Empty(errors);
+
+		var saved = Reloaded();
+		Assert.Null(saved.levelStars("Level_2_1", 0));
+		Assert.Equal(2, saved.Souls);                                        // gold 100 x 5/100 x 0.5
+		Assert.Equal(1, saved.getCounterValue(StatisticsController.Counters.Loss));
+		Assert.Equal(2f, saved.easyPlayPoints);
+	}
+
+	static void WinWithOneKill()
+	{
+		RunUntil(() => Enemies().Length == 1);
+		Enemies()[0].kill();
+		Assert.True(TheGame.instance.levelComplete);
+	}
+
+	// The award table: 1 health for a star, 10 for two, 18 for three.
+	[Theory]
+	[InlineData(18, 3)]
+	[InlineData(17, 2)]
+	[InlineData(10, 2)]
+	[InlineData(9, 1)]
+	public void StarsFollowTheHealthLeft(int health, int stars)
+	{
+		Open("Level_2_1", health, null, new WaveSpec(1, 0, Peasant));
+		WinWithOneKill();
+		AchievementShown();
+		Assert.Equal(stars, TheGame.lastMissionStarsCount);
+		Assert.Equal(stars, Reloaded().levelStars("Level_2_1", 0));
+	}
+
+	// A repeat win pays no souls for stars held before and half the mode's bonus; the best stars stay.
+	[Fact]
+	public void RepeatWinPaysLessThanTheFirst()
+	{
+		Open("Level_2_1", 20, null, new WaveSpec(1, 0, Peasant));
+		WinWithOneKill();
+		AchievementShown();
+		int achievements = settings.achievementsSoulsOnThisLevel[1];
+		Assert.Equal(0 + 5 + 40 + 850 + 50 + achievements, stats.Souls);   // kills 1 x 5/10, gold 105 x 5/100, health 20 x 2
+
+		maxHealth = 9;
+		Load("Level_2_1");
+		WinWithOneKill();
+		Assert.Equal(1, TheGame.lastMissionStarsCount);
+		Assert.Equal(0, settings.achievementsSoulsOnThisLevel[1]);
+		Assert.Equal(945 + achievements + 0 + 5 + 18 + 0 + 25, stats.Souls);
+		Assert.Equal(3, Reloaded().levelStars("Level_2_1", 0));
+	}
+
+	static float[] SoundVolumes()
+	{
+		var volumes = new System.Collections.Generic.List<float>();
+		PoolsAggregator.instance.soundsPool.applyToAll(x => volumes.Add(x.GetComponent<AudioSource>().volume), true);
+		return volumes.Distinct().ToArray();
+	}
+
+	// The speed button's boost doubles the time scale; pausing stops time, turns input off and fades the
+	// sounds, and resuming brings them back at the chosen speed. Quitting loads the main menu through the
+	// loader scene at normal speed.
+	[Fact]
+	public void PauseStopsTimeAndBoostSpeedsItUp()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, null, new WaveSpec(1, 0, Peasant));
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			settings.ChangeBoost(2);
+			Frames.RunFor(0.6f);
+			Assert.Equal(2f, Time.timeScale);
+			float x = enemy.transform.position.x;
+			Frames.RunFor(1);
+			Assert.InRange(enemy.transform.position.x - x, 39f, 41f);         // speed 20, two seconds a second
+
+			Assert.Equal(new[] { 1f }, SoundVolumes());
+			TheGame.pause = true;
+			Assert.Equal(0f, Time.timeScale);
+			x = enemy.transform.position.x;
+			Frames.RunFor(1);
+			Assert.Equal(x, enemy.transform.position.x);
+			Assert.False(((InputController)UnityEngine.Object.FindObjectOfType(typeof(InputController))).enabled);
+			Assert.Equal(new[] { 0f }, SoundVolumes());
+
+			TheGame.pause = false;
+			Assert.Equal(2f, Time.timeScale);
+			Assert.True(((InputController)UnityEngine.Object.FindObjectOfType(typeof(InputController))).enabled);
+			Frames.RunFor(1);
+			Assert.Equal(new[] { 1f }, SoundVolumes());
+
+			TheGame.instance.QuitLevel();
+			Assert.Equal(1f, Time.timeScale);
+			RunUntil(() => Application.loadedLevelName == "SceneLoader", 3);
+			Assert.Equal(TheGame.MainMenuName, TheGame.sceneToLoad);
+		});
+		Assert.Empty(errors);
+	}
+
+	// Adaptive play: a defeat adds 2 points, a restart 1; at the top border (10) the next level plays Easy,
+	// with the most damage help. The restart goes through the loader scene and unpauses the lost level.
+	[Fact]
+	public void DefeatAndRestartMakeTheNextLevelEasier()
+	{
+		Open("Level_2_1", 1, null, new WaveSpec(1, 0, Peasant));
+		stats.easyPlayPoints = 7;                                            // as earlier levels left them
+		Load("Level_2_1");
+		Assert.Equal(EasyPlay.Mode.Easy, EasyPlay.instance.mode);
+		RunUntil(() => TheGame.instance.levelComplete);
+		Assert.Equal(0, settings.health);
+
+		TheGame.instance.RestartLevel();
+		RunUntil(() => Application.loadedLevelName == "SceneLoader", 3);
+		Assert.Equal("Level_2_1", TheGame.sceneToLoad);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(10f, stats.easyPlayPoints);
+		Load(TheGame.sceneToLoad);
+		Assert.Equal(1, settings.health);
+		Assert.Equal(EasyPlay.Mode.Easy, EasyPlay.instance.mode);
+		Assert.Equal(0.6f, EasyPlay.instance.minDamage, 3);
 	}
 }
