@@ -36,7 +36,6 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 		public static float fixedTime { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0, value); } }
 	}
 
@@ -149,7 +148,7 @@ namespace UnityEngine
 				Time.unscaledDeltaTime = step;
 				Time.unscaledTime += step;
 				Time.realtimeSinceStartup += step;
-				Time.deltaTime = Math.Min(step, Time.maximumDeltaTime) * Time.scale;
+				Time.deltaTime = step * Time.scale;
 				Time.time += Time.deltaTime;
 				RunStarts();
 				while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
