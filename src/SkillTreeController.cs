@@ -180,7 +180,7 @@ public class SkillTreeController
 		}
 		statisticsController_.addSkillLevel(ident);
 		// substract balance
-		statisticsController_.Souls += skillCost;
+		statisticsController_.Souls -= skillCost;
 
 		stat_SoulsSpent(skillCost);
 
