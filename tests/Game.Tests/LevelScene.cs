@@ -6,7 +6,7 @@ using UnityEngine;
 // A level scene's objects as the engine makes them from the scene file: each object inactive while its
 // components get the fields the scene sets, then activated (Awake, OnEnable), Start on the first frame.
 // Open loads the level (Application.LoadLevel, as SceneLoader does) and builds: camera, "Settings",
-// "WavesManager" with its Wave and Division children, spawn points with waypoints, "UnitsLayer",
+// "WavesManager" (their "_Hardcore" twins in Hardcore) with its Wave and Division children, spawn points with waypoints, "UnitsLayer",
 // "Placeholders", the HUD objects the play path calls, "Tips" and "AsyncLoader".
 static class LevelScene
 {
@@ -117,16 +117,17 @@ static class LevelScene
 
 	static void Build()
 	{
+		// A level scene holds the objects of both mode types; those of the other type turn themselves off.
+		string mode = GameSettings.modeSettings.modeType == "Softcore" ? "" : "_Hardcore";
 		Make("HomeThreadHelper", null, typeof(HomeThreadHelper));
 		Make("GameSchedulerHelper", null, typeof(GameSchedulerHelper));
 		Make("Main_Camera_Prod", go => go.tag = "MainCamera", typeof(Camera), typeof(Zoom), typeof(InputController));
 		Make("GUI_Camera", go => go.tag = "GUICamera", typeof(Camera));
-		Make("Settings", go =>
+		Make("Settings" + mode, go =>
 		{
 			var s = go.GetComponent<GameSettings>();
 			s.maxHealth = maxHealth;
 			s.moneyAtTheBeginnig = 100;
-			s.UseSkilltree = false;
 			s.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>("Objects/Towers/GunTower/GunTower_lvl1") };
 		}, typeof(GameSettings));
 
@@ -135,7 +136,7 @@ static class LevelScene
 			go.GetComponent<SpawnPoint>().waypoints = Path.Select((p, i) => Child(go, "Waypoint_" + (i + 1), p).transform).ToArray();
 		}, typeof(SpawnPoint)).GetComponent<SpawnPoint>();
 
-		Make("WavesManager", go =>
+		Make("WavesManager" + mode, go =>
 		{
 			go.GetComponent<WavesManager>().waves = waves.Select((spec, i) =>
 			{

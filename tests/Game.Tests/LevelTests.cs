@@ -221,4 +221,32 @@ public class LevelTests
 		Assert.Equal(EasyPlay.Mode.Easy, EasyPlay.instance.mode);
 		Assert.Equal(0.6f, EasyPlay.instance.minDamage, 3);
 	}
+
+	// Skills at level 2: start gold x1.2, rewards x1.1 rounded down, 4 more health in Softcore only. Hardcore
+	// offers the towers the player has had (the profile's list) and counts its levels from 21.
+	[Fact]
+	public void SkillsAndModeSetTheStart()
+	{
+		Open("Level_2_1", 20, null, new WaveSpec(1, 0, Berserker));
+		foreach (var skill in new[] { "player_startgold", "player_reward", "player_additionalhealth" })
+			stats.skills[skill] = 2;
+		stats.addToList(StatisticsController.Lists.Towers, "GunTower_lvl2");
+		Load("Level_2_1");
+		Assert.Equal(24, settings.health);
+		Assert.Equal(120, settings.money);
+		Assert.Equal(4, settings.levelIndex);
+		Assert.Equal(new[] { "GunTower_lvl1" }, settings.availableTowers.Select(t => t.name));
+		RunUntil(() => Enemies().Length == 1);
+		Enemies()[0].kill();
+		Assert.Equal(133, settings.money);
+		AchievementShown();
+
+		GameSettings.modeSettings = TheGame.gameModeSettings[5];
+		Load("Level_2_1");
+		Assert.Equal("Settings_Hardcore", settings.name);
+		Assert.Equal(20, settings.health);
+		Assert.Equal(120, settings.money);
+		Assert.Equal(24, settings.levelIndex);
+		Assert.Equal(new[] { "GunTower_lvl1", "GunTower_lvl2" }, settings.availableTowers.Select(t => t.name));
+	}
 }
