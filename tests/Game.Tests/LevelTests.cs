@@ -223,9 +223,10 @@ public class LevelTests
 	}
 
 	// Skills at level 2: start gold x1.2, rewards x1.1 rounded down, 4 more health in Softcore only. Hardcore
-	// offers the towers the player has had (the profile's list) and counts its levels from 21.
+	// offers the towers the player has had (the profile's list), counts its levels from 21 and pays its own
+	// souls.
 	[Fact]
-	public void SkillsAndModeSetTheStart()
+	public void SkillsAndModeSetTheStartAndTheSouls()
 	{
 		Open("Level_2_1", 20, null, new WaveSpec(1, 0, Berserker));
 		foreach (var skill in new[] { "player_startgold", "player_reward", "player_additionalhealth" })
@@ -248,5 +249,12 @@ public class LevelTests
 		Assert.Equal(120, settings.money);
 		Assert.Equal(24, settings.levelIndex);
 		Assert.Equal(new[] { "GunTower_lvl1", "GunTower_lvl2" }, settings.availableTowers.Select(t => t.name));
+		int souls = stats.Souls;
+		RunUntil(() => Enemies().Length == 1);
+		Enemies()[0].kill();
+		// Hardcore pays no stars: kills 1 x 5/10, gold 133 x 5/100, health 20 x 2 x 2, and its achievements
+		Assert.Equal(souls + 0 + 6 + 80 + settings.achievementsSoulsOnThisLevel[1], stats.Souls);
+		Assert.Equal(3, stats.levelStars("Level_2_1", 0));
+		Assert.True(stats.containValueInList(StatisticsController.Lists.HardcoreMaps, "Level_2_1"));
 	}
 }
