@@ -5,16 +5,17 @@ using UnityEngine;
 
 // A level scene's objects as the engine makes them from the scene file: each object inactive while its
 // components get the fields the scene sets, then activated (Awake, OnEnable), Start on the first frame.
-// Open loads the level (Application.LoadLevel, as SceneLoader does) and builds: camera, "Settings",
-// "WavesManager" (their "_Hardcore" twins in Hardcore) with its Wave and Division children, spawn points with waypoints, "UnitsLayer",
-// "Placeholders", the HUD objects the play path calls, "Tips" and "AsyncLoader".
+// Open loads the level (Application.LoadLevel, as SceneLoader does) and builds the cameras, "Settings" and
+// "WavesManager" ("Settings_Hardcore", "WavesManager_Hardcore" in Hardcore) with its Wave and Division
+// children, a spawn point with waypoints, "UnitsLayer", "Placeholders", "AsyncLoader", "Tips", and the HUD
+// objects the play path calls. Units come from the ObjectLibrary's prefabs.
 static class LevelScene
 {
 	// One wave: seconds before it starts, its early-start gold, and the library paths of its units
 	// (one division on the spawn point, one unit a second).
 	public class WaveSpec
 	{
-		public float timeToStart = 10;
+		public float timeToStart;
 		public int waveCost;
 		public string[] units;
 		public WaveSpec(float timeToStart, int waveCost, params string[] units)
@@ -117,7 +118,7 @@ static class LevelScene
 
 	static void Build()
 	{
-		// A level scene holds the objects of both mode types; those of the other type turn themselves off.
+		// The mode type's own objects (a scene holds both kinds; the other kind turns itself off in Start).
 		string mode = GameSettings.modeSettings.modeType == "Softcore" ? "" : "_Hardcore";
 		Make("HomeThreadHelper", null, typeof(HomeThreadHelper));
 		Make("GameSchedulerHelper", null, typeof(GameSchedulerHelper));
