@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
 // What a new start of the game gives the tests: an empty scene at time 0, a data folder of its own,
@@ -26,7 +27,14 @@ static class GameTest
 			foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!field.IsLiteral && !field.IsInitOnly)
 					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			type.TypeInitializer?.Invoke(null, null);
+			// TypeInitializer.Invoke returns without running it on .NET once the type is initialised: call it from IL.
+			if (type.TypeInitializer != null)
+			{
+				var rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type, true);
+				rerun.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
+				rerun.GetILGenerator().Emit(OpCodes.Ret);
+				rerun.Invoke(null, null);
+			}
 		}
 	}
 
