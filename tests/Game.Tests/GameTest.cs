@@ -27,13 +27,13 @@ static class GameTest
 			foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!field.IsLiteral && !field.IsInitOnly)
 					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			// TypeInitializer.Invoke returns without running it on .NET once the type is initialised: call it from IL.
+			// Reflection's Invoke no longer runs a type initializer that has run (.NET 9+); a direct call does.
 			if (type.TypeInitializer != null)
 			{
-				var rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type, true);
-				rerun.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
-				rerun.GetILGenerator().Emit(OpCodes.Ret);
-				rerun.Invoke(null, null);
+				var cctor = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+				cctor.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
+				cctor.GetILGenerator().Emit(OpCodes.Ret);
+				cctor.Invoke(null, null);
 			}
 		}
 	}
