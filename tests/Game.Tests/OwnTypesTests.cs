@@ -163,4 +163,23 @@ public class OwnTypesTests
 		Assert.Equal("12.souls_small", verified);
 		Assert.Contains("\"orderId\"", transaction);
 	}
+
+	[Fact]
+	public void PurchaseProcessorGrantsAStandsSoulsAndRegionsAndSavesThem()
+	{
+		var statics = new[] { typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(Achievements) };
+		GameTest.Restart(statics);
+		int souls = StatisticsController.instance.Souls;
+		var processor = new PurchaseProcessor();
+
+		processor.ProceedPurchase(new ShopStand { ident = "12.souls_pack", souls = 500, regions = new[] { "Desert" } }, false);
+		processor.ProceedPurchase(null, false);
+		// A restore hands back the regions; its souls were spent when bought.
+		processor.ProceedPurchase(new ShopStand { ident = "12.bundle", souls = 300, regions = new[] { "Desert", "Jungle" } }, true);
+
+		GameTest.ResetStatics(statics);
+		Assert.Equal(souls + 500, StatisticsController.instance.Souls);
+		Assert.Equal(500, StatisticsController.instance.getCounterValue(StatisticsController.Counters.SoulGainForInApp));
+		Assert.Equal(new[] { "Desert", "Jungle" }, StatisticsController.instance.sharedData.BuyingRegions);
+	}
 }
