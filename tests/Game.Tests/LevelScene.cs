@@ -49,12 +49,29 @@ static class LevelScene
 		typeof(BackButton), typeof(HomeThreadHelper),
 	};
 
-	static LevelScene() { Frames.SceneLoading += level => { if (level.StartsWith("Level_") && waves != null) Build(); }; }
+	// While a level test runs, each level scene loaded gets its objects and the SceneLoader scene its script.
+	static void OnSceneLoading(string scene)
+	{
+		if (scene == "SceneLoader")
+			GameTest.Make("SceneLoader", typeof(SceneLoader));
+		else if (scene.StartsWith("Level_"))
+			Build();
+	}
+
+	// Ends the level test (call it from the test class's Dispose): later scene loads get nothing from here.
+	public static void Close()
+	{
+		Frames.SceneLoading -= OnSceneLoading;
+		waves = null;
+		extras = null;
+	}
 
 	// A fresh start (new data folder, the singletons as a new process has them, Normal mode), then the level
 	// with this health and these waves; the first frame runs the scene's Start calls.
 	public static void Open(string level, int health, Action moreObjects, params WaveSpec[] levelWaves)
 	{
+		Close();
+		Frames.SceneLoading += OnSceneLoading;
 		var data = GameTest.Restart(Singletons);
 		// The package archive the game reads its assets from (none of them here).
 		var apk = System.IO.Path.Combine(data, "game.apk");
@@ -67,7 +84,7 @@ static class LevelScene
 		Load(level);
 	}
 
-	// Loads the level scene again (as SceneLoader does), keeping the player's data.
+	// Loads the level scene again (as SceneLoader does, without the fade), keeping the player's data.
 	public static void Load(string level)
 	{
 		Application.LoadLevel(level);

@@ -4,8 +4,10 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-public class LevelTests
+public class LevelTests : IDisposable
 {
+	public void Dispose() { Close(); }
+
 	static GameSettings settings { get { return GameSettings.instance; } }
 	static StatisticsController stats { get { return StatisticsController.instance; } }
 
@@ -193,14 +195,13 @@ public class LevelTests
 
 			TheGame.instance.QuitLevel();
 			Assert.Equal(1f, Time.timeScale);
-			RunUntil(() => Application.loadedLevelName == "SceneLoader", 3);
-			Assert.Equal(TheGame.MainMenuName, TheGame.sceneToLoad);
+			RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName, 3);
 		});
 		Assert.Empty(errors);
 	}
 
 	// Adaptive play: a defeat adds 2 points, a restart 1; at the top border (10) the next level plays Easy,
-	// with the most damage help. The restart goes through the loader scene and unpauses the lost level.
+	// with the most damage help. The restart loads the level again through the loader scene, unpaused.
 	[Fact]
 	public void DefeatAndRestartMakeTheNextLevelEasier()
 	{
@@ -212,12 +213,10 @@ public class LevelTests
 		Assert.Equal(0, settings.health);
 
 		TheGame.instance.RestartLevel();
-		RunUntil(() => Application.loadedLevelName == "SceneLoader", 3);
-		Assert.Equal("Level_2_1", TheGame.sceneToLoad);
-		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(10f, stats.easyPlayPoints);
-		Load(TheGame.sceneToLoad);
-		Assert.Equal(1, settings.health);
+		RunUntil(() => Application.loadedLevelName == "SceneLoader", 3);
+		RunUntil(() => Application.loadedLevelName == "Level_2_1" && settings != null && settings.health == 1, 1);
+		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(EasyPlay.Mode.Easy, EasyPlay.instance.mode);
 		Assert.Equal(0.6f, EasyPlay.instance.minDamage, 3);
 	}
