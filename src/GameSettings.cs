@@ -16,7 +16,7 @@ public class GameSettings : MonoBehaviour {
 	public bool towerIsBuilded { get; set; }
 	public bool abilityIsCast { get; set; }
 	
-	// The mode ids 0 to 4 of the Softcore modes (GameHelper).
+	// The mode ids 0 to 4 (GameHelper); the last is the Hardcore mode.
 	public enum Modes { Normal, Veteran, Hard, Insane, Impossible };
 	
 	public static GameModeSettings modeSettings

@@ -241,7 +241,7 @@ public class LevelTests : IDisposable
 		Assert.Equal(133, settings.money);
 		AchievementShown();
 
-		GameSettings.modeSettings = TheGame.gameModeSettings[5];
+		GameSettings.modeSettings = TheGame.gameModeSettings[4];
 		Load("Level_2_1");
 		Assert.Equal("Settings_Hardcore", settings.name);
 		Assert.Equal(20, settings.health);
@@ -253,7 +253,7 @@ public class LevelTests : IDisposable
 		Enemies()[0].kill();
 		// Hardcore pays no stars: kills 1 x 5/10, gold 133 x 5/100, health 20 x 2 x 2, and its achievements
 		Assert.Equal(souls + 0 + 6 + 80 + settings.achievementsSoulsOnThisLevel[1], stats.Souls);
-		Assert.Equal(3, stats.levelStars("Level_2_1", 0));
+		Assert.Equal(3, stats.levelStars("Level_2_1", 4));
 		Assert.True(stats.containValueInList(StatisticsController.Lists.HardcoreMaps, "Level_2_1"));
 	}
 }
