@@ -262,9 +262,7 @@ public class GUI_BuildMenu : GUI_InGame {
                 // ghost and hint and turns this button green. The ghost stays while the new tower
                 // loads, so closeMenu must not hide it here.
                 TowerBase tower = placeholder.buildTower(towerToCreate);
-                // Money is added, not subtracted, so upgradedCost is expected to come back as a
-                // negative amount for building to charge the player.
-                GameSettings.instance.money += tower.upgradedCost;
+                GameSettings.instance.money -= tower.upgradedCost;
                 GameSettings.instance.towerIsBuilded = true;
 
                 stat_GoldSpent(tower.upgradedCost);
@@ -940,7 +938,6 @@ public class GUI_BuildMenu : GUI_InGame {
 
     #region stat
     protected virtual void stat_GoldSpent(int amount) {
-        // amount is what upgradedCost gives, so its sign follows that value.
         StatisticsController.instance.addOtherCounter(StatisticsController.Counters.GoldSpent, amount);
     }
 

@@ -136,6 +136,7 @@ namespace UnityEngine
 			Application.ResetLevel();
 			Resources.ResetCache();
 			PlayerPrefs.Forget();
+			Input.SimulateMousePosition(Vector3.zero);
 		}
 
 		static void Frame()

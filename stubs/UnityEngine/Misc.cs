@@ -101,14 +101,38 @@ namespace UnityEngine
 	}
 	public class ParticleAnimator : Component { public bool autodestruct { get; set; } }
 
-	// Nothing collides: raycasts hit nothing, overlaps find nothing, no trigger message is sent.
+	// Rays hit the enabled colliders of active scene objects (a box as its world box, a sphere as its sphere, others
+	// as their bounds); nothing else collides: overlaps find nothing, no trigger message is sent.
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
+		{
+			float t;
+			hitInfo = new RaycastHit();
+			if (!enabled || !Hit(ray, out t) || t > distance) return false;
+			hitInfo = new RaycastHit { point = ray.GetPoint(t), distance = t, collider = this };
+			return true;
+		}
+		// Distance along the ray to where it enters (a ray starting inside hits nothing).
+		internal virtual bool Hit(Ray ray, out float t)
+		{
+			Bounds b = bounds;
+			float near = float.NegativeInfinity, far = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				float o = ray.origin[i], d = ray.direction[i], lo = b.min[i], hi = b.max[i];
+				if (Math.Abs(d) < 1e-9f) { if (o < lo || o > hi) { t = 0; return false; } continue; }
+				float t1 = (lo - o) / d, t2 = (hi - o) / d;
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+			}
+			t = near;
+			return near <= far && near >= 0;
+		}
 		public Vector3 ClosestPointOnBounds(Vector3 position) { return transform.position; }
 	}
 	public class BoxCollider : Collider
@@ -121,6 +145,14 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
+		internal override bool Hit(Ray ray, out float t)
+		{
+			Vector3 s = transform.lossyScale, c = transform.TransformPoint(center) - ray.origin;
+			float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+			float along = Vector3.Dot(c, ray.direction), off = c.sqrMagnitude - along * along;
+			t = along - (float)Math.Sqrt(Math.Max(0, r * r - off));
+			return off <= r * r && c.sqrMagnitude > r * r && along >= 0;
+		}
 	}
 	public class CapsuleCollider : Collider
 	{
@@ -143,12 +175,27 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-		public static bool Raycast(Ray ray) { return false; }
-		public static bool Raycast(Ray ray, float distance) { return false; }
-		public static bool Raycast(Ray ray, float distance, int layerMask) { return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray, out h); }
+		public static bool Raycast(Ray ray, float distance) { RaycastHit h; return Raycast(ray, out h, distance); }
+		public static bool Raycast(Ray ray, float distance, int layerMask) { RaycastHit h; return Raycast(ray, out h, distance, layerMask); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, ~(1 << 2)); }
+		// The nearest hit of a collider on a layer of the mask ("Ignore Raycast", layer 2, is left out by default).
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			bool found = false;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				RaycastHit h;
+				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out h, distance) && (!found || h.distance < hitInfo.distance))
+				{
+					hitInfo = h;
+					found = true;
+				}
+			}
+			return found;
+		}
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance) { return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
@@ -229,14 +276,17 @@ namespace UnityEngine
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
 	}
-	// No touches, no keys, no mouse.
+	// No touches, no keys, no mouse buttons; the mouse stands where a test put it (SimulateMousePosition), else at 0.
 	public sealed class Input
 	{
+		static Vector3 mouse;
+		/// <summary>Stand-in only: puts the mouse at that screen point (pixels); Frames.Reset puts it back at 0.</summary>
+		public static void SimulateMousePosition(Vector3 position) { mouse = position; }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return mouse; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 		public static bool anyKey { get { return false; } }
 		public static bool anyKeyDown { get { return false; } }

@@ -118,14 +118,13 @@ static class LevelScene
 		return go;
 	}
 
-	// A prefab the scene refers to: an inactive object its copies are made from.
-	static GameObject Asset(string name, params Type[] components)
+	// Both cameras look down on the map (x right, z up the screen), 800 units high.
+	static void View(GameObject camera, string tag)
 	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		foreach (var c in components)
-			go.AddComponent(c);
-		return go;
+		camera.tag = tag;
+		camera.transform.position = new Vector3(0, 500, 0);
+		camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+		camera.GetComponent<Camera>().orthographicSize = 400;
 	}
 
 	static SpriteText Label(GameObject parent, string name)
@@ -139,8 +138,8 @@ static class LevelScene
 		string mode = GameSettings.modeSettings.modeType == "Softcore" ? "" : "_Hardcore";
 		Make("HomeThreadHelper", null, typeof(HomeThreadHelper));
 		Make("GameSchedulerHelper", null, typeof(GameSchedulerHelper));
-		Make("Main_Camera_Prod", go => go.tag = "MainCamera", typeof(Camera), typeof(Zoom), typeof(InputController));
-		Make("GUI_Camera", go => go.tag = "GUICamera", typeof(Camera));
+		Make("Main_Camera_Prod", go => View(go, "MainCamera"), typeof(Camera), typeof(Zoom), typeof(InputController));
+		Make("GUI_Camera", go => View(go, "GUICamera"), typeof(Camera));
 		Make("Settings" + mode, go =>
 		{
 			var s = go.GetComponent<GameSettings>();
@@ -195,11 +194,22 @@ static class LevelScene
 		{
 			// The menu circle, range circle and hint window the scene gives it (prefabs there).
 			var menu = go.GetComponent<GUI_BuildMenu>();
-			menu.menuCircle = Asset("MenuCircle", typeof(PackedSprite));
-			menu.towerRangeCircle = Asset("RangeCircle");
-			menu.towersHintWindow = Asset("HintWindow");
+			menu.menuCircle = (GameObject)Resources.Load("GUI/BuildMenu/MenuCircle");
+			menu.towerRangeCircle = (GameObject)Resources.Load("GUI/BuildMenu/RangeCircle");
+			menu.towersHintWindow = (GameObject)Resources.Load("GUI/BuildMenu/TowerHint");
+			// Taps go through its raycasts: menu buttons on "GUI", build spots, towers and landmarks on the map.
+			menu.uiLayerMask = LayerMask.GetMask("GUI");
+			menu.placeholderLayerMask = LayerMask.GetMask("Placeholder");
+			menu.towerLayerMask = LayerMask.GetMask("Tower");
+			menu.landmarkLayerMask = LayerMask.GetMask("Landmark");
 		}, typeof(GUI_BuildMenu));
-		Make("GUI_InGame", null, typeof(GUI_InGame));
+		Make("GUI_InGame", go =>
+		{
+			// The in-game GUI's art, which it loads before it shows (and turns the build menu on).
+			var loader = go.GetComponent<MaterialLoader>();
+			loader.materialLoaderEnabled = true;
+			loader.materials = new[] { new Material(Shader.Find("Unlit/Transparent")) { name = "GUI_InGame" } };
+		}, typeof(GUI_InGame), typeof(MaterialLoader));
 		Make("GUI_Startwave", null, typeof(GUI_Startwave));
 		if (extras != null)
 			extras();
