@@ -291,7 +291,7 @@ public class GUI_BuildMenu : GUI_InGame {
             return;
         }
 
-        if (button.buttonMode == GUI_Build_Landmark_MenuButton.ButtonMode.Landmark) {
+        if (button.buttonMode == GUI_Build_Landmark_MenuButton.ButtonMode.Build) {
 
             if (ability.getMenu) {
                 ability.abilitySelected();

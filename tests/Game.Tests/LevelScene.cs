@@ -139,7 +139,11 @@ static class LevelScene
 		Make("HomeThreadHelper", null, typeof(HomeThreadHelper));
 		Make("GameSchedulerHelper", null, typeof(GameSchedulerHelper));
 		Make("Main_Camera_Prod", go => View(go, "MainCamera"), typeof(Camera), typeof(Zoom), typeof(InputController));
-		Make("GUI_Camera", go => View(go, "GUICamera"), typeof(Camera));
+		Make("GUI_Camera", go =>
+		{
+			View(go, "GUICamera");
+			go.GetComponent<UIManager>().uiCameras = new[] { new EZCameraSettings { camera = go.camera, mask = LayerMask.GetMask("GUI") } };
+		}, typeof(Camera), typeof(UIManager));
 		Make("Settings" + mode, go =>
 		{
 			var s = go.GetComponent<GameSettings>();

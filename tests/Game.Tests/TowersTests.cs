@@ -11,7 +11,7 @@ public class TowersTests : IDisposable
 
 	const string Gun1 = "Objects/Towers/GunTower/GunTower_lvl1", Gun2 = "Objects/Towers/GunTower/GunTower_lvl2",
 		Gun3 = "Objects/Towers/GunTower/GunTower_lvl3";
-	static readonly Vector3 Spot = new Vector3(40, 0, 40);
+	static readonly Vector3 Spot = new Vector3(40, 0, 40), Mark = new Vector3(40, 0, -60);
 
 	static GameSettings settings { get { return GameSettings.instance; } }
 	static StatisticsController stats { get { return StatisticsController.instance; } }
@@ -22,22 +22,56 @@ public class TowersTests : IDisposable
 		Assert.True(Frames.RunUntil(done, seconds));
 	}
 
-	// The level's own objects for these jobs: all gun towers on offer, one build spot beside the path.
+	// The level's own objects for these jobs: all gun towers on offer, a build spot beside the path, the road under
+	// the path, the lightning ability, and the level's landmark with its fire wall.
 	static void Scene()
 	{
+		GameObject.Find("Settings").GetComponent<GameSettings>().roadLayer = LayerMask.GetMask("Road");
 		GameObject.Find("Settings").GetComponent<GameSettings>().availableTowers =
 			new[] { Gun1, Gun2, Gun3 }.Select(p => TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(p)).ToArray();
-		var spot = new GameObject("Placeholder_1");
-		spot.SetActive(false);
-		spot.layer = LayerMask.NameToLayer("Placeholder");
-		spot.transform.parent = GameObject.Find("Placeholders").transform;
-		spot.transform.position = Spot;
-		spot.AddComponent<Placeholder>();
-		spot.AddComponent<BoxCollider>().size = new Vector3(40, 10, 40);
-		var order = spot.AddComponent<BuildOrder>();
-		order.isPlaceholder = true;
-		order.towersToBuild = new[] { TheGame.instance.objectsLibrary.getObjectByPath(Gun1) };
-		spot.SetActive(true);
+		Make("Road", go => { go.layer = LayerMask.NameToLayer("Road"); Box(go, new Vector3(40, -0.5f, 10), new Vector3(120, 1, 40)); });
+		Make("Placeholder_1", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Placeholder");
+			go.transform.parent = GameObject.Find("Placeholders").transform;
+			Box(go, Spot, new Vector3(40, 10, 40));
+			go.GetComponent<BuildOrder>().isPlaceholder = true;
+			go.GetComponent<BuildOrder>().towersToBuild = new[] { TheGame.instance.objectsLibrary.getObjectByPath(Gun1) };
+		}, typeof(Placeholder), typeof(BuildOrder));
+
+		var lightning = Make("Lightning", go =>
+		{
+			go.transform.parent = GameObject.Find("Abilities").transform;
+			var ability = go.GetComponent<Lightning>();
+			ability.uiButton = (GameObject)Resources.Load("GUI/Abilities/AbilityButton");
+			ability.abilityEffect = new GameObject("LightningEffect");
+			ability.abilityEffect.SetActive(false);
+			ability.abilityDamage = 60;
+			ability.abilityRadius = 15;
+			ability.abilityCooldown = 20;
+		}, typeof(Lightning));
+		GameObject.Find("Abilities").GetComponent<Abilities>().abilitiesList = new[] { lightning };
+
+		Make("Landmark_Desert_2_1", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Landmark");
+			Box(go, Mark, new Vector3(40, 10, 40));
+			var fire = Make("LM_Firewall", f =>
+			{
+				f.transform.parent = go.transform;
+				f.GetComponent<LM_Firewall>().landmarkAbilityCost = 50;
+				f.GetComponent<LM_Firewall>().abilityDuration = 5;
+				f.GetComponent<LM_Firewall>().firewallObject = new GameObject("Firewall").AddComponent<Firewall>();
+			}, typeof(LM_Firewall));
+			go.GetComponent<Landmark_Desert_2_1>().cooldown = 20;
+			go.GetComponent<Landmark_Desert_2_1>().abilitiesList = new[] { fire };
+		}, typeof(Landmark_Desert_2_1));
+	}
+
+	static void Box(GameObject go, Vector3 position, Vector3 size)
+	{
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>().size = size;
 	}
 
 	// A tap on the map at that point, as the player's finger makes it.
@@ -117,5 +151,138 @@ public class TowersTests : IDisposable
 			Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.SellTowerCount));
 		});
 		Assert.Empty(errors);
+	}
+
+	// The tower turns to the enemy in range and shoots series of two arrows a second (4 or 5 each) until it dies.
+	[Fact]
+	public void TowerShootsAnEnemyInRangeDead()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Scene, new WaveSpec(4, 0, Peasant));
+			Frames.RunFor(1.5f);
+			Build(Gun1);
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			Frames.RunFor(1.1f);
+			Assert.InRange(enemy.health, 30 - 4 * 5, 30 - 2 * 4);
+			RunUntil(() => Enemies().Length == 0);
+			Assert.Equal(20, settings.health);
+			Assert.Equal(30 + 5, settings.money);
+			Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.EnemyDie));
+		});
+		Assert.Empty(errors);
+	}
+
+	// Skills at level 2: towers sell for 0.6 of their cost (not 0.5). A tower the player cannot pay for can be
+	// previewed, but its Accept does nothing until the money is there.
+	[Fact]
+	public void TowerIsRefusedWithoutMoneyAndSoldWithTheSkillMultiplier()
+	{
+		Open("Level_2_1", 20, () => { stats.skills["guntower_sellprice"] = 2; Scene(); }, new WaveSpec(60, 0, Peasant));
+		Frames.RunFor(1.5f);
+		settings.money = 69;
+		Tap(Spot);
+		Click(TowerButton("GunTower_lvl1"));
+		Click(TowerButton("GunTower_lvl1"));
+		Assert.Null(spot.tower);
+		Assert.Equal(69, settings.money);
+		settings.money = 70;
+		Click(TowerButton("GunTower_lvl1"));
+		Assert.Equal(0, settings.money);
+		Frames.RunFor(1.6f);
+
+		Tap(Spot);
+		Click(SellButton());
+		Click(SellButton());
+		Assert.Equal(42, settings.money);                                // 70 x 0.6
+	}
+
+	static void Press(UIButton button)
+	{
+		var camera = GameObject.FindGameObjectWithTag("GUICamera").GetComponent<Camera>();
+		Input.SimulateMousePosition(camera.WorldToScreenPoint(button.transform.position));
+		button.SimulateClick();
+	}
+
+	// The ability button picks the lightning, the next tap on the road casts it: the enemy under it dies (60 damage
+	// at the centre), the one 20 units behind (outside the 15 radius) is untouched, and the button stays off for the
+	// 20 s cooldown.
+	[Fact]
+	public void LightningKillsTheEnemyInItsAreaAndCoolsDown()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Scene, new WaveSpec(1, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 2);
+			var first = Enemies().OrderByDescending(e => e.transform.position.x).ToArray();
+			var button = GameObject.Find("GUI_Abilities").GetComponentInChildren<UIButton>();
+			Press(button);
+			Assert.NotNull(GUI_Abilities.castSelected);
+			Tap(first[0].transform.position);
+			Assert.Equal(0, first[0].health);
+			Assert.Equal(30, first[1].health);
+			Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.LightningKill));
+			Assert.False(button.controlIsEnabled);
+			Frames.RunFor(19);
+			Assert.False(button.controlIsEnabled);
+			Frames.RunFor(1);
+			Assert.True(button.controlIsEnabled);
+		});
+		Assert.Empty(errors);
+	}
+
+	static Landmark landmark { get { return (Landmark)UnityEngine.Object.FindObjectOfType(typeof(Landmark)); } }
+
+	// The landmark's button: the first tap shows its hint, the second casts the fire wall for its cost; the landmark
+	// casts for 5 s, cools down for 20 s, then is ready again.
+	[Fact]
+	public void LandmarkCastChargesItsCostAndCoolsDown()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Scene, new WaveSpec(60, 0, Peasant));
+			Frames.RunFor(1.5f);
+			Tap(Mark);
+			var button = Buttons().Single();
+			Assert.Equal(50, button.cost);
+			Click(button);
+			Assert.Equal(Landmark.State.Ready, landmark.state);
+			Assert.Equal(100, settings.money);
+			Click(button);
+			Assert.Equal(Landmark.State.Casting, landmark.state);
+			Assert.Equal(50, settings.money);
+			Assert.Equal(50, stats.getCounterValue(StatisticsController.Counters.GoldSpent));
+			Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.LandmarkUses));
+			Frames.RunFor(4.5f);
+			Assert.Equal(Landmark.State.Casting, landmark.state);      // the fire wall ends on its first check after 5 s
+			Frames.RunFor(1.5f);
+			Assert.Equal(Landmark.State.Cooling, landmark.state);
+			Frames.RunFor(18.5f);
+			Assert.Equal(Landmark.State.Cooling, landmark.state);
+			Frames.RunFor(1);
+			Assert.Equal(Landmark.State.Ready, landmark.state);
+		});
+		Assert.Empty(errors);
+	}
+
+	// With the landmark price skill at level 2 the cast costs 50 x 0.8; without that money the cast is refused.
+	[Fact]
+	public void LandmarkCastIsRefusedWithoutMoney()
+	{
+		Open("Level_2_1", 20, () => { stats.skills["player_landmarkprice"] = 2; Scene(); }, new WaveSpec(60, 0, Peasant));
+		Frames.RunFor(1.5f);
+		settings.money = 39;
+		Tap(Mark);
+		var button = Buttons().Single();
+		Assert.Equal(40, button.cost);
+		Click(button);
+		Click(button);
+		Assert.Equal(Landmark.State.Ready, landmark.state);
+		Assert.Equal(39, settings.money);
+		settings.money = 40;
+		Click(button);
+		Assert.Equal(Landmark.State.Casting, landmark.state);
+		Assert.Equal(0, settings.money);
 	}
 }
