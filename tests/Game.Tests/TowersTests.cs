@@ -68,6 +68,16 @@ public class TowersTests : IDisposable
 		}, typeof(Landmark_Desert_2_1));
 	}
 
+	// The HUD panels the time machine's dialog slides in and the camera effects of its rewind.
+	static void TimeMachine()
+	{
+		Scene();
+		Make("ButtonUpgrade", null, typeof(GUI_Upgrade));
+		Make("StarsAndSouls", null, typeof(GUI_StarsAndSouls));
+		Camera.main.gameObject.AddComponent<MotionBlur>();
+		Camera.main.gameObject.AddComponent<ColorCorrectionCurves>();
+	}
+
 	static void Box(GameObject go, Vector3 position, Vector3 size)
 	{
 		go.transform.position = position;
@@ -284,5 +294,54 @@ public class TowersTests : IDisposable
 		Click(button);
 		Assert.Equal(Landmark.State.Casting, landmark.state);
 		Assert.Equal(0, settings.money);
+	}
+
+	static void TapOK(Transform dialog)
+	{
+		var camera = GameObject.FindGameObjectWithTag("GUICamera").GetComponent<Camera>();
+		Input.SimulateMousePosition(camera.WorldToScreenPoint(dialog.Find("OKButton").position));
+		UIManager.instance.SimulatePointer(POINTER_INFO.INPUT_EVENT.PRESS, null);
+		UIManager.instance.SimulatePointer(POINTER_INFO.INPUT_EVENT.TAP, null);
+	}
+
+	// The time machine lists the waves started so far at 500 / 3 souls a wave: wave 2 (332) is more than the
+	// player's 300 and its OK does nothing; wave 1 (166) brings back the money, health and tower of its start,
+	// clears the map and plays wave 1 again.
+	[Fact]
+	public void RewindRestoresTheStartOfTheChosenWaveForItsSouls()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, TimeMachine, new WaveSpec(5, 0, Peasant), new WaveSpec(10, 0, Peasant), new WaveSpec(100, 0, Peasant));
+			stats.Souls = 300;
+			Frames.RunFor(1.5f);
+			Build(Gun1);
+			RunUntil(() => Enemies().Length == 1);
+			RunUntil(() => Enemies().Length == 0);                    // shot by the tower
+			RunUntil(() => Enemies().Length == 1, 15);
+			Tap(Spot);
+			Click(SellButton());
+			Click(SellButton());
+			RunUntil(() => settings.health == 19);
+			Assert.Equal(30 + 5 + 35, settings.money);
+
+			GUI_Info.instance.Rewind();
+			RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(WaveListItem)).Length == 2);
+			var dialog = ((WaveSelectorDialog)UnityEngine.Object.FindObjectOfType(typeof(WaveSelectorDialog))).transform;
+			Frames.RunFor(1);
+			TapOK(dialog);
+			Assert.Equal(300, stats.Souls);
+			dialog.Find("HorizontalSelector/ScrollList").GetComponent<UIScrollList>().SimulateSelect(0);
+			TapOK(dialog);
+			Assert.Equal(300 - 166, stats.Souls);
+			Frames.Run(3);
+			Assert.Equal(30, settings.money);
+			Assert.Equal(20, settings.health);
+			Assert.Equal("GunTower_lvl1", spot.tower.name);
+			Assert.Empty(Enemies());
+			Assert.Equal(1, WavesManager.instance.waveToShow);
+			RunUntil(() => Enemies().Length == 1);
+		});
+		Assert.Empty(errors);
 	}
 }
