@@ -9,8 +9,7 @@ public class TowersTests : IDisposable
 {
 	public void Dispose() { Close(); }
 
-	const string Gun1 = "Objects/Towers/GunTower/GunTower_lvl1", Gun2 = "Objects/Towers/GunTower/GunTower_lvl2",
-		Gun3 = "Objects/Towers/GunTower/GunTower_lvl3";
+	const string Guns = "Objects/Towers/GunTower/GunTower_lvl";
 	static readonly Vector3 Spot = new Vector3(40, 0, 40), Mark = new Vector3(40, 0, -60);
 
 	static GameSettings settings { get { return GameSettings.instance; } }
@@ -28,7 +27,7 @@ public class TowersTests : IDisposable
 	{
 		GameObject.Find("Settings").GetComponent<GameSettings>().roadLayer = LayerMask.GetMask("Road");
 		GameObject.Find("Settings").GetComponent<GameSettings>().availableTowers =
-			new[] { Gun1, Gun2, Gun3 }.Select(p => TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(p)).ToArray();
+			new[] { 1, 2, 3 }.Select(level => TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Guns + level)).ToArray();
 		Make("Road", go => { go.layer = LayerMask.NameToLayer("Road"); Box(go, new Vector3(40, -0.5f, 10), new Vector3(120, 1, 40)); });
 		Make("Placeholder_1", go =>
 		{
@@ -36,7 +35,7 @@ public class TowersTests : IDisposable
 			go.transform.parent = GameObject.Find("Placeholders").transform;
 			Box(go, Spot, new Vector3(40, 10, 40));
 			go.GetComponent<BuildOrder>().isPlaceholder = true;
-			go.GetComponent<BuildOrder>().towersToBuild = new[] { TheGame.instance.objectsLibrary.getObjectByPath(Gun1) };
+			go.GetComponent<BuildOrder>().towersToBuild = new[] { TheGame.instance.objectsLibrary.getObjectByPath(Guns + 1) };
 		}, typeof(Placeholder), typeof(BuildOrder));
 
 		var lightning = Make("Lightning", go =>
@@ -50,7 +49,16 @@ public class TowersTests : IDisposable
 			ability.abilityRadius = 15;
 			ability.abilityCooldown = 20;
 		}, typeof(Lightning));
-		GameObject.Find("Abilities").GetComponent<Abilities>().abilitiesList = new[] { lightning };
+		var hellboy = Make("Hellboy", go =>
+		{
+			go.transform.parent = GameObject.Find("Abilities").transform;
+			var ability = go.GetComponent<Hellboy>();
+			ability.uiButton = (GameObject)Resources.Load("GUI/Abilities/AbilityButton");
+			ability.unitToSpawn = TheGame.instance.objectsLibrary.getObjectByPath("Objects/Units/Hellboy/Hellboy");
+			ability.abilityTime = 10;
+			ability.abilityCooldown = 30;
+		}, typeof(Hellboy));
+		GameObject.Find("Abilities").GetComponent<Abilities>().abilitiesList = new[] { lightning, hellboy };
 
 		Make("Landmark_Desert_2_1", go =>
 		{
@@ -97,21 +105,31 @@ public class TowersTests : IDisposable
 		return GUI_BuildMenu.instance.getButtons().Select(b => b.GetComponent<GUI_Build_Landmark_MenuButton>()).ToArray();
 	}
 
+	static bool IsSell(GUI_Build_Landmark_MenuButton b)
+	{
+		return b.GetComponent<GUI_BuildMenuButton>().priority == GUI_BuildMenu.sellButtonPriority;
+	}
+
 	static GUI_Build_Landmark_MenuButton TowerButton(string name)
 	{
-		return Buttons().Single(b => b.userData != null && b.userData.name == name);
+		return Buttons().Single(b => !IsSell(b) && b.userData.name == name);
 	}
 
 	static GUI_Build_Landmark_MenuButton SellButton()
 	{
-		return Buttons().Single(b => b.buttonType == GUI_Build_Landmark_MenuButton.ButtonType.Sell || b.userData == null);
+		return Buttons().Single(IsSell);
 	}
 
-	// A tap on a menu button: the finger over it (seen by the GUI camera), on its visible face.
-	static void Click(GUI_Build_Landmark_MenuButton button)
+	// The finger over that GUI object, as the GUI camera sees it.
+	static void Over(Transform target)
 	{
-		var camera = GameObject.FindGameObjectWithTag("GUICamera").GetComponent<Camera>();
-		Input.SimulateMousePosition(camera.WorldToScreenPoint(button.transform.position));
+		Input.SimulateMousePosition(GameObject.FindGameObjectWithTag("GUICamera").camera.WorldToScreenPoint(target.position));
+	}
+
+	// A tap on a button: on its visible face.
+	static void Click(Component button)
+	{
+		Over(button.transform);
 		button.GetComponentInChildren<UIButton>().SimulateClick();
 	}
 
@@ -119,8 +137,8 @@ public class TowersTests : IDisposable
 	static void Build(string tower)
 	{
 		Tap(Spot);
-		Click(TowerButton(tower.Substring(tower.LastIndexOf('/') + 1)));
-		Click(TowerButton(tower.Substring(tower.LastIndexOf('/') + 1)));
+		Click(TowerButton(tower));
+		Click(TowerButton(tower));
 		Frames.RunFor(1.6f);                                             // the new tower fades in
 	}
 
@@ -146,7 +164,7 @@ public class TowersTests : IDisposable
 			Frames.RunFor(1.6f);
 
 			settings.money += 100;
-			Build(Gun2);
+			Build("GunTower_lvl2");
 			Assert.Equal("GunTower_lvl2", spot.tower.name);
 			Assert.Equal(20, settings.money);
 
@@ -171,7 +189,7 @@ public class TowersTests : IDisposable
 		{
 			Open("Level_2_1", 20, Scene, new WaveSpec(4, 0, Peasant));
 			Frames.RunFor(1.5f);
-			Build(Gun1);
+			Build("GunTower_lvl1");
 			RunUntil(() => Enemies().Length == 1);
 			var enemy = Enemies()[0];
 			Frames.RunFor(1.1f);
@@ -208,11 +226,9 @@ public class TowersTests : IDisposable
 		Assert.Equal(42, settings.money);                                // 70 x 0.6
 	}
 
-	static void Press(UIButton button)
+	static UIButton AbilityButton(string ability)
 	{
-		var camera = GameObject.FindGameObjectWithTag("GUICamera").GetComponent<Camera>();
-		Input.SimulateMousePosition(camera.WorldToScreenPoint(button.transform.position));
-		button.SimulateClick();
+		return GameObject.Find("Abilities").transform.Find(ability).GetComponent<Ability>().uiButton.GetComponent<UIButton>();
 	}
 
 	// The ability button picks the lightning, the next tap on the road casts it: the enemy under it dies (60 damage
@@ -226,8 +242,8 @@ public class TowersTests : IDisposable
 			Open("Level_2_1", 20, Scene, new WaveSpec(1, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
 			RunUntil(() => Enemies().Length == 2);
 			var first = Enemies().OrderByDescending(e => e.transform.position.x).ToArray();
-			var button = GameObject.Find("GUI_Abilities").GetComponentInChildren<UIButton>();
-			Press(button);
+			var button = AbilityButton("Lightning");
+			Click(button);
 			Assert.NotNull(GUI_Abilities.castSelected);
 			Tap(first[0].transform.position);
 			Assert.Equal(0, first[0].health);
@@ -238,6 +254,33 @@ public class TowersTests : IDisposable
 			Assert.False(button.controlIsEnabled);
 			Frames.RunFor(1);
 			Assert.True(button.controlIsEnabled);
+		});
+		Assert.Empty(errors);
+	}
+
+	// The summoned Hellboy hits the enemies around him as he comes (50 within 30 units), stays 10 s, and the
+	// ability's 30 s cooldown counts again from his end.
+	[Fact]
+	public void HellboyIsSummonedForHisTimeAndCoolsDownFromHisEnd()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Scene, new WaveSpec(1, 0, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			Click(AbilityButton("Hellboy"));
+			Tap(enemy.transform.position + new Vector3(5, 0, 0));
+			Assert.Equal(0, enemy.health);
+			var hellboy = (HellboyUnit)UnityEngine.Object.FindObjectOfType(typeof(HellboyUnit));
+			Assert.True(hellboy.isAllied);
+			Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.SummonHellboy));
+			Frames.RunFor(9);
+			Assert.True(hellboy.gameObject.activeInHierarchy);
+			RunUntil(() => !hellboy.gameObject.activeInHierarchy, 3);
+			Frames.RunFor(29);
+			Assert.False(AbilityButton("Hellboy").controlIsEnabled);
+			Frames.RunFor(1.5f);
+			Assert.True(AbilityButton("Hellboy").controlIsEnabled);
 		});
 		Assert.Empty(errors);
 	}
@@ -298,8 +341,7 @@ public class TowersTests : IDisposable
 
 	static void TapOK(Transform dialog)
 	{
-		var camera = GameObject.FindGameObjectWithTag("GUICamera").GetComponent<Camera>();
-		Input.SimulateMousePosition(camera.WorldToScreenPoint(dialog.Find("OKButton").position));
+		Over(dialog.Find("OKButton"));
 		UIManager.instance.SimulatePointer(POINTER_INFO.INPUT_EVENT.PRESS, null);
 		UIManager.instance.SimulatePointer(POINTER_INFO.INPUT_EVENT.TAP, null);
 	}
@@ -315,7 +357,7 @@ public class TowersTests : IDisposable
 			Open("Level_2_1", 20, TimeMachine, new WaveSpec(5, 0, Peasant), new WaveSpec(10, 0, Peasant), new WaveSpec(100, 0, Peasant));
 			stats.Souls = 300;
 			Frames.RunFor(1.5f);
-			Build(Gun1);
+			Build("GunTower_lvl1");
 			RunUntil(() => Enemies().Length == 1);
 			RunUntil(() => Enemies().Length == 0);                    // shot by the tower
 			RunUntil(() => Enemies().Length == 1, 15);
