@@ -59,8 +59,8 @@ public class HintParser : UnityEngine.MonoBehaviour {
     float maxWidth = 0;
 
     public void saveFormat(){
-        // Pushes the current instance itself, not a copy, so later edits to textFormat also change
-        // the stacked entry.
+        // Pushes the current instance itself; processingFormat then edits a copy, so the stacked
+        // entry keeps its values.
         formatStack.Push(textFormat);
     }
 
@@ -206,9 +206,11 @@ public class HintParser : UnityEngine.MonoBehaviour {
         }
         currentWidth += goToOutput.renderer.bounds.size.x;
 
-        // A whitespace-only piece that would overflow the line is dropped rather than starting a
-        // new line with it. The piece has already been instantiated and is left unparented.
-        if (width != 0 && currentWidth > width){
+        // A piece that would overflow a line already holding pieces starts a new line; one wider
+        // than the width alone stays where it is, leaving no empty line. A whitespace-only piece
+        // that would overflow is dropped rather than starting a new line with it. The piece has
+        // already been instantiated and is left unparented.
+        if (width != 0 && currentWidth > width && currentString.Count > 0){
             SpriteText sText = goToOutput.GetComponent<SpriteText>();
             if (sText != null && sText.Text.Replace(" ", string.Empty) == string.Empty) {
 				return; //weird hypnotoad is breaking text on new inappropriate line
@@ -232,11 +234,11 @@ public class HintParser : UnityEngine.MonoBehaviour {
             horizontalOffset += goToOutput.renderer.bounds.size.x;
         }
         // Centered lines are placed again from the left on each add, so the whole line stays
-        // centred in width.
+        // centred in width; each piece keeps its line's offset (y in XY, z in XZ).
         if (width != 0 && textFormat.aligment == SpriteText.Alignment_Type.Center) {
             horizontalOffset = width / 2 - currentWidth / 2;
             foreach (UnityEngine.GameObject go in currentString) {
-                go.transform.localPosition = new UnityEngine.Vector3(horizontalOffset, 0, go.transform.localPosition.z);
+                go.transform.localPosition = new UnityEngine.Vector3(horizontalOffset, go.transform.localPosition.y, go.transform.localPosition.z);
                 horizontalOffset += go.renderer.bounds.size.x;
             }
         }
@@ -263,6 +265,10 @@ public class HintParser : UnityEngine.MonoBehaviour {
             return;
         }
 
+        // The format in force is pushed before the tag changes a copy of it, so that the matching
+        // close tag pops back to it.
+        saveFormat();
+        textFormat = textFormat.Clone() as TextFormat;
         string size = getTagParameter(tag, "size");
         string name = getTagParameter(tag, "name");
         string align = getTagParameter(tag, "align");
@@ -276,8 +282,6 @@ public class HintParser : UnityEngine.MonoBehaviour {
         if (align != null) {
             textFormat.aligment = (SpriteText.Alignment_Type)Enum.Parse(typeof(SpriteText.Alignment_Type), align,true);
         }
-        // The changed format is pushed so that the matching close tag can pop back to it.
-        saveFormat();
     }
 
     void processingImage(RichTextParser.tagDescription tag){

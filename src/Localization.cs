@@ -70,8 +70,8 @@ public class Localization
 				if (words[0] == string.Empty || words[0].StartsWith("//")) continue; // если пустая или закоментирована - пропускаем
 				str = string.Empty;
 				
-				// A row too short for the chosen column keeps an empty value; an empty cell falls
-				// back to the default column.
+				// An empty cell, or a row too short for the chosen column, falls back to the default
+				// column; a row too short for that too keeps an empty value.
 				if (curLoc < words.Length)  // пробуем найти перевод на системном языке
 				{
 					str = words[curLoc];
@@ -79,6 +79,7 @@ public class Localization
 						str = words[def];
 					}
 				}
+				else if (def < words.Length) str = words[def];
 				
 				// Add throws on a duplicate key, so every key must appear once in the table.
 				localDict.Add (words[0], str); // читаем в словарь

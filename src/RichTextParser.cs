@@ -123,8 +123,9 @@ public static class RichTextParser
 					currentTag.type = tagDescription.tagType.StandaloneTag;
 				}
 
-				// The name ends at the first space, tab, slash or '>' after the optional '/'.
-				int tabIndex = str.IndexOfAny(new char[]{' ','\t','/','>'}, shiftFlag);
+				// The name ends at the first space, tab, slash or '>' after the optional '/'; tabIndex
+				// counts without that '/', so "</font>" gives "font" as "<font>" does.
+				int tabIndex = str.IndexOfAny(new char[]{' ','\t','/','>'}, 1 + shiftFlag) - shiftFlag;
 
 				// достаем имя тэга
 				currentTag.tagName = str.Substring(1 + shiftFlag, tabIndex - 1);

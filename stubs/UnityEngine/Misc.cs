@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -274,16 +275,28 @@ namespace UnityEngine
 		public static iPhoneGeneration generation { get { return iPhoneGeneration.Unknown; } }
 	}
 
-	// There is no Java VM here: calls do nothing and answer default values (null objects, null strings, zeros).
+	// There is no Java VM here: calls do nothing and answer default values (null objects, null strings, zeros), but for
+	// java/util/Locale: getDefault() and US stand for the machine's UI culture and en-US, and a locale's
+	// getDisplayLanguage names its language in English (the name Java gives in Locale.US; "" for the root locale).
 	public class AndroidJavaObject : IDisposable
 	{
-		public AndroidJavaObject(string className, params object[] args) { }
+		readonly CultureInfo locale;
+		public AndroidJavaObject(string className, params object[] args) { if (className == "java/util/Locale") locale = CultureInfo.InvariantCulture; }
+		AndroidJavaObject(CultureInfo culture) { locale = culture; }
+		object Locale(string member)
+		{
+			if (locale == null) return null;
+			if (member == "getDefault") return new AndroidJavaObject(CultureInfo.CurrentUICulture);
+			if (member == "US") return new AndroidJavaObject(new CultureInfo("en-US"));
+			if (member != "getDisplayLanguage") return null;
+			return locale.Equals(CultureInfo.InvariantCulture) ? "" : new CultureInfo(locale.TwoLetterISOLanguageName).EnglishName;
+		}
 		public void Call(string methodName, params object[] args) { }
-		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Locale(methodName) is ReturnType r ? r : default(ReturnType); }
 		public void CallStatic(string methodName, params object[] args) { }
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Locale(methodName) is ReturnType r ? r : default(ReturnType); }
 		public FieldType Get<FieldType>(string fieldName) { return default(FieldType); }
-		public FieldType GetStatic<FieldType>(string fieldName) { return default(FieldType); }
+		public FieldType GetStatic<FieldType>(string fieldName) { return Locale(fieldName) is FieldType r ? r : default(FieldType); }
 		public void Set<FieldType>(string fieldName, FieldType val) { }
 		public void SetStatic<FieldType>(string fieldName, FieldType val) { }
 		public void Dispose() { }
