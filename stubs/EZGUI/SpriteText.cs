@@ -61,11 +61,11 @@ public class SpriteText : MonoBehaviour
 		List<string> lines = new List<string>();
 		foreach (string para in PlainText.Split('\n'))
 		{
-			string line = string.Empty;
+			string line = null;
 			foreach (string word in para.Split(' '))
 			{
-				string longer = line.Length == 0 ? word : line + " " + word;
-				if (maxWidth > 0 && line.Length > 0 && lineWidth(longer) > maxWidth)
+				string longer = line == null ? word : line + " " + word;
+				if (maxWidth > 0 && !string.IsNullOrEmpty(line) && lineWidth(longer) > maxWidth)
 				{
 					lines.Add(line);
 					line = word;
