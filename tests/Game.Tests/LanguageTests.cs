@@ -17,7 +17,7 @@ public class LanguageTests
 	}
 
 	// The laid-out pieces of an output object, "text:size@x,z" (y for the XY plane), spaces left out.
-	public static string Layout(GameObject output, bool xy = false)
+	internal static string Layout(GameObject output, bool xy = false)
 	{
 		return string.Join(" ", Enumerable.Range(0, output.transform.childCount).Select(i => output.transform.GetChild(i))
 			.Where(t => t.GetComponent<SpriteText>() == null || t.GetComponent<SpriteText>().Text.Trim() != "")

@@ -1,0 +1,84 @@
+using System;
+using System.IO.Compression;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The main menu's settings, library and credits.
+public class MenuTests
+{
+	// A fresh start in the main menu scene with the objects these jobs look up: the package archive textures load
+	// from (empty), the loader and main-thread helper, the GUI camera, the music, the audio manager, and "Common"
+	// with GUI_MainScene, whose Start (the whole menu: map, skill tree, leaderboards, profiles) is not run here.
+	internal static GUI_MainScene Menu()
+	{
+		var data = GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(AudioManager),
+			typeof(BackButton), typeof(AsyncLoader), typeof(HomeThreadHelper), typeof(GUI_MainScene), typeof(PoolsAggregator),
+			typeof(Fader), typeof(GameSettings));
+		var apk = System.IO.Path.Combine(data, "game.apk");
+		ZipFile.Open(apk, ZipArchiveMode.Create).Dispose();
+		Environment.SetEnvironmentVariable("GAME_APP_DATA_PATH", apk);
+		Application.LoadLevel("MainMenu");
+		GameTest.Make("HomeThreadHelper", typeof(HomeThreadHelper));
+		GameTest.Make("AsyncLoader", typeof(AsyncLoader), typeof(ExecutionManager));
+		GameTest.Make("GUI_Camera", typeof(Camera)).tag = "GUICamera";
+		GameTest.Make("Music", typeof(AudioSource));
+		GameTest.Make("AudioManager", typeof(AudioManager));
+		var menu = GameTest.Make("Common", typeof(GUI_MainScene)).GetComponent<GUI_MainScene>();
+		menu.enabled = false;
+		return menu;
+	}
+
+	// Runs frames until done, giving the loader's worker thread time as well.
+	internal static void RunUntil(Func<bool> done, float seconds = 10)
+	{
+		Assert.True(Frames.RunUntil(() => { Thread.Sleep(1); return done(); }, seconds));
+	}
+
+	// A tap on a nine-patch button (the kit finds it by a raycast, which the engine stand-in has not).
+	internal static void Click(Transform button)
+	{
+		var handlers = typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button.GetComponent<GUI_NinePath_Button>());
+		((Delegate)handlers).DynamicInvoke();
+	}
+
+	[Fact]
+	public void VolumesAreSavedOnOkayAndRestoredOnCancel()
+	{
+		var menu = Menu();
+		menu.Options();                                  // Start makes the dialog before the button can be pressed
+		var dialog = UnityEngine.Object.FindObjectOfType<Menu_Pause>().transform;
+		Frames.Run(1);
+		menu.Options();
+		RunUntil(() => dialog.gameObject.activeSelf);
+		var music = dialog.Find("Music_Check/Music_Slider").GetComponent<UISlider>();
+		var healthBars = dialog.Find("HelthBar_Check/HelthBar_Slider").GetComponent<UISlider>();
+		Assert.Equal(0.5f, music.Value);
+		Assert.Equal(1, dialog.Find("Sound_Check/Sound_Slider").GetComponent<UISlider>().Value);
+
+		music.Value = 0.2f;
+		Assert.Equal(0.2f, GameObject.Find("Music").GetComponent<AudioSource>().volume);
+		dialog.Find("Sound_Check/SoundOff_Button").GetComponent<UIButton>().SimulateClick();
+		Assert.True(dialog.Find("Sound_Check/SoundOn_Button").GetComponent<UIButton>().controlIsEnabled);
+		Assert.False(dialog.Find("Sound_Check/SoundOff_Button").GetComponent<UIButton>().controlIsEnabled);
+		healthBars.SimulateInput(POINTER_INFO.INPUT_EVENT.TAP);
+		Frames.RunFor(1);
+		Assert.Equal(0, healthBars.Value);
+		Click(dialog.Find("OkayButton"));
+		Assert.False(dialog.gameObject.activeSelf);
+
+		GameTest.ResetStatics(typeof(StatisticsController), typeof(ProfilesManager));     // what the next start reads
+		var saved = StatisticsController.instance.sharedData;
+		Assert.Equal(new object[] { 0.2f, 0f, false }, new object[] { saved.musicVolume, saved.sfxVolume, saved.enableHealthBar });
+
+		menu.Options();
+		RunUntil(() => dialog.gameObject.activeSelf);
+		dialog.Find("Music_Check/MusicOn_Button").GetComponent<UIButton>().SimulateClick();
+		Assert.Equal(1, AudioManager.instance.musicVolume);
+		Click(dialog.Find("CancelButton"));
+		Assert.Equal(0.2f, AudioManager.instance.musicVolume);
+		Assert.Equal(0.2f, GameObject.Find("Music").GetComponent<AudioSource>().volume);
+		Assert.Equal(0.2f, StatisticsController.instance.sharedData.musicVolume);
+	}
+}
