@@ -1,5 +1,6 @@
 using System;
 using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -25,6 +26,7 @@ public class MenuTests
 		GameTest.Make("GUI_Camera", typeof(Camera)).tag = "GUICamera";
 		GameTest.Make("Music", typeof(AudioSource));
 		GameTest.Make("AudioManager", typeof(AudioManager));
+		GameTest.Make("Fader", typeof(MeshFilter), typeof(MeshRenderer), typeof(Fader)).renderer.material = new Material((Shader)null);
 		var menu = GameTest.Make("Common", typeof(GUI_MainScene)).GetComponent<GUI_MainScene>();
 		menu.enabled = false;
 		return menu;
@@ -80,5 +82,64 @@ public class MenuTests
 		Assert.Equal(0.2f, AudioManager.instance.musicVolume);
 		Assert.Equal(0.2f, GameObject.Find("Music").GetComponent<AudioSource>().volume);
 		Assert.Equal(0.2f, StatisticsController.instance.sharedData.musicVolume);
+	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name, components);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	[Fact]
+	public void LibraryShowsOnlyTheEnemiesSeenAndTheTipsOpened()
+	{
+		GUI_MainScene menu;
+		using (new LanguageTests.Culture("en-US"))
+			menu = Menu();
+		StatisticsController.instance.addToList(StatisticsController.Lists.Enemies, "Berserker");
+		StatisticsController.instance.addToList(StatisticsController.Lists.Tips, "Tip_Gold");
+		// The scene's library screen, hidden until the Library button: its pages, tabs and the prefabs they use.
+		var library = new GameObject("Library", typeof(LibraryController), typeof(MaterialLoader));
+		library.SetActive(false);
+		var loader = library.GetComponent<MaterialLoader>();
+		loader.materialLoaderEnabled = true;
+		loader.materials = new[] { new Material((Shader)null) { name = "Library" } };
+		var controller = library.GetComponent<LibraryController>();
+		controller.enemies = Child(library, "Enemies");
+		controller.towers = Child(library, "Towers");
+		controller.hints = Child(library, "Hints");
+		controller.enemiesButton = Child(library, "EnemiesButton");
+		controller.towersButton = Child(library, "TowersButton");
+		controller.hintsButton = Child(library, "HintsButton");
+		foreach (var tab in new[] { controller.enemiesButton, controller.towersButton, controller.hintsButton })
+		{
+			Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
+			Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
+		}
+		foreach (var name in new[] { "EnemiesListScroll", "HidePanelTop", "HidePanelBottom" })
+			Child(controller.enemies, name, name == "EnemiesListScroll" ? new[] { typeof(UIScrollList) } : new Type[0]);
+		var enemies = controller.enemies.AddComponent<GUI_EnemiesList>();
+		enemies.smallAvatarGO = (GameObject)Resources.Load("GUI/Library/EnemyAvatar");
+		enemies.enemyDescriptionObject = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("GUI/Library/TipDescription"))).GetComponent<GUI_TipsParser>();
+		enemies.enemyDescriptionObject.transform.parent = controller.enemies.transform;
+		var hints = controller.hints.AddComponent<GUI_HintsList>();
+		hints.tipsList = ((GameObject)Resources.Load("Tips/Tips")).GetComponent<Tips>();
+		hints.scroll = Child(controller.hints, "HintsScroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+		hints.tipParserObj = (GameObject)Resources.Load("GUI/Library/TipDescription");
+		menu.libObjs = library;
+
+		menu.Library();
+		RunUntil(() => library.activeSelf);
+		var avatars = library.GetComponentsInChildren<GUI_AvatarSelector>();
+		Assert.Equal(new[] { false, true }, avatars.Select(a => a.isActive));                  // Peasant, Berserker
+		Assert.Equal(new[] { false, true }, avatars.Select(a => a.isSelect));
+		var description = enemies.enemyDescriptionObject.transform;
+		Assert.Equal("Berserker", description.Find("Title").GetComponent<SpriteText>().Text);
+		Assert.Equal("Health::17@0,0 80:17@68,0 Armour::17@0,-17.85 medium:17@76.5,-17.85", LanguageTests.Layout(description.Find("Stat").gameObject));
+
+		Click(controller.hintsButton.transform.Find("ActiveButton"));
+		Frames.Run(1);
+		Assert.Equal(new[] { "Gold" }, hints.scroll.GetComponentsInChildren<LocalText>().Select(t => t.GetComponent<SpriteText>().Text));
 	}
 }
