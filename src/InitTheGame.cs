@@ -25,6 +25,11 @@ public class InitTheGame : MonoBehaviour
 		VALRORIOSocial.init();
 #endif
 		
+		// Registration brings the token that every score and leaders call of the game server waits for.
+		SharedData shared = StatisticsController.instance.sharedData;
+		TheGame.pandaService.register(new PandaRegistrationContext() { deviceId = TheGame.platformStuff.getDeviceId(), pushToken = shared.pushToken,
+			facebookId = shared.facebookUserId, gameCenterId = shared.gameCenterUserId, topLevels = StatisticsController.instance.TotalStars,
+			totalSoulsPurchased = StatisticsController.instance.getCounterValue(StatisticsController.Counters.SoulGainForInApp) });
 		TheGame.store.Create();
 		AppsFlyer.setAppsFlyerKey("APPSFLYER_DEV_KEY");
 		AppsFlyer.trackAppLaunch();
