@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Fetches scores through pandaScore_ and writes every non-null response to Leaderboard.json. When
-/// a response is null, it answers from that cached copy instead.
+/// Fetches scores through pandaScore_ and writes every non-null response to its network's cache file
+/// (LeaderboardFacebook.json, LeaderboardGamecenter.json). When a response is null, it answers from
+/// that cached copy instead.
 /// </summary>
 public class PandaScoreSource : IScoreSource {
 
@@ -23,7 +24,8 @@ public class PandaScoreSource : IScoreSource {
         public IEnumerable<LevelLeader> leaders { get; set; }
     }
 
-    private const string LeaderboardFileName = "Leaderboard.json";
+    // One file per network: the Facebook and Game Center sources must not read each other's scores.
+    private string LeaderboardFileName { get { return "Leaderboard" + network_ + ".json"; } }
 
 
     public PandaScoreSource(SocialNetwork network, ITextStorage storage, IPandaSerializationAggregator serializationAggregator, IPandaScore pandaScore) {
