@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 
 // What a new start of the game gives the tests: an empty scene at time 0, a data folder of its own,
@@ -26,7 +27,12 @@ static class GameTest
 			foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!field.IsLiteral && !field.IsInitOnly)
 					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			type.TypeInitializer?.Invoke(null, null);
+			// Invoking a type initializer through reflection does nothing once it has run: its body is called instead.
+			if (type.TypeInitializer == null) continue;
+			var cctor = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+			cctor.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
+			cctor.GetILGenerator().Emit(OpCodes.Ret);
+			((Action)cctor.CreateDelegate(typeof(Action)))();
 		}
 	}
 
