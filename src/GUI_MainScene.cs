@@ -14,9 +14,9 @@ public class GUI_MainScene : MonoBehaviour
         get
         {
             // Unity's overloaded bool test also treats a destroyed component as missing, so after
-            // a scene reload the lookup runs again. The "Common" object must exist, or Find
-            // returns null and this throws.
-            if (!instance_)
+            // a scene reload the lookup runs again. A level has no "Common" object: there the
+            // instance is null, as the leaderboard and skill tree dialogs opened in a level expect.
+            if (!instance_ && GameObject.Find("Common") != null)
                 instance_ = GameObject.Find("Common").gameObject.GetComponent<GUI_MainScene>();
             return instance_;
         }
