@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 
 public static class PandaServer
 {
-	// One analytics event as it arrived: the path, its fields (query, form or JSON members) and the raw body.
+	// One analytics event as it arrived: the path, its fields (query and form) and the raw body.
 	public class StatRecord
 	{
 		public string path;
@@ -109,16 +109,9 @@ public static class PandaServer
 	{
 		var fields = new Dictionary<string, string>();
 		foreach (string key in query) if (key != null) fields[key] = query[key];
-		string trimmed = body.TrimStart();
-		if (trimmed.StartsWith("{"))
-		{
-			foreach (var member in JObject.Parse(body).Properties()) fields[member.Name] = member.Value.Type == JTokenType.String ? (string)member.Value : member.Value.ToString(Formatting.None);
-		}
-		else if (trimmed.Length > 0 && !trimmed.StartsWith("["))
-		{
-			var form = HttpUtility.ParseQueryString(body);
-			foreach (string key in form) if (key != null) fields[key] = form[key];
-		}
+		// The game posts form-encoded bodies only.
+		var form = HttpUtility.ParseQueryString(body);
+		foreach (string key in form) if (key != null) fields[key] = form[key];
 		return fields;
 	}
 
@@ -142,20 +135,8 @@ public static class PandaServer
 				return userCall(path, user, fields, ref status);
 		}
 
-		// Everything else is an analytics event (a JSON array body holds several).
-		if (body.TrimStart().StartsWith("["))
-		{
-			foreach (var item in JArray.Parse(body))
-			{
-				var itemFields = new Dictionary<string, string>(fields);
-				if (item is JObject) foreach (var member in ((JObject)item).Properties()) itemFields[member.Name] = member.Value.Type == JTokenType.String ? (string)member.Value : member.Value.ToString(Formatting.None);
-				record(path, itemFields, item.ToString(Formatting.None));
-			}
-		}
-		else
-		{
-			record(path, fields, body);
-		}
+		// Everything else is an analytics event (Stat posts one per request).
+		record(path, fields, body);
 		return "{\"ok\":1}";
 	}
 
