@@ -27,12 +27,14 @@ static class GameTest
 			foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!field.IsLiteral && !field.IsInitOnly)
 					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-			// Invoking a type initializer through reflection does nothing once it has run: its body is called instead.
-			if (type.TypeInitializer == null) continue;
-			var cctor = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
-			cctor.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
-			cctor.GetILGenerator().Emit(OpCodes.Ret);
-			((Action)cctor.CreateDelegate(typeof(Action)))();
+			// Reflection's Invoke no longer runs a type initializer that has run (.NET 9+); a direct call does.
+			if (type.TypeInitializer != null)
+			{
+				var cctor = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+				cctor.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
+				cctor.GetILGenerator().Emit(OpCodes.Ret);
+				cctor.Invoke(null, null);
+			}
 		}
 	}
 
