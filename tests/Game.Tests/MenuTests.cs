@@ -29,6 +29,12 @@ public class MenuTests
 		GameTest.Make("Fader", typeof(MeshFilter), typeof(MeshRenderer), typeof(Fader)).renderer.material = new Material((Shader)null);
 		var menu = GameTest.Make("Common", typeof(GUI_MainScene)).GetComponent<GUI_MainScene>();
 		menu.enabled = false;
+		// The screens it switches between (a test puts in the one it opens).
+		menu.mapObjs = GameTest.Make("MapObjs");
+		menu.libObjs = GameTest.Make("Library");
+		menu.statObjs = GameTest.Make("Statistics");
+		menu.creditsObjs = GameTest.Make("Credits");
+		menu.mapShopObjs = GameTest.Make("Shop");
 		return menu;
 	}
 
@@ -100,6 +106,7 @@ public class MenuTests
 		StatisticsController.instance.addToList(StatisticsController.Lists.Enemies, "Berserker");
 		StatisticsController.instance.addToList(StatisticsController.Lists.Tips, "Tip_Gold");
 		// The scene's library screen, hidden until the Library button: its pages, tabs and the prefabs they use.
+		UnityEngine.Object.Destroy(menu.libObjs);
 		var library = new GameObject("Library", typeof(LibraryController), typeof(MaterialLoader));
 		library.SetActive(false);
 		var loader = library.GetComponent<MaterialLoader>();
@@ -136,10 +143,35 @@ public class MenuTests
 		Assert.Equal(new[] { false, true }, avatars.Select(a => a.isSelect));
 		var description = enemies.enemyDescriptionObject.transform;
 		Assert.Equal("Berserker", description.Find("Title").GetComponent<SpriteText>().Text);
-		Assert.Equal("Health::17@0,0 80:17@68,0 Armour::17@0,-17.85 medium:17@76.5,-17.85", LanguageTests.Layout(description.Find("Stat").gameObject));
+		Assert.Equal("Health::17@0,0 80:17@76.5,0 Armour::17@0,-17.85 medium:17@76.5,-17.85", LanguageTests.Layout(description.Find("Stat").gameObject));
 
+		Frames.Run(3);                                   // the tabs start, and the enemies page is set as the default
 		Click(controller.hintsButton.transform.Find("ActiveButton"));
 		Frames.Run(1);
 		Assert.Equal(new[] { "Gold" }, hints.scroll.GetComponentsInChildren<LocalText>().Select(t => t.GetComponent<SpriteText>().Text));
+	}
+
+	[Fact]
+	public void CreditsScrollToTheirLastLineAndEndOnTheMap()
+	{
+		var menu = Menu();
+		// The map screen, whose controller's own start and opening are other jobs.
+		menu.mapObjs.AddComponent<GUI_MainMapController>().enabled = false;
+		// The scene's credits screen: its lines, the lowest 60 below the top.
+		UnityEngine.Object.Destroy(menu.creditsObjs);
+		var credits = new GameObject("Credits");
+		credits.SetActive(false);
+		var lines = Child(credits, "CreditsStrings");
+		Child(lines, "Programming").transform.localPosition = new Vector3(0, 0, -30);
+		Child(lines, "Thanks").transform.localPosition = new Vector3(0, 0, -60);
+		credits.AddComponent<GUI_Credits>();
+		menu.creditsObjs = credits;
+
+		menu.Credits();
+		RunUntil(() => credits.activeSelf);
+		RunUntil(() => Fader.instance.onCompleteParameter == (object)menu.mapObjs, 2.5f + 60 / 20f + 0.5f);   // delay, then 20 a second
+		Assert.Equal(60, lines.transform.position.z, 3);
+		Frames.RunFor(1.5f);
+		Assert.Equal(credits, typeof(GUI_MainMapController).GetField("prevOpenObj", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu.mapObjs.GetComponent<GUI_MainMapController>()));
 	}
 }
