@@ -315,7 +315,9 @@ public class Tips : MonoBehaviour
         public bool shownImmediately;
         public GUI_Tips tipDialog;
 
-        [HideInInspector]
+        // Run-time only: a serialized field of this class is never null (the serializer makes an
+        // instance), so every tip would go on to empty ones.
+        [NonSerialized]
         public Tip nextTip;
         [HideInInspector]
         public bool isClosed;

@@ -10,7 +10,7 @@ using Xunit;
 public class MenuTests
 {
 	// A fresh start in the main menu scene with the objects these jobs look up: the package archive textures load
-	// from (empty), the loader and main-thread helper, the GUI camera, the music, the audio manager, and "Common"
+	// from (empty), the loader and main-thread helper, the GUI camera, the music, and "Common"
 	// with GUI_MainScene, whose Start (the whole menu: map, skill tree, leaderboards, profiles) is not run here.
 	internal static GUI_MainScene Menu()
 	{
@@ -25,8 +25,6 @@ public class MenuTests
 		GameTest.Make("AsyncLoader", typeof(AsyncLoader), typeof(ExecutionManager));
 		GameTest.Make("GUI_Camera", typeof(Camera)).tag = "GUICamera";
 		GameTest.Make("Music", typeof(AudioSource));
-		GameTest.Make("AudioManager", typeof(AudioManager));
-		GameTest.Make("Fader", typeof(MeshFilter), typeof(MeshRenderer), typeof(Fader)).renderer.material = new Material((Shader)null);
 		var menu = GameTest.Make("Common", typeof(GUI_MainScene)).GetComponent<GUI_MainScene>();
 		menu.enabled = false;
 		// The screens it switches between (a test puts in the one it opens).

@@ -1,5 +1,7 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
+using static LevelScene;
 
 // Tips and popups.
 public class TipsTests
@@ -34,5 +36,46 @@ public class TipsTests
 		target.SimulateInput(POINTER_INFO.INPUT_EVENT.TAP);
 		Frames.Run(1);
 		Assert.True(popup == null);
+	}
+
+	static GUI_Tips OpenedTip()
+	{
+		GUI_Tips tip = null;
+		MenuTests.RunUntil(() => (tip = tip ?? Object.FindObjectOfType<GUI_Tips>()) != null && tip.gameObject.activeSelf);
+		return tip;
+	}
+
+	[Fact]
+	public void TipIsShownOnceAndANewEnemyGetsItsTip()
+	{
+		var errors = Errors(() =>
+		{
+			// This level's scene has no "Tips" object: the tips of every scene come from the Tips/Tips prefab.
+			using (new LanguageTests.Culture("en-US"))
+				Open("Level_1_2", 20, () => Object.DestroyImmediate(GameObject.Find("Tips")), new WaveSpec(5, 10, Peasant));
+			GameTest.ResetStatics(typeof(GUI_TipIcon));            // the time of the last tap on a tip icon
+			var tip = OpenedTip();                                  // Level_1_2's wave 0 tip, after its second
+			Assert.True(TheGame.pause);
+			Assert.Equal("Gold", tip.transform.Find("Title").GetComponent<SpriteText>().Text);
+			// "Every enemy killed brings <font size="20">gold</font> <image .. name="Gold"/><br/>Spend it on towers." in 200 wide
+			Assert.Equal("Every:17@0,0 enemy:17@59.5,0 killed:17@119,0 brings:17@0,-17.85 gold:20@68,-17.85 Icons(Clone)@125,-17.85 Spend:17@0,-35.7 it:17@59.5,-35.7 on:17@93.5,-35.7 towers.:17@127.5,-35.7",
+				LanguageTests.Layout(tip.transform.Find("Description").gameObject));
+			Assert.True(StatisticsController.instance.containValueInList(StatisticsController.Lists.Tips, "Tip_Gold"));
+			MenuTests.Click(tip.transform.Find("TipButton"));
+			Assert.False(TheGame.pause);
+
+			// the first Peasant of the level: a tip icon, and its tip when tapped
+			MenuTests.RunUntil(() => GameObject.Find("GUI_Tips").GetComponentInChildren<GUI_TipIcon>() != null, 10);
+			GameObject.Find("GUI_Tips").GetComponentInChildren<UIButton>().SimulateClick();
+			tip = OpenedTip();
+			Assert.Equal("New enemy: Peasant", tip.transform.Find("Title").GetComponent<SpriteText>().Text);
+			Assert.Equal("Health::17@0,0 30:17@76.5,0 Armour::17@0,-17.85 none:17@76.5,-17.85", LanguageTests.Layout(tip.transform.Find("Stat").gameObject));
+			MenuTests.Click(tip.transform.Find("TipButton"));
+
+			Load("Level_1_2");                                      // the level again: its tip was shown
+			Frames.RunFor(3);
+			Assert.Null(Object.FindObjectOfType<GUI_Tips>());
+		});
+		Assert.Empty(errors);
 	}
 }
