@@ -9,14 +9,16 @@ using Xunit;
 // The main menu's settings, library and credits.
 public class MenuTests
 {
-	// A fresh start in the main menu scene with the objects these jobs look up: the package archive textures load
-	// from (empty), the loader and main-thread helper, the GUI camera, the music, and "Common"
-	// with GUI_MainScene, whose Start (the whole menu: map, skill tree, leaderboards, profiles) is not run here.
+	// A fresh start (in English) in the main menu scene with the objects these jobs look up: the package archive
+	// textures load from (empty), the loader and main-thread helper, the GUI camera, the music, and "Common" with
+	// GUI_MainScene, whose Start (the whole menu: map, skill tree, leaderboards, profiles) is not run here.
 	internal static GUI_MainScene Menu()
 	{
-		var data = GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(AudioManager),
-			typeof(BackButton), typeof(AsyncLoader), typeof(HomeThreadHelper), typeof(GUI_MainScene), typeof(PoolsAggregator),
-			typeof(Fader), typeof(GameSettings));
+		string data;
+		using (new LanguageTests.Culture("en-US"))
+			data = GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(AudioManager),
+				typeof(BackButton), typeof(AsyncLoader), typeof(HomeThreadHelper), typeof(GUI_MainScene), typeof(PoolsAggregator),
+				typeof(Fader), typeof(GameSettings));
 		var apk = System.IO.Path.Combine(data, "game.apk");
 		ZipFile.Open(apk, ZipArchiveMode.Create).Dispose();
 		Environment.SetEnvironmentVariable("GAME_APP_DATA_PATH", apk);
@@ -27,12 +29,12 @@ public class MenuTests
 		GameTest.Make("Music", typeof(AudioSource));
 		var menu = GameTest.Make("Common", typeof(GUI_MainScene)).GetComponent<GUI_MainScene>();
 		menu.enabled = false;
-		// The screens it switches between (a test puts in the one it opens).
+		// The screens it switches between, hidden but the map (a test fills in the one it opens).
 		menu.mapObjs = GameTest.Make("MapObjs");
-		menu.libObjs = GameTest.Make("Library");
-		menu.statObjs = GameTest.Make("Statistics");
-		menu.creditsObjs = GameTest.Make("Credits");
-		menu.mapShopObjs = GameTest.Make("Shop");
+		menu.libObjs = Hidden("Library");
+		menu.statObjs = Hidden("Statistics");
+		menu.creditsObjs = Hidden("Credits");
+		menu.mapShopObjs = Hidden("Shop");
 		return menu;
 	}
 
@@ -88,6 +90,13 @@ public class MenuTests
 		Assert.Equal(0.2f, StatisticsController.instance.sharedData.musicVolume);
 	}
 
+	static GameObject Hidden(string name)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
 	static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
 		var go = new GameObject(name, components);
@@ -98,19 +107,15 @@ public class MenuTests
 	[Fact]
 	public void LibraryShowsOnlyTheEnemiesSeenAndTheTipsOpened()
 	{
-		GUI_MainScene menu;
-		using (new LanguageTests.Culture("en-US"))
-			menu = Menu();
+		var menu = Menu();
 		StatisticsController.instance.addToList(StatisticsController.Lists.Enemies, "Berserker");
 		StatisticsController.instance.addToList(StatisticsController.Lists.Tips, "Tip_Gold");
 		// The scene's library screen, hidden until the Library button: its pages, tabs and the prefabs they use.
-		UnityEngine.Object.Destroy(menu.libObjs);
-		var library = new GameObject("Library", typeof(LibraryController), typeof(MaterialLoader));
-		library.SetActive(false);
-		var loader = library.GetComponent<MaterialLoader>();
+		var library = menu.libObjs;
+		var loader = library.AddComponent<MaterialLoader>();
 		loader.materialLoaderEnabled = true;
 		loader.materials = new[] { new Material((Shader)null) { name = "Library" } };
-		var controller = library.GetComponent<LibraryController>();
+		var controller = library.AddComponent<LibraryController>();
 		controller.enemies = Child(library, "Enemies");
 		controller.towers = Child(library, "Towers");
 		controller.hints = Child(library, "Hints");
@@ -132,7 +137,6 @@ public class MenuTests
 		hints.tipsList = ((GameObject)Resources.Load("Tips/Tips")).GetComponent<Tips>();
 		hints.scroll = Child(controller.hints, "HintsScroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
 		hints.tipParserObj = (GameObject)Resources.Load("GUI/Library/TipDescription");
-		menu.libObjs = library;
 
 		menu.Library();
 		RunUntil(() => library.activeSelf);
@@ -156,14 +160,11 @@ public class MenuTests
 		// The map screen, whose controller's own start and opening are other jobs.
 		menu.mapObjs.AddComponent<GUI_MainMapController>().enabled = false;
 		// The scene's credits screen: its lines, the lowest 60 below the top.
-		UnityEngine.Object.Destroy(menu.creditsObjs);
-		var credits = new GameObject("Credits");
-		credits.SetActive(false);
+		var credits = menu.creditsObjs;
 		var lines = Child(credits, "CreditsStrings");
 		Child(lines, "Programming").transform.localPosition = new Vector3(0, 0, -30);
 		Child(lines, "Thanks").transform.localPosition = new Vector3(0, 0, -60);
 		credits.AddComponent<GUI_Credits>();
-		menu.creditsObjs = credits;
 
 		menu.Credits();
 		RunUntil(() => credits.activeSelf);

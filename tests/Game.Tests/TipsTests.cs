@@ -9,9 +9,7 @@ public class TipsTests
 	[Fact]
 	public void PopupIsLaidOutUnderItsTargetAndHiddenOnTap()
 	{
-		GUI_MainScene menu;
-		using (new LanguageTests.Culture("en-US"))
-			menu = MenuTests.Menu();
+		MenuTests.Menu();
 		var target = GameTest.Make("ButtonLibrary", typeof(UIButton)).GetComponent<UIButton>();
 		target.SetSize(60, 20);
 		target.SetPlane(SpriteRoot.SPRITE_PLANE.XZ);
