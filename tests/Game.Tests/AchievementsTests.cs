@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class AchievementsTests
+{
+	// A new game with the main menu's GUI camera, texture loader and main-thread pump, which the
+	// achievement window and the pages need.
+	internal static StatisticsController NewGame()
+	{
+		var path = GameTest.Restart(typeof(StatisticsController), typeof(ProfilesManager), typeof(Achievements), typeof(HomeThreadHelper));
+		// On Android the data path is the package archive, where the texture loader looks for textures.
+		var apk = Path.Combine(path, "game.apk");
+		ZipFile.Open(apk, ZipArchiveMode.Create).Dispose();
+		Environment.SetEnvironmentVariable("GAME_APP_DATA_PATH", apk);
+		var cam = GameTest.Make("GUI_Camera", typeof(Camera));
+		cam.tag = "GUICamera";
+		cam.camera.orthographicSize = 384;
+		GameTest.Make("AsyncLoader", typeof(ExecutionManager), typeof(AsyncLoader));
+		GameTest.Make("HomeThreadHelper", typeof(HomeThreadHelper));
+		return StatisticsController.instance;
+	}
+
+	// Textures load on a worker thread, so frames are given real time too.
+	static void RunUntil(Func<bool> done)
+	{
+		Assert.True(Frames.RunUntil(() => { Thread.Sleep(1); return done(); }, 20));
+	}
+
+	[Fact]
+	public void ACounterPassingTwoCountsEarnsBothOnceWithTheirSoulsAndTheWindowShowsThemInTurn()
+	{
+		var stats = NewGame();
+		stats.addOtherCounter(StatisticsController.Counters.EnemyDie, 1000);
+		stats.addOtherCounter(StatisticsController.Counters.EnemyDie, 5);
+
+		Assert.Equal(new[] { "Kill100Enemies", "Kill1000Enemies" }, stats.getValuesFromList(StatisticsController.Lists.Achievements));
+		Assert.Equal(2 + 5, stats.Souls);
+		Assert.Equal(2, stats.getCounterValue(StatisticsController.Counters.AchievementsCount));
+		Assert.Equal(7, stats.getCounterValue(StatisticsController.Counters.SoulGainForAchievements));
+
+		var window = GameObject.Find("AchievementWindow(Clone)");
+		var title = window.transform.Find("Title").GetComponent<SpriteText>();
+		var souls = window.transform.Find("SoulsCount").GetComponent<SpriteText>();
+		RunUntil(() => title.Text == "[Kill100Enemies/Name]");
+		Assert.Equal("2", souls.Text);
+		RunUntil(() => title.Text == "[Kill1000Enemies/Name]");
+		Assert.Equal("5", souls.Text);
+	}
+
+	[Fact]
+	public void AnAchievementIsEarnedOnceOnlyForItsGameTypeAndOnlyWhenItsCountIsReached()
+	{
+		var stats = NewGame();
+		Achievements.instance.ToList().Add(new Achievements.Achievement { ident = "SharewareWin", stat_name = "Wins", stat_count = 1, award_souls = 3, gameType = "shareware" });
+		stats.addOtherCounter(StatisticsController.Counters.Wins, 1);
+		Achievements.instance.completeAchieve("SharewareWin");
+		stats.addOtherCounter(StatisticsController.Counters.EnemyDie, 99);
+		Assert.Empty(stats.getValuesFromList(StatisticsController.Lists.Achievements));
+		Assert.Equal(0, stats.Souls);
+
+		stats.addOtherCounter(StatisticsController.Counters.EnemyDie, 1);
+		Assert.Equal(new[] { "Kill100Enemies" }, stats.getValuesFromList(StatisticsController.Lists.Achievements));
+		Achievements.instance.completeAchieve("Kill100Enemies");
+		stats.addOtherCounter(StatisticsController.Counters.EnemyDie, 1);
+		Assert.Single(stats.getValuesFromList(StatisticsController.Lists.Achievements));
+		Assert.Equal(2, stats.Souls);
+		Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.AchievementsCount));
+		Assert.Equal(2, stats.getCounterValue(StatisticsController.Counters.SoulGain));
+	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		foreach (var c in components)
+			go.AddComponent(c);
+		return go;
+	}
+
+	static GameObject Tab(GameObject page, string name)
+	{
+		var tab = Child(page, name);
+		Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
+		Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
+		return tab;
+	}
+
+	// The texts a parser or a label put under obj, spaces left out.
+	static string Shown(Transform obj)
+	{
+		return string.Concat(obj.GetComponentsInChildren<SpriteText>().Select(t => t.Text)).Replace(" ", "");
+	}
+
+	[Fact]
+	public void ThePagesShowTheAchievementsWithProgressAndTheProfileCounters()
+	{
+		var stats = NewGame();
+		stats.addOtherCounter(StatisticsController.Counters.EnemyDie, 37);
+		stats.addOtherCounter(StatisticsController.Counters.TimeSpendCommon, 3725);
+		Achievements.instance.completeAchieve("WinWithoutTowers");
+		// The language table's rows for these statistics.
+		var local = (System.Collections.Generic.Dictionary<string, string>)typeof(Localization)
+			.GetField("localDict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TheGame.localization);
+		local["[Stat/EnemyDie_Data]"] = "<stat name=\"EnemyDie\"/>";
+		local["[Stat/Time_Data]"] = "<stat name=\"spentTime\"/>";
+
+		// The page as the main menu holds it: tabs, the achievements list and the statistics rows.
+		var page = new GameObject("StatObjs");
+		page.SetActive(false);
+		var achieve = Child(page, "Achievements", typeof(GUI_AchieveController));
+		var list = Child(achieve, "Scroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+		achieve.GetComponent<GUI_AchieveController>().statScroll = list;
+		achieve.GetComponent<GUI_AchieveController>().achieveLineGO = Resources.Load("Achievements/AchieveLine") as GameObject;
+		var stat = Child(page, "Statistics");
+		stat.SetActive(false);
+		var rows = Child(stat, "Scroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+		stat.AddComponent<GUI_StatParser>().curTextFormat.textGO = "GUI/Statistics/StatText";
+		var statPage = stat.AddComponent<GUI_StatController>();
+		statPage.scroll = rows;
+		statPage.titleGO = Resources.Load("GUI/Statistics/StatTitle") as GameObject;
+		statPage.rowGO = Resources.Load("GUI/Statistics/StatRow") as GameObject;
+		statPage.statStrings = new[] {
+			new GUI_StatController.StatisticOutput { text = "Common", type = GUI_StatController.StatisticOutput.OutputType.Title },
+			new GUI_StatController.StatisticOutput { text = "EnemyDie" },
+			new GUI_StatController.StatisticOutput { text = "Time" } };
+		var tabs = page.AddComponent<GUI_StatAchievController>();
+		tabs.achieveWindow = achieve;
+		tabs.statWindow = stat;
+		tabs.achieveButton = Tab(page, "AchieveTab");
+		tabs.statisticButton = Tab(page, "StatTab");
+		page.SetActive(true);
+		Frames.Run(3);
+
+		var titles = list.GetComponentsInChildren<SpriteText>().Where(t => t.name == "Title").ToList();
+		Assert.Equal((Achievements.instance.Count + 1) / 2, list.Count);
+		var kills = titles.Single(t => t.Text == "[Kill100Enemies/Name]").transform.parent;
+		Assert.Equal("37/100", Shown(kills.Find("ProgressBar_Back")));
+		var won = titles.Single(t => t.Text == "[WinWithoutTowers/Name]").transform.parent;
+		Assert.False(won.Find("ProgressBar_Back").gameObject.activeSelf);
+
+		Click(tabs.statisticButton.transform.Find("ActiveButton").GetComponent<GUI_NinePath_Button>());
+		Frames.Run(1);
+		Assert.False(achieve.activeSelf);
+		Assert.Equal(2, rows.Count);
+		Assert.Equal("37", Shown(rows.GetItem(1).transform.Find("LeftCollumn/Data")));
+		Assert.Equal("1[Stat/Hours]2[Stat/Minutes]", Shown(rows.GetItem(1).transform.Find("RightCollumn/Data")));
+		local.Remove("[Stat/EnemyDie_Data]");
+		local.Remove("[Stat/Time_Data]");
+	}
+
+	// Raises a nine-path button's click, which the kit would raise for a tap on its collider.
+	internal static void Click(GUI_NinePath_Button button)
+	{
+		var onClick = (MulticastDelegate)typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(button);
+		onClick.DynamicInvoke();
+	}
+}
