@@ -149,7 +149,8 @@ public class AchievementsTests
 		Assert.False(achieve.activeSelf);
 		Assert.Equal(2, rows.Count);
 		Assert.Equal("37", Shown(rows.GetItem(1).transform.Find("LeftCollumn/Data")));
-		Assert.Equal("1[Stat/Hours]2[Stat/Minutes]", Shown(rows.GetItem(1).transform.Find("RightCollumn/Data")));
+		var time = "1 [Stat/Hours] 2 [Stat/Minutes]";
+		Assert.Equal(TheGame.localization.getLocalizedString(time).Replace(" ", ""), Shown(rows.GetItem(1).transform.Find("RightCollumn/Data")));
 		local.Remove("[Stat/EnemyDie_Data]");
 		local.Remove("[Stat/Time_Data]");
 	}
