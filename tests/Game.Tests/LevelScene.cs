@@ -5,16 +5,17 @@ using UnityEngine;
 
 // A level scene's objects as the engine makes them from the scene file: each object inactive while its
 // components get the fields the scene sets, then activated (Awake, OnEnable), Start on the first frame.
-// Open loads the level (Application.LoadLevel, as SceneLoader does) and builds: camera, "Settings",
-// "WavesManager" with its Wave and Division children, spawn points with waypoints, "UnitsLayer",
-// "Placeholders", the HUD objects the play path calls, "Tips" and "AsyncLoader".
+// Open loads the level (Application.LoadLevel, as SceneLoader does) and builds the cameras, "Settings" and
+// "WavesManager" ("Settings_Hardcore", "WavesManager_Hardcore" in Hardcore) with its Wave and Division
+// children, a spawn point with waypoints, "UnitsLayer", "Placeholders", "AsyncLoader", "Tips", and the HUD
+// objects the play path calls. Units come from the ObjectLibrary's prefabs.
 static class LevelScene
 {
 	// One wave: seconds before it starts, its early-start gold, and the library paths of its units
 	// (one division on the spawn point, one unit a second).
 	public class WaveSpec
 	{
-		public float timeToStart = 10;
+		public float timeToStart;
 		public int waveCost;
 		public string[] units;
 		public WaveSpec(float timeToStart, int waveCost, params string[] units)
@@ -29,7 +30,7 @@ static class LevelScene
 	public const string Berserker = "Objects/Enemies/Berserker/Berserker";
 
 	// The path: spawn at the first waypoint, walk 100 units to the last.
-	public static readonly Vector3[] Path = { new Vector3(0, 0, 0), new Vector3(60, 0, 0), new Vector3(60, 0, 40) };
+	public static readonly Vector3[] Path = { new Vector3(0, 0, 0), new Vector3(80, 0, 0), new Vector3(80, 0, 20) };
 
 	public static int maxHealth;
 	public static WaveSpec[] waves;
@@ -48,12 +49,29 @@ static class LevelScene
 		typeof(BackButton), typeof(HomeThreadHelper),
 	};
 
-	static LevelScene() { Frames.SceneLoading += level => { if (level.StartsWith("Level_") && waves != null) Build(); }; }
+	// While a level test runs, each level scene loaded gets its objects and the SceneLoader scene its script.
+	static void OnSceneLoading(string scene)
+	{
+		if (scene == "SceneLoader")
+			GameTest.Make("SceneLoader", typeof(SceneLoader));
+		else if (scene.StartsWith("Level_"))
+			Build();
+	}
+
+	// Ends the level test (call it from the test class's Dispose): later scene loads get nothing from here.
+	public static void Close()
+	{
+		Frames.SceneLoading -= OnSceneLoading;
+		waves = null;
+		extras = null;
+	}
 
 	// A fresh start (new data folder, the singletons as a new process has them, Normal mode), then the level
 	// with this health and these waves; the first frame runs the scene's Start calls.
 	public static void Open(string level, int health, Action moreObjects, params WaveSpec[] levelWaves)
 	{
+		Close();
+		Frames.SceneLoading += OnSceneLoading;
 		var data = GameTest.Restart(Singletons);
 		// The package archive the game reads its assets from (none of them here).
 		var apk = System.IO.Path.Combine(data, "game.apk");
@@ -66,7 +84,7 @@ static class LevelScene
 		Load(level);
 	}
 
-	// Loads the level scene again (as SceneLoader does), keeping the player's data.
+	// Loads the level scene again (as SceneLoader does, without the fade), keeping the player's data.
 	public static void Load(string level)
 	{
 		Application.LoadLevel(level);
@@ -117,16 +135,17 @@ static class LevelScene
 
 	static void Build()
 	{
+		// The mode type's own objects (a scene holds both kinds; the other kind turns itself off in Start).
+		string mode = GameSettings.modeSettings.modeType == "Softcore" ? "" : "_Hardcore";
 		Make("HomeThreadHelper", null, typeof(HomeThreadHelper));
 		Make("GameSchedulerHelper", null, typeof(GameSchedulerHelper));
 		Make("Main_Camera_Prod", go => go.tag = "MainCamera", typeof(Camera), typeof(Zoom), typeof(InputController));
 		Make("GUI_Camera", go => go.tag = "GUICamera", typeof(Camera));
-		Make("Settings", go =>
+		Make("Settings" + mode, go =>
 		{
 			var s = go.GetComponent<GameSettings>();
 			s.maxHealth = maxHealth;
 			s.moneyAtTheBeginnig = 100;
-			s.UseSkilltree = false;
 			s.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>("Objects/Towers/GunTower/GunTower_lvl1") };
 		}, typeof(GameSettings));
 
@@ -135,7 +154,7 @@ static class LevelScene
 			go.GetComponent<SpawnPoint>().waypoints = Path.Select((p, i) => Child(go, "Waypoint_" + (i + 1), p).transform).ToArray();
 		}, typeof(SpawnPoint)).GetComponent<SpawnPoint>();
 
-		Make("WavesManager", go =>
+		Make("WavesManager" + mode, go =>
 		{
 			go.GetComponent<WavesManager>().waves = waves.Select((spec, i) =>
 			{
