@@ -143,8 +143,10 @@ public class MenuTests
 		var avatars = library.GetComponentsInChildren<GUI_AvatarSelector>();
 		Assert.Equal(new[] { false, true }, avatars.Select(a => a.isActive));                  // Peasant, Berserker
 		Assert.Equal(new[] { false, true }, avatars.Select(a => a.isSelect));
+		Assert.Equal(new[] { "", "Berserker_small" }, avatars.Select(a => a.avatar.GetComponentsInChildren<PackedSprite>().Select(p => p.GetCurAnim().name).SingleOrDefault() ?? ""));
 		var description = enemies.enemyDescriptionObject.transform;
 		Assert.Equal("Berserker", description.Find("Title").GetComponent<SpriteText>().Text);
+		Assert.Equal("Berserker", description.Find("AvatarBrd").GetComponentInChildren<PackedSprite>().GetCurAnim().name);
 		Assert.Equal("Health::17@0,0 80:17@76.5,0 Armour::17@0,-17.85 medium:17@76.5,-17.85", LanguageTests.Layout(description.Find("Stat").gameObject));
 
 		Frames.Run(3);                                   // the tabs start, and the enemies page is set as the default
