@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 
 static class Start
@@ -29,10 +30,19 @@ static class Start
 
 		// InitTheGame.initServices ends with the store created (TheGame.store) and AppsFlyer told of the launch.
 		FieldInfo store = typeof(TheGame).GetField("store_", BindingFlags.NonPublic | BindingFlags.Static);
-		bool started = Frames.RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName && store.GetValue(null) != null, 60);
-		Frames.RunFor(3);
+		bool started = Frames.RunUntil(Paced(() => Application.loadedLevelName == TheGame.MainMenuName && store.GetValue(null) != null), 60);
 		Console.WriteLine(started ? "=== main menu services started" : "=== main menu services did not start");
+		Frames.RunUntil(Paced(() => false), 3);
+		Console.WriteLine("=== end, script errors: " + errors);
 		PandaServer.Stop();
-		return started && errors == 0 ? 0 : 1;
+		// The process ends as the app's does: the game's worker threads (AsyncTaskQueue) never stop by themselves.
+		Environment.Exit(started && errors == 0 ? 0 : 1);
+		return 0;
+	}
+
+	// Frames at the engine's pace: each frame's step of real time passes, so the server's answers arrive as they would.
+	static Func<bool> Paced(Func<bool> done)
+	{
+		return () => { Thread.Sleep((int)(Frames.step * 1000)); return done(); };
 	}
 }
