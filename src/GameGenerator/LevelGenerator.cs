@@ -53,8 +53,7 @@ namespace GameGenerator
 		#region Calculation methods
 		
         /// <summary>
-        /// Only groups strictly lighter than the remaining weight are returned, so a group whose
-        /// weight equals the remaining tokens is never chosen.
+        /// Only groups that fit into the remaining weight are returned.
         /// </summary>
         private List<UnitGroup> groupsForWeightAndSocialGroup(int weight, string socialGroup)
         {
@@ -66,7 +65,7 @@ namespace GameGenerator
                     continue;
                     
                 var groupWeight = unitGroupCalculator_.weightCalculator(@group);
-                if (groupWeight < weight)
+                if (groupWeight <= weight)
                 {
                     results.Add(@group);
                 }
@@ -423,7 +422,7 @@ namespace GameGenerator
                 }
                 
                 var groups = groupsForWeightAndSocialGroup(tokens, randomSocialGroupName);
-                // Generation stops once no group of the picked social group is lighter than the
+                // Generation stops once no group of the picked social group fits into the
                 // remaining tokens. That can leave budget unspent.
                 if (groups.Count == 0)
                 {

@@ -7,7 +7,7 @@ using UnityEngine;
 // components get the fields the scene sets, then activated (Awake, OnEnable), Start on the first frame.
 // Open loads the level (Application.LoadLevel, as SceneLoader does) and builds the cameras, "Settings" and
 // "WavesManager" ("Settings_Hardcore", "WavesManager_Hardcore" in Hardcore) with its Wave and Division
-// children, a spawn point with waypoints, "UnitsLayer", "Placeholders", "AsyncLoader", "Tips", and the HUD
+// children and a spawn point with waypoints, "UnitsLayer", "Placeholders", "AsyncLoader", "Tips", and the HUD
 // objects the play path calls. Units come from the ObjectLibrary's prefabs.
 static class LevelScene
 {
@@ -156,6 +156,7 @@ static class LevelScene
 
 		Make("WavesManager" + mode, go =>
 		{
+			spawn.transform.parent = go.transform;         // generated waves look their spawn points up here
 			go.GetComponent<WavesManager>().waves = waves.Select((spec, i) =>
 			{
 				var wave = Child(go, "Wave_" + (i + 1), Vector3.zero, typeof(Wave)).GetComponent<Wave>();

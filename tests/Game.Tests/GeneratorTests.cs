@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using GameGenerator;
+using UnityEngine;
+using Xunit;
+using static LevelScene;
+
+// Issue 10: the mission briefing's modes and the generated waves of the Softcore modes above 0.
+public class GeneratorTests : IDisposable
+{
+	public void Dispose() { Close(); }
+
+	// The main menu scene's objects the briefing goes through: "Common" (GUI_MainScene, its Start, which builds the
+	// whole menu, left out) and the map ("MapObjs") with the buttons and panels its controller moves aside.
+	static GUI_MainScene MainMenu()
+	{
+		GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(SkillTreeController),
+			typeof(GUI_MainScene), typeof(GUI_MainMapController), typeof(BackButton), typeof(AudioManager), typeof(Fader), typeof(GameSettings));
+		Application.LoadLevel(TheGame.MainMenuName);
+		GameTest.Make("Main Camera", typeof(Camera)).tag = "MainCamera";
+		GameTest.Make("Music", typeof(AudioSource));
+		var map = GameTest.Make("MapObjs", typeof(GUI_MainMapController));
+		Func<GameObject, string, Type[], GameObject> child = (parent, name, types) =>
+		{
+			var go = GameTest.Make(name, types);
+			go.transform.parent = parent.transform;
+			return go;
+		};
+		var gui = child(map, "GUI", Type.EmptyTypes);
+		foreach (var name in new[] { "ButtonLibrary", "ButtonProgress", "ButtonUpgrade", "ButtonLeaders", "Panel", "ButtonPrev", "ButtonOpt", "ButtonShop" })
+			child(gui, name, Type.EmptyTypes);
+		var scene = child(map, "GUI_MainScene", Type.EmptyTypes);
+		child(scene, "PlayButton", Type.EmptyTypes);
+		child(scene, "Credits", new[] { typeof(GUI_NinePath_Button) });
+		var social = child(scene, "Social", Type.EmptyTypes);
+		child(social, "SocialTwitter", new[] { typeof(ScreenPlacement) });
+		child(social, "SocialLike", new[] { typeof(ScreenPlacement) });
+		child(map, "MissionSelect", Type.EmptyTypes);
+		child(map, "Logo", new[] { typeof(PackedSprite) });
+		var common = GameTest.Make("Common", typeof(GUI_MainScene)).GetComponent<GUI_MainScene>();
+		common.enabled = false;
+		common.mapObjs = map;
+		return common;
+	}
+
+	// A new profile's saves run on ProfilesManager's worker thread, which serializes the profile: a change made
+	// meanwhile breaks that thread. Waits until the saves queued so far are done.
+	static StatisticsController SavedProfile()
+	{
+		var stat = StatisticsController.instance;
+		var queue = (AsyncTaskQueue)typeof(ProfilesManager).GetField("taskQueue_", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		var done = new System.Threading.ManualResetEventSlim();
+		queue.executeAsyncTask(o => done.Set(), null);
+		Assert.True(done.Wait(5000));
+		return stat;
+	}
+
+	static string[] Icons(Window_Mission window)
+	{
+		return window.modePanels.Select(p => p.icon.GetCurAnim().name).ToArray();
+	}
+
+	// A nine-path button hears its taps through a raycast, which the engine stand-in has not: the tap raises its onClick.
+	static void Tap(GUI_NinePath_Button button)
+	{
+		((Delegate)typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button)).DynamicInvoke();
+	}
+
+	[Fact]
+	public void BriefingOffersTheModesThePlayerHasEarnedMarkedByTheirWeightAgainstHisSkillAndStartsTheChosenOne()
+	{
+		var menu = MainMenu();
+		var stats = SavedProfile();
+		stats.addCompletedLevel("Level_2_1", 3, 0);
+		// The player's towers and skills: 4 towers of the first chapter, whose opened page has 2 of its 6 skills at
+		// their top level (6 of 18): difficulty 4 x 1/3.
+		foreach (var tower in new[] { "GunTower_lvl1", "GrenadierTower_lvl1", "SniperTower_lvl1", "SpamerTower_lvl1" })
+			stats.addToList(StatisticsController.Lists.Towers, tower);
+		for (int i = 0; i < 3; i++)
+		{
+			stats.addSkillLevel("guntower_damage");
+			stats.addSkillLevel("guntower_radius");
+		}
+		stats.addToList(StatisticsController.Lists.Popups, "NewMode");   // the new mode's hint seen before
+		Frames.Run(2);
+		var icon = GameTest.Make("Level_2_1");
+		var button = GameTest.Make("Button", typeof(UIButton));
+		button.transform.parent = icon.transform;
+
+		var errors = Errors(() => menu.OpenBriefing(button.GetComponent<UIButton>()));
+		Assert.Empty(errors);
+		var window = menu.missionDialog;
+		Assert.True(window.isShowed);
+		// Weights against the heaviest mode of all levels (6000) on a scale of 24: the level's own difficulty 300 gives
+		// 1.2 (easy), mode 1's waves 420 give 1.68 (hard); mode 2 waits for a star in mode 1, Hardcore for one on
+		// Level_1_3.
+		Assert.Equal(new[] { "Easy", "Hard", "Lock", "Lock", "Lock" }, Icons(window));
+		Assert.Equal(new[] { true, true, false, false, false }, window.modePanels.Select(p => p.button.buttonEnable));
+
+		window.Close();
+		stats.addCompletedLevel("Level_1_3", 1, 0);
+		menu.OpenBriefing(button.GetComponent<UIButton>());
+		Assert.Equal("Hardcore", Icons(window)[4]);
+
+		Tap(window.modePanels[1].button);
+		Assert.Equal(1, GameSettings.modeSettings.modeId);
+		Assert.Equal("Level_2_1", TheGame.sceneToLoad);
+	}
+
+	static readonly Dictionary<string, int> weights = new Dictionary<string, int> { { "Peasant", 30 }, { "Berserker", 90 } };
+
+	[Fact]
+	public void Mode1PlaysWavesGeneratedFromTheLevelsFilesWithItsMoney()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, null, new WaveSpec(5, 10, Peasant));
+			GameSettings.modeSettings = TheGame.gameModeSettings[1];
+			Load("Level_2_1");
+			var manager = WavesManager.instance;
+			Assert.Equal(150, GameSettings.instance.money);
+			var waves = manager.waves;
+			Assert.Equal(new[] { "Wave_1", "Wave_2", "Wave_3" }, waves.Select(w => w.name));
+			Assert.Equal(waves, manager.GetComponentsInChildren<Wave>());   // the scene's wave is gone
+			// Wave 1 (weight 60) may only have villagers (the northmen come from wave 2 on): their one group that
+			// fits, 2 Peasants (60), on the level's one spawn point; it starts after 60 s, and each later one 30 s
+			// (at least) after the one before (2 units x 1 s x 3) and pays 30 for an early start.
+			var first = waves[0].divisions.Single();
+			var peasant = TheGame.instance.objectsLibrary.getObjectByPath(Peasant);
+			Assert.Equal(new[] { peasant, peasant }, first.units);
+			Assert.Equal(GameObject.Find("SpawnPoint_1").GetComponent<SpawnPoint>(), first.spawnPoint);
+			Assert.Equal(1f, first.spawnInterval);
+			Assert.Equal(new[] { 60f, 30f }, waves.Take(2).Select(w => w.timeToStart));
+			Assert.Equal(new[] { 0, 30, 30 }, waves.Select(w => w.waveCost));
+			// The other waves' groups are drawn at random, within the waves' weights 150 and 210.
+			var load = waves.Select(w => w.divisions.Single().units.Sum(u => weights[u.name])).ToArray();
+			Assert.InRange(load[1], 60, 150);
+			Assert.InRange(load[2], 60, 210);
+
+			Assert.True(Frames.RunUntil(() => Enemies().Length == 2, 62));
+			Assert.All(Enemies(), e => Assert.StartsWith("Peasant", e.name));
+		});
+		Assert.Empty(errors);
+	}
+}
