@@ -388,7 +388,7 @@ namespace GameGenerator
                 }
                 
                 var relation = socialGroup.relationship[scoialGroup.Key];
-                relationWeights.Add(scoialGroup.Key, String.Format("({0}) * {1}", scoialGroup.Value, relation));
+                relationWeights.Add(scoialGroup.Key, String.Format(System.Globalization.CultureInfo.InvariantCulture, "({0}) * {1}", scoialGroup.Value, relation));
             }
             
             foreach (var spawnpoint in spawnGroup.spawnpoints)

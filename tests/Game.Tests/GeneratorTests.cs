@@ -72,42 +72,45 @@ public class GeneratorTests : IDisposable
 	[Fact]
 	public void BriefingOffersTheModesThePlayerHasEarnedMarkedByTheirWeightAgainstHisSkillAndStartsTheChosenOne()
 	{
-		var menu = MainMenu();
-		var stats = SavedProfile();
-		stats.addCompletedLevel("Level_2_1", 3, 0);
-		// The player's towers and skills: 4 towers of the first chapter, whose opened page has 2 of its 6 skills at
-		// their top level (6 of 18): difficulty 4 x 1/3.
-		foreach (var tower in new[] { "GunTower_lvl1", "GrenadierTower_lvl1", "SniperTower_lvl1", "SpamerTower_lvl1" })
-			stats.addToList(StatisticsController.Lists.Towers, tower);
-		for (int i = 0; i < 3; i++)
+		var errors = Errors(() =>
 		{
-			stats.addSkillLevel("guntower_damage");
-			stats.addSkillLevel("guntower_radius");
-		}
-		stats.addToList(StatisticsController.Lists.Popups, "NewMode");   // the new mode's hint seen before
-		Frames.Run(2);
-		var icon = GameTest.Make("Level_2_1");
-		var button = GameTest.Make("Button", typeof(UIButton));
-		button.transform.parent = icon.transform;
+			var menu = MainMenu();
+			var stats = SavedProfile();
+			stats.addCompletedLevel("Level_2_1", 3, 0);
+			// The player's towers and skills: 4 towers of the first chapter, whose opened page has 2 of its 6 skills
+			// at their top level (6 of 18): difficulty 4 x 1/3.
+			foreach (var tower in new[] { "GunTower_lvl1", "GrenadierTower_lvl1", "SniperTower_lvl1", "SpamerTower_lvl1" })
+				stats.addToList(StatisticsController.Lists.Towers, tower);
+			for (int i = 0; i < 3; i++)
+			{
+				stats.addSkillLevel("guntower_damage");
+				stats.addSkillLevel("guntower_radius");
+			}
+			stats.addToList(StatisticsController.Lists.Popups, "NewMode");   // the new mode's hint seen before
+			Frames.Run(2);
+			// The level's map icon: its button's parent is named after the level.
+			var button = GameTest.Make("Button", typeof(UIButton)).GetComponent<UIButton>();
+			button.transform.parent = GameTest.Make("Level_2_1").transform;
 
-		var errors = Errors(() => menu.OpenBriefing(button.GetComponent<UIButton>()));
+			menu.OpenBriefing(button);
+			var window = menu.missionDialog;
+			Assert.True(window.isShowed);
+			// Weights against the heaviest mode of all levels (6000) on a scale of 24: the level's own difficulty 300
+			// gives 1.2 (easy), mode 1's waves 420 give 1.68 (hard); mode 2 waits for a star in mode 1, Hardcore for
+			// one on Level_1_3.
+			Assert.Equal(new[] { "Easy", "Hard", "Lock", "Lock", "Lock" }, Icons(window));
+			Assert.Equal(new[] { true, true, false, false, false }, window.modePanels.Select(p => p.button.buttonEnable));
+
+			window.Close();
+			stats.addCompletedLevel("Level_1_3", 1, 0);
+			menu.OpenBriefing(button);
+			Assert.Equal("Hardcore", Icons(window)[4]);
+
+			Tap(window.modePanels[1].button);
+			Assert.Equal(1, GameSettings.modeSettings.modeId);
+			Assert.Equal("Level_2_1", TheGame.sceneToLoad);
+		});
 		Assert.Empty(errors);
-		var window = menu.missionDialog;
-		Assert.True(window.isShowed);
-		// Weights against the heaviest mode of all levels (6000) on a scale of 24: the level's own difficulty 300 gives
-		// 1.2 (easy), mode 1's waves 420 give 1.68 (hard); mode 2 waits for a star in mode 1, Hardcore for one on
-		// Level_1_3.
-		Assert.Equal(new[] { "Easy", "Hard", "Lock", "Lock", "Lock" }, Icons(window));
-		Assert.Equal(new[] { true, true, false, false, false }, window.modePanels.Select(p => p.button.buttonEnable));
-
-		window.Close();
-		stats.addCompletedLevel("Level_1_3", 1, 0);
-		menu.OpenBriefing(button.GetComponent<UIButton>());
-		Assert.Equal("Hardcore", Icons(window)[4]);
-
-		Tap(window.modePanels[1].button);
-		Assert.Equal(1, GameSettings.modeSettings.modeId);
-		Assert.Equal("Level_2_1", TheGame.sceneToLoad);
 	}
 
 	static readonly Dictionary<string, int> weights = new Dictionary<string, int> { { "Peasant", 30 }, { "Berserker", 90 } };
@@ -144,5 +147,51 @@ public class GeneratorTests : IDisposable
 			Assert.All(Enemies(), e => Assert.StartsWith("Peasant", e.name));
 		});
 		Assert.Empty(errors);
+	}
+
+	// The generator writes each social group's weight as an expression with its relation (0.5) and has the
+	// Evaluator read it back: a culture that writes a decimal comma must not break it.
+	[Fact]
+	public void GeneratedWavesDoNotDependOnTheCulturesNumberFormat()
+	{
+		GameTest.Restart(typeof(TheGame));
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			var level = new GameGeneratorFactory().create().generateLevel("Level_2_1", 1);
+			Assert.Equal(3, level.waves.Count);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	// A mode's weight (the briefing's difficulty mark) is the sum of its waves' weights in its two-digit folder; a mode
+	// with its waves but no level file (Level_2_1's Hardcore) is not generated.
+	[Fact]
+	public void ModeWeightSumsItsWavesAndAModeWithoutItsLevelFileGeneratesNothing()
+	{
+		GameTest.Restart(typeof(TheGame));
+		Assert.Equal(180 + 300 + 420 + 540, TheGame.gameGeneratorParameters.getModeWeight("Level_2_1", 3));
+		var log = new List<string>();
+		Application.LogCallback listen = (m, s, t) => log.Add(m);
+		Application.logMessageReceived += listen;
+		try { Assert.Null(new GameGeneratorFactory().create().generateLevel("Level_2_1", 4)); }
+		finally { Application.logMessageReceived -= listen; }
+		Assert.Contains("Can't get the level description!", log);
+	}
+
+	// The level files' priorities are expressions over the wave's index and count that may call the game's functions
+	// next to NCalc's own.
+	[Fact]
+	public void EvaluatorComputesAnExpressionWithTheGamesFunctions()
+	{
+		var evaluator = new Evaluator();
+		evaluator.addFunction("twice", args => 2 * Convert.ToSingle(args[0]));
+		evaluator.addFunction("half", args => Convert.ToSingle(args[0]) / 2);
+		var wave = new Dictionary<string, object> { { "waveIndex", 3 }, { "wavesCount", 5 } };
+		Assert.Equal(6f + 2.5f + 5f, evaluator.evaluate("twice(waveIndex) + half(wavesCount) + Max(waveIndex, wavesCount)", wave));
 	}
 }
