@@ -1,7 +1,7 @@
 /// <summary>
-/// Grants what a bought or restored stand sells: its souls to the selected profile and its regions
-/// to the bought regions, then saves. Souls are consumed when bought, so a restore grants only the
-/// regions.
+/// Grants what a bought or restored stand sells: a souls stand's souls to the selected profile (a
+/// region stand's souls are its price in souls) and its regions to the bought regions, then saves.
+/// Souls are consumed when bought, so a restore grants only the regions.
 /// </summary>
 public class PurchaseProcessor
 {
@@ -13,7 +13,7 @@ public class PurchaseProcessor
 			return;
 		}
 
-		if (!isRestore && stand.souls > 0)
+		if (!isRestore && stand.type == StandType.Souls && stand.souls > 0)
 		{
 			StatisticsController.instance.Souls += stand.souls;
 			stat_SoulGain(stand.souls);
