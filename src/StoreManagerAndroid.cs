@@ -92,8 +92,8 @@ public class StoreManagerAndroid : IStoreManager {
 	public void consumeProduct (string productId)
 	{
 		// Accepts several ids separated by ";", with empty entries dropped: "a;;b" gives
-		// ["a","b"].
-		var ids = productId.Split(new [] {";"}, System.StringSplitOptions.RemoveEmptyEntries);
+		// ["a","b"]. Ids are lowercased, as for querying and purchase.
+		var ids = productId.ToLower().Split(new [] {";"}, System.StringSplitOptions.RemoveEmptyEntries);
 		if (ids.Length == 1)
 		{
 			GoogleIAB.consumeProduct(ids[0]);	
