@@ -48,6 +48,7 @@ public static class GoogleIAB
 	static bool bound_;
 	static bool autoVerify_ = true;
 	static bool completeNext_;
+	static bool signNext_ = true;
 	static int orders_;
 	static Dictionary<string, GooglePurchase> owned_ = new Dictionary<string, GooglePurchase>();
 
@@ -78,11 +79,13 @@ public static class GoogleIAB
 		if (owned_.ContainsKey(sku)) { GoogleIABManager.raisePurchaseFailed("item already owned: " + sku); return; }
 		if (!completeNext_) { GoogleIABManager.raisePurchaseFailed("payment not made: " + sku); return; }
 		completeNext_ = false;
+		bool signed = signNext_;
+		signNext_ = true;
 		string orderId = string.Format("GPA.0000-0000-0000-{0:00000}", ++orders_);
 		string json = string.Format("{{\"orderId\":\"{0}\",\"productId\":\"{1}\",\"purchaseTime\":{2},\"purchaseState\":0,\"purchaseToken\":\"{3}\"}}",
 			orderId, sku, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), Guid.NewGuid().ToString("N"));
 		var purchase = new GooglePurchase { productId = sku, orderId = orderId, originalJson = json,
-			signature = Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(json))) };
+			signature = signed ? Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(json))) : "" };
 		owned_[sku] = purchase;
 		GoogleIABManager.raisePurchaseSucceeded(purchase, !autoVerify_);
 	}
@@ -94,9 +97,12 @@ public static class GoogleIAB
 	// Test hooks (not plug-in API): the next purchaseProduct completes and stays owned until consumed.
 	public static void TestOnly_CompleteNextPurchase() { completeNext_ = true; }
 
+	// As TestOnly_CompleteNextPurchase, but the purchase comes without a signature, as a forged one does.
+	public static void TestOnly_CompleteNextPurchaseUnsigned() { completeNext_ = true; signNext_ = false; }
+
 	// Raises billingNotSupportedEvent as the plug-in does on a device without billing.
 	public static void TestOnly_BillingNotSupported(string message) { GoogleIABManager.raiseBillingNotSupported(message); }
 
 	// Forgets owned purchases and a pending TestOnly_CompleteNextPurchase.
-	public static void TestOnly_Reset() { owned_.Clear(); completeNext_ = false; }
+	public static void TestOnly_Reset() { owned_.Clear(); completeNext_ = false; signNext_ = true; }
 }
