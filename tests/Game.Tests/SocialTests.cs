@@ -101,13 +101,19 @@ public class SocialTests
 	public void ScoreCallMadeBeforeRegistrationRunsOnceTheRetriedRegistrationGetsItsToken()
 	{
 		StartGame(serverUp: false);
+		// A port of its own: while it is closed, no other test run on this machine answers in its place.
+		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		TheGame.buildConfiguration.pandaServer = "127.0.0.1:" + port;
 		var model = StartServices();
 		string error = "none yet";
 		model.setScoreForLevel(2, 3, true, e => error = e);
 		Wait(() => false, 1);
 		Assert.Equal("none yet", error);
 
-		StartServer();
+		PandaServer.Start(port);
 		Assert.True(Wait(() => error != "none yet", 15));
 		Assert.Null(error);
 		Assert.Equal(3, TopScores(model, 2).Single().score);
