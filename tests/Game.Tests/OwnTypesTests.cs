@@ -128,16 +128,17 @@ public class OwnTypesTests
 		{
 			Stat.instance.sendEventWithDelay(new StatEvent("rewind.use", 3, 2, StatEvent.groupCurrentSouls(120), 0.5f, 4, 25, true));
 			Stat.instance.sendEvent(new StatEvent("session.start") { sendAsynth = false });
-			Assert.Equal(new[] { "session.start" }, PandaServer.statEvents.Select(e => e.fields["event"]));
+			// Only this test's events count: an earlier test's asynchronous events may still arrive.
+			Assert.Equal(new[] { "session.start" }, PandaServer.statEvents.Select(e => e.fields["event"]).Where(e => e == "session.start" || e == "rewind.use"));
 
 			Stat.instance.sendDelayedEvents();
-			Assert.True(SpinWait.SpinUntil(() => PandaServer.statEvents.Length == 2, 5000));
+			Assert.True(SpinWait.SpinUntil(() => PandaServer.statEvents.Any(e => e.fields["event"] == "rewind.use"), 5000));
 		}
 		finally
 		{
 			CultureInfo.CurrentCulture = culture;
 		}
-		var sent = PandaServer.statEvents[1];
+		var sent = PandaServer.statEvents.Single(e => e.fields["event"] == "rewind.use");
 		Assert.Equal("/stat", sent.path);
 		Assert.Equal(new[] { "rewind.use", "3", "2", "100-249", "0.5", "4", "25", "1" },
 			new[] { "event", "level", "param1", "param2", "param3", "param4", "value", "flag" }.Select(f => sent.fields[f]));
