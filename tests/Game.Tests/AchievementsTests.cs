@@ -144,7 +144,7 @@ public class AchievementsTests
 		var won = titles.Single(t => t.Text == "[WinWithoutTowers/Name]").transform.parent;
 		Assert.False(won.Find("ProgressBar_Back").gameObject.activeSelf);
 
-		Click(tabs.statisticButton.transform.Find("ActiveButton").GetComponent<GUI_NinePath_Button>());
+		GameTest.Click(tabs.statisticButton.transform.Find("ActiveButton").GetComponent<GUI_NinePath_Button>());
 		Frames.Run(1);
 		Assert.False(achieve.activeSelf);
 		Assert.Equal(2, rows.Count);
@@ -153,12 +153,5 @@ public class AchievementsTests
 		Assert.Equal(TheGame.localization.getLocalizedString(time).Replace(" ", ""), Shown(rows.GetItem(1).transform.Find("RightCollumn/Data")));
 		local.Remove("[Stat/EnemyDie_Data]");
 		local.Remove("[Stat/Time_Data]");
-	}
-
-	// Raises a nine-path button's click, which the kit would raise for a tap on its collider.
-	internal static void Click(GUI_NinePath_Button button)
-	{
-		var onClick = (MulticastDelegate)typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(button);
-		onClick.DynamicInvoke();
 	}
 }

@@ -45,4 +45,20 @@ static class GameTest
 			go.AddComponent(c);
 		return go;
 	}
+
+	// A tap on a nine-patch button: its onClick, as the kit raises it for a tap on the button's collider.
+	public static void Click(Component button)
+	{
+		var onClick = typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic);
+		((Delegate)onClick.GetValue(button.GetComponent<GUI_NinePath_Button>())).DynamicInvoke();
+	}
+
+	// The game server's stand-in on the port the shipped configuration names (another test run on this machine
+	// may hold it for a while). The game's HTTP calls block pool threads while they wait for an answer: enough
+	// threads that they do not queue.
+	public static void StartServer()
+	{
+		System.Threading.ThreadPool.SetMinThreads(32, 32);
+		Xunit.Assert.True(System.Threading.SpinWait.SpinUntil(() => { try { PandaServer.Start(47800); return true; } catch (System.Net.HttpListenerException) { return false; } }, 60000));
+	}
 }

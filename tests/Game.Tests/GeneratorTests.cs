@@ -63,12 +63,6 @@ public class GeneratorTests : IDisposable
 		return window.modePanels.Select(p => p.icon.GetCurAnim().name).ToArray();
 	}
 
-	// A nine-path button hears its taps through a raycast, which the engine stand-in has not: the tap raises its onClick.
-	static void Tap(GUI_NinePath_Button button)
-	{
-		((Delegate)typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button)).DynamicInvoke();
-	}
-
 	[Fact]
 	public void BriefingOffersTheModesThePlayerHasEarnedMarkedByTheirWeightAgainstHisSkillAndStartsTheChosenOne()
 	{
@@ -106,7 +100,7 @@ public class GeneratorTests : IDisposable
 			menu.OpenBriefing(button);
 			Assert.Equal("Hardcore", Icons(window)[4]);
 
-			Tap(window.modePanels[1].button);
+			GameTest.Click(window.modePanels[1].button);
 			Assert.Equal(1, GameSettings.modeSettings.modeId);
 			Assert.Equal("Level_2_1", TheGame.sceneToLoad);
 		});

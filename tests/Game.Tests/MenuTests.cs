@@ -44,13 +44,6 @@ public class MenuTests
 		Assert.True(Frames.RunUntil(() => { Thread.Sleep(1); return done(); }, seconds));
 	}
 
-	// A tap on a nine-patch button (the kit finds it by a raycast, which the engine stand-in has not).
-	internal static void Click(Transform button)
-	{
-		var handlers = typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button.GetComponent<GUI_NinePath_Button>());
-		((Delegate)handlers).DynamicInvoke();
-	}
-
 	[Fact]
 	public void VolumesAreSavedOnOkayAndRestoredOnCancel()
 	{
@@ -73,7 +66,7 @@ public class MenuTests
 		healthBars.SimulateInput(POINTER_INFO.INPUT_EVENT.TAP);
 		Frames.RunFor(1);
 		Assert.Equal(0, healthBars.Value);
-		Click(dialog.Find("OkayButton"));
+		GameTest.Click(dialog.Find("OkayButton"));
 		Assert.False(dialog.gameObject.activeSelf);
 
 		GameTest.ResetStatics(typeof(StatisticsController), typeof(ProfilesManager));     // what the next start reads
@@ -84,7 +77,7 @@ public class MenuTests
 		RunUntil(() => dialog.gameObject.activeSelf);
 		dialog.Find("Music_Check/MusicOn_Button").GetComponent<UIButton>().SimulateClick();
 		Assert.Equal(1, AudioManager.instance.musicVolume);
-		Click(dialog.Find("CancelButton"));
+		GameTest.Click(dialog.Find("CancelButton"));
 		Assert.Equal(0.2f, AudioManager.instance.musicVolume);
 		Assert.Equal(0.2f, GameObject.Find("Music").GetComponent<AudioSource>().volume);
 		Assert.Equal(0.2f, StatisticsController.instance.sharedData.musicVolume);
@@ -150,7 +143,7 @@ public class MenuTests
 		Assert.Equal("Health::17@0,0 80:17@76.5,0 Armour::17@0,-17.85 medium:17@76.5,-17.85", LanguageTests.Layout(description.Find("Stat").gameObject));
 
 		Frames.Run(3);                                   // the tabs start, and the enemies page is set as the default
-		Click(controller.hintsButton.transform.Find("ActiveButton"));
+		GameTest.Click(controller.hintsButton.transform.Find("ActiveButton"));
 		Frames.Run(1);
 		Assert.Equal(new[] { "Gold" }, hints.scroll.GetComponentsInChildren<LocalText>().Select(t => t.GetComponent<SpriteText>().Text));
 	}

@@ -110,18 +110,11 @@ public class OwnTypesTests
 		Assert.Equal(0, clicks);
 	}
 
-	// The game server's stand-in on the port the shipped configuration names; other test runs on this machine may
-	// hold the port for a while.
-	static void startServer()
-	{
-		Assert.True(SpinWait.SpinUntil(() => { try { PandaServer.Start(47800); return true; } catch (HttpListenerException) { return false; } }, 60000));
-	}
-
 	[Fact]
 	public void StatPostsEventFieldsToTheServerAndHoldsDelayedOnesUntilSent()
 	{
 		GameTest.Restart(typeof(TheGame), typeof(Stat));
-		startServer();
+		GameTest.StartServer();
 		var culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		try
@@ -149,7 +142,7 @@ public class OwnTypesTests
 	public void PurchaseMadeOnThePlayStoreIsVerifiedByTheGameServer()
 	{
 		GameTest.Restart(typeof(TheGame), typeof(GoogleIAB), typeof(GoogleIABManager));
-		startServer();
+		GameTest.StartServer();
 		var store = new StoreFactory().create();
 		string verified = null, transaction = null;
 		bool? recoverable = null;

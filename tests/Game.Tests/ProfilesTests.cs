@@ -82,7 +82,7 @@ public class ProfilesTests
 		Slot(window, second).Find("ProfileButton/DeleteButton").GetComponent<UIButton>().SimulateClick();
 		var notification = window.transform.Find("Notification");
 		Assert.True(notification.gameObject.activeSelf);
-		AchievementsTests.Click(notification.Find("QuitButton").GetComponent<GUI_NinePath_Button>());
+		GameTest.Click(notification.Find("QuitButton").GetComponent<GUI_NinePath_Button>());
 		Assert.False(notification.gameObject.activeSelf);
 		Assert.False(File.Exists(Path.Combine(path, "profiles", second)));
 

@@ -16,8 +16,7 @@ public class ShopTests
 	// A new start of the main menu with the scene objects the shop uses, as the engine makes them from the scene.
 	static void Start(string gameType = BuildConfiguration.GameTypePaid, bool keepPurchases = false)
 	{
-		// The port is free once another run on this machine has let it go.
-		Assert.True(SpinWait.SpinUntil(() => { try { PandaServer.Start(47800); return true; } catch (HttpListenerException) { return false; } }, 60000));
+		GameTest.StartServer();
 		string data = GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(Achievements),
 			typeof(HomeThreadHelper), typeof(ShopController), typeof(GUI_ShopDialog_Souls), typeof(Dialog_Message), typeof(Fader),
 			typeof(BackButton), typeof(AsyncLoader), typeof(GoogleIABManager));
@@ -44,13 +43,6 @@ public class ShopTests
 			Thread.Sleep(1);
 		}
 		Assert.True(done());
-	}
-
-	// What a tap on the button does (the stand-in's physics hits nothing, so a pointer event cannot).
-	static void Click(GUI_NinePath_Button button)
-	{
-		var onClick = (Delegate)typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button);
-		onClick.DynamicInvoke();
 	}
 
 	static bool Sent(string statEvent)
@@ -98,7 +90,7 @@ public class ShopTests
 		Assert.Equal("1000souls", stand.product.identInternal);
 		Assert.Equal(TheGame.store.productById(stand.product.ident).formattedPrice, stand.buyButton.label);
 
-		Click(stand.buyButton);
+		GameTest.Click(stand.buyButton);
 		Await(() => Sent("payments:inappFail") && UnityEngine.Object.FindObjectOfType<Dialog_Message>() != null);
 		Assert.Equal(0, stats.Souls);
 		Assert.Empty(stats.sharedData.BuyingRegions);
@@ -110,7 +102,7 @@ public class ShopTests
 		Start();
 		GUI_ShopStand_Souls stand = OpenSoulsShop();
 		GoogleIAB.TestOnly_CompleteNextPurchase();
-		Click(stand.buyButton);
+		GameTest.Click(stand.buyButton);
 		Assert.Equal(0, stats.Souls);   // nothing before the server has verified it
 
 		Await(() => Sent("payments:revenue.inapp"));
@@ -120,7 +112,7 @@ public class ShopTests
 
 		// Consumed, so the pack can be bought again.
 		GoogleIAB.TestOnly_CompleteNextPurchase();
-		Click(stand.buyButton);
+		GameTest.Click(stand.buyButton);
 		Await(() => stats.Souls != 1000);
 		Frames.Run(10);
 		Assert.Equal(2000, stats.Souls);
@@ -132,7 +124,7 @@ public class ShopTests
 		Start();
 		GUI_ShopStand_Souls stand = OpenSoulsShop();
 		GoogleIAB.TestOnly_CompleteNextPurchaseUnsigned();
-		Click(stand.buyButton);
+		GameTest.Click(stand.buyButton);
 		Await(() => Sent("payments:inappPirates"));
 		Frames.Run(10);
 		Assert.Equal(0, stats.Souls);
@@ -147,7 +139,7 @@ public class ShopTests
 		GUI_ShopStand_Levels stand = Stands<GUI_ShopStand_Levels>(dialog.GetComponent<GUI_ShopDialog>().scrollList).Single();
 		Assert.Equal(new[] { "Desert" }, stand.product.regions);
 		GoogleIAB.TestOnly_CompleteNextPurchase();
-		Click(stand.buyButton);
+		GameTest.Click(stand.buyButton);
 		Await(() => TheGame.instance.RegionIsUnlock("Desert"));
 		Frames.Run(10);
 		Assert.Equal(0, stats.Souls);   // the stand's souls are its price in souls, not a gift
@@ -175,7 +167,7 @@ public class ShopTests
 		GUI_NinePath_Button soulsButton = stand.transform.FindChild("BuyButtonSouls").GetComponent<GUI_NinePath_Button>();
 		Assert.True(soulsButton.buttonEnable);
 
-		Click(soulsButton);
+		GameTest.Click(soulsButton);
 		Assert.Equal(500, stats.Souls);
 		Assert.True(stats.containValueInList(StatisticsController.Lists.RegionsOpened, "Desert"));
 		Assert.True(TheGame.instance.RegionIsUnlock("Desert"));

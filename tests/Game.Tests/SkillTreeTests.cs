@@ -42,13 +42,6 @@ public class SkillTreeTests
 			Symbol(ident).transform.Find("Button").GetComponent<UIButton>().SimulateClick();
 	}
 
-	// A nine-path button hears its taps through a raycast, which the engine stand-in has not: the tap raises its onClick.
-	static void Tap(GUI_NinePath_Button button)
-	{
-		var click = (Delegate)typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button);
-		click.DynamicInvoke();
-	}
-
 	[Fact]
 	public void BuyingSkillsSpendsSoulsRaisesLevelsAndValuesAndIsSaved()
 	{
@@ -111,9 +104,9 @@ public class SkillTreeTests
 		var stat = OpenTree(0, 0, "guntower_damage", "guntower_damage", "guntower_damage", "guntower_speed");
 		var dialog = GUI_SKTDialog.instance.transform;
 
-		Tap(dialog.Find("GUI").Find("ResetButton").GetComponent<GUI_NinePath_Button>());
+		GameTest.Click(dialog.Find("GUI").Find("ResetButton").GetComponent<GUI_NinePath_Button>());
 		Frames.Run(1);
-		Tap(dialog.Find("GUI").Find("Menu_SkillResetNotification").Find("ResetButton").GetComponent<GUI_NinePath_Button>());
+		GameTest.Click(dialog.Find("GUI").Find("Menu_SkillResetNotification").Find("ResetButton").GetComponent<GUI_NinePath_Button>());
 
 		Assert.Equal(5, stat.Souls);
 		Assert.False(dialog.Find("GUI").Find("ResetButton").gameObject.activeSelf);

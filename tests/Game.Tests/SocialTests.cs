@@ -17,7 +17,7 @@ public class SocialTests
 		GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(HomeThreadHelper),
 			typeof(Stat), typeof(VALRORIOSocial), typeof(FacebookManager), typeof(GPGManager), typeof(GUI_LeaderboardDialog), typeof(Dialog_Message),
 			typeof(AsyncLoader), typeof(BackButton));
-		if (serverUp) StartServer(); else PandaServer.Stop();
+		if (serverUp) GameTest.StartServer(); else PandaServer.Stop();
 		GameTest.Make("HomeThreadHelper", typeof(HomeThreadHelper));
 		GameTest.Make("GameSchedulerHelper", typeof(GameSchedulerHelper));
 		GameTest.Make("GUI Camera", typeof(Camera)).tag = "GUICamera";
@@ -29,16 +29,6 @@ public class SocialTests
 		StatisticsController.instance.sharedData.facebookUserId = "fb1";
 		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Data"));
 		File.WriteAllText(Path.Combine(Application.persistentDataPath, "Data", "FacebookFriends.json"), "{\"me\":{\"id\":\"fb1\",\"name\":\"Me\"},\"friends\":[{\"id\":\"fb2\",\"name\":\"Friend\"}]}");
-	}
-
-	// Other test runs on this machine may hold the server's port for a while.
-	static void StartServer()
-	{
-		// The game's HTTP calls block pool threads while they wait for an answer: enough threads that they do not queue.
-		ThreadPool.SetMinThreads(32, 32);
-		for (var until = DateTime.Now.AddSeconds(60); ; Thread.Sleep(100))
-			try { PandaServer.Start(47800); return; }
-			catch (System.Net.HttpListenerException) when (DateTime.Now < until) { }
 	}
 
 	// Runs frames until done() or until that much time has passed on the clock (the server answers in real time).
@@ -180,7 +170,7 @@ public class SocialTests
 	// A won level (the level set-up of the level tests): one Peasant, killed.
 	static void WinLevel()
 	{
-		StartServer();
+		GameTest.StartServer();
 		GameTest.ResetStatics(typeof(Stat), typeof(GUI_LeaderboardDialog), typeof(Dialog_Message));
 		LevelScene.Open("Level_2_1", 20, null, new LevelScene.WaveSpec(1, 10, LevelScene.Peasant));
 		Assert.True(Frames.RunUntil(() => LevelScene.Enemies().Length == 1, 30));

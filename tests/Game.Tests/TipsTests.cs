@@ -58,7 +58,7 @@ public class TipsTests
 			Assert.Equal("Every:17@0,0 enemy:17@59.5,0 killed:17@119,0 brings:17@0,-17.85 gold:20@68,-17.85 Icons(Clone)@125,-17.85 Spend:17@0,-35.7 it:17@59.5,-35.7 on:17@93.5,-35.7 towers.:17@127.5,-35.7",
 				LanguageTests.Layout(tip.transform.Find("Description").gameObject));
 			Assert.True(StatisticsController.instance.containValueInList(StatisticsController.Lists.Tips, "Tip_Gold"));
-			MenuTests.Click(tip.transform.Find("TipButton"));
+			GameTest.Click(tip.transform.Find("TipButton"));
 			Assert.False(TheGame.pause);
 
 			// the first Peasant of the level: a tip icon, and its tip when tapped
@@ -67,7 +67,7 @@ public class TipsTests
 			tip = OpenedTip();
 			Assert.Equal("New enemy: Peasant", tip.transform.Find("Title").GetComponent<SpriteText>().Text);
 			Assert.Equal("Health::17@0,0 30:17@76.5,0 Armour::17@0,-17.85 none:17@76.5,-17.85", LanguageTests.Layout(tip.transform.Find("Stat").gameObject));
-			MenuTests.Click(tip.transform.Find("TipButton"));
+			GameTest.Click(tip.transform.Find("TipButton"));
 
 			Load("Level_1_2");                                      // the level again: its tip was shown
 			Frames.RunFor(3);
