@@ -137,7 +137,9 @@ public class GeneratorTests : IDisposable
 			Assert.InRange(load[1], 60, 150);
 			Assert.InRange(load[2], 60, 210);
 
-			Assert.True(Frames.RunUntil(() => Enemies().Length == 2, 62));
+			// Wave 2 starts at 90 s: until then only wave 1's units come (dressed on the loader's worker thread, which
+			// is given real time too).
+			Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(1); return Enemies().Length == 2; }, 80));
 			Assert.All(Enemies(), e => Assert.StartsWith("Peasant", e.name));
 		});
 		Assert.Empty(errors);
