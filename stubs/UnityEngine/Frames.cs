@@ -136,7 +136,7 @@ namespace UnityEngine
 			Application.ResetLevel();
 			Resources.ResetCache();
 			PlayerPrefs.Forget();
-			Input.SimulateMousePosition(Vector3.zero);
+			Input.Reset();
 		}
 
 		static void Frame()
@@ -325,8 +325,7 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float t)
 		{
-			if (!inFrame && t <= 0) DestroyNow(obj);
-			else destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+			destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 		static void RunDestroys()
 		{

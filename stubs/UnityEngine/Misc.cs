@@ -281,8 +281,15 @@ namespace UnityEngine
 	public sealed class Input
 	{
 		static Vector3 mouse;
-		/// <summary>Stand-in only: puts the mouse at that screen point (pixels); Frames.Reset puts it back at 0.</summary>
+		static int pressFrame = -1, keyFrame = -1;
+		static KeyCode key;
+		/// <summary>Stand-in only: puts the mouse at that screen point (pixels); Frames.Reset puts it back at 0 and releases everything.</summary>
 		public static void SimulateMousePosition(Vector3 position) { mouse = position; }
+		/// <summary>Stand-in only: the left button goes down where the mouse is on the next frame and up on the one after.</summary>
+		public static void SimulateMouseButtonPress() { pressFrame = Time.frameCount + 1; }
+		/// <summary>Stand-in only: that key goes down on the next frame.</summary>
+		public static void SimulateKeyDown(KeyCode code) { key = code; keyFrame = Time.frameCount + 1; }
+		internal static void Reset() { mouse = Vector3.zero; pressFrame = keyFrame = -1; }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
@@ -291,11 +298,11 @@ namespace UnityEngine
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 		public static bool anyKey { get { return false; } }
 		public static bool anyKeyDown { get { return false; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetMouseButton(int button) { return GetMouseButtonDown(button); }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == pressFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == pressFrame + 1; }
+		public static bool GetKey(KeyCode code) { return GetKeyDown(code); }
+		public static bool GetKeyDown(KeyCode code) { return code == key && Time.frameCount == keyFrame; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetButton(string buttonName) { return false; }
