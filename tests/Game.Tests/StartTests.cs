@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -59,5 +60,36 @@ public class StartTests
 		});
 		Assert.Equal(TheGame.MainMenuName, TheGame.sceneToLoad);
 		Assert.Equal(new[] { "SceneLoader", "MainMenu" }, scenes);
+	}
+
+	// A build with the "limittime" flag, past its date: LoadLevel shows the expiry message instead of changing the scene,
+	// and its quit button closes it.
+	[Fact]
+	public void LoadLevelPastTheTimeLimitShowsTheExpiryMessageAndTheSceneStays()
+	{
+		var scenes = Scenes(() =>
+		{
+			// The build's flags resource, in a resources folder of its own: Flags reads it once, on first use.
+			var res = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(res);
+			File.WriteAllText(Path.Combine(res, "flags"), "limittime");
+			Environment.SetEnvironmentVariable("GAME_RESOURCES_PATH", res);
+			try { GameTest.ResetStatics(typeof(Flags)); Assert.True(Flags.instance.checkFlag(Flags.GameFlags.limittime)); }
+			finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_PATH", null); }
+
+			try
+			{
+				TheGame.LoadLevel(TheGame.MainMenuName);
+				Frames.RunFor(2);
+				var dialog = GameObject.Find(GameHasExpired.DialogName);
+				Assert.NotNull(dialog.GetComponent<GameHasExpired>());
+				GameTest.Click(dialog.transform.Find("QuitButton"));
+				Frames.Run(1);
+				Assert.Null(GameObject.Find(GameHasExpired.DialogName));
+			}
+			finally { GameTest.ResetStatics(typeof(Flags)); }
+		});
+		Assert.Empty(scenes);
+		Assert.Null(TheGame.sceneToLoad);
 	}
 }
