@@ -107,6 +107,27 @@ public class GeneratorTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	[Fact]
+	public void IntroWindowOpensOnTheMapAndItsWatchButtonPlaysTheMovie()
+	{
+		var errors = Errors(() =>
+		{
+			var menu = MainMenu();
+			Frames.Run(2);
+			menu.VideoIntro();
+			var window = menu.missionDialogIntro;
+			Assert.True(window.isShowed);
+			Frames.Run(1);
+
+			bool played = false;
+			VideoPlayer.instance.onPlayEnd += () => played = true;
+			GameTest.Click(window.transform.Find("WatchButton"));
+			Assert.False(window.isShowed);
+			Assert.True(Frames.RunUntil(() => played, 2));
+		});
+		Assert.Empty(errors);
+	}
+
 	static readonly Dictionary<string, int> weights = new Dictionary<string, int> { { "Peasant", 30 }, { "Berserker", 90 } };
 
 	[Fact]
