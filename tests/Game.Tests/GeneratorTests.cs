@@ -166,6 +166,37 @@ public class GeneratorTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	// The briefing offers Veteran on any level with a star in Normal: on Level_1_4 its five waves come from the
+	// level's files, on the level's spawn point, and are played out.
+	[Fact]
+	public void Mode1OnAnotherLevelPlaysItsGeneratedWaves()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_1_4", 100, null, new WaveSpec(5, 10, Peasant));
+			GameSettings.modeSettings = TheGame.gameModeSettings[1];
+			Load("Level_1_4");
+			var manager = WavesManager.instance;
+			Assert.Equal(150, GameSettings.instance.money);
+			Assert.Equal(5, manager.waves.Length);
+			var spawn = GameObject.Find("SpawnPoint_1").GetComponent<SpawnPoint>();
+			Assert.All(manager.waves.SelectMany(w => w.divisions), d => Assert.Equal(spawn, d.spawnPoint));
+
+			// The player calls each wave with the spawn point's wave button, which shows once the wave before has sent
+			// all its units (dressed on the loader's worker thread, given real time too).
+			var button = GameObject.Find("GUI_Startwave").transform.Find("Startwave_Button(Clone)_SpawnPoint_1");
+			for (int i = 0; i < 5; i++)
+			{
+				Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(1); return button.gameObject.activeSelf; }, 60));
+				button.GetComponentInChildren<UIButton>().SimulateClick();
+			}
+			Assert.Equal(WavesManager.StateType.NoMoreWaves, manager.State);
+			Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(1); return manager.waves[4].leftWaveUnits == 0; }, 60));
+			Assert.NotEmpty(Enemies());
+		});
+		Assert.Empty(errors);
+	}
+
 	// The generator writes each social group's weight as an expression with its relation (0.5) and has the
 	// Evaluator read it back: a culture that writes a decimal comma must not break it.
 	[Fact]
