@@ -265,6 +265,10 @@ public class VALRORIOSocial
     private static void onFacebookSessionOpenError(Prime31.P31Error error)
     {
         Debug.Log("FB login error: " + error.message);
+        // The failed attempt is no longer pending, so the next login marks a new one instead of
+        // counting as logged in.
+        StatisticsController.instance.sharedData.isFBTryLogin = false;
+        StatisticsController.instance.saveStorage();
         if(onLoginError != null)
         {
             onLoginError();

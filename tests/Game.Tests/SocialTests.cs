@@ -142,14 +142,16 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void FacebookLoginAttemptLeavesThePlayerLoggedOut()
+	public void TwoFailedFacebookLoginsLeaveThePlayerLoggedOut()
 	{
 		StartGame();
 		VALRORIOSocial.init();
-		bool failed = false;
-		VALRORIOSocial.onLoginError += () => failed = true;
-		MainMenu().onFacebookGroup();
-		Assert.True(failed);
+		int failed = 0;
+		VALRORIOSocial.onLoginError += () => failed++;
+		var menu = MainMenu();
+		menu.onFacebookGroup();
+		menu.onFacebookGroup();
+		Assert.Equal(2, failed);
 		Assert.False(VALRORIOSocial.isLogin());
 		PandaServer.Stop();
 	}
