@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -47,9 +46,9 @@ public class AchievementsTests
 		var window = GameObject.Find("AchievementWindow(Clone)");
 		var title = window.transform.Find("Title").GetComponent<SpriteText>();
 		var souls = window.transform.Find("SoulsCount").GetComponent<SpriteText>();
-		RunUntil(() => title.Text == "[Kill100Enemies/Name]");
+		RunUntil(() => title.Text == "Hunter");
 		Assert.Equal("2", souls.Text);
-		RunUntil(() => title.Text == "[Kill1000Enemies/Name]");
+		RunUntil(() => title.Text == "Slayer");
 		Assert.Equal("5", souls.Text);
 	}
 
@@ -103,12 +102,11 @@ public class AchievementsTests
 		var stats = NewGame();
 		stats.addOtherCounter(StatisticsController.Counters.EnemyDie, 37);
 		stats.addOtherCounter(StatisticsController.Counters.TimeSpendCommon, 3725);
-		Achievements.instance.completeAchieve("WinWithoutTowers");
-		// The language table's rows for these statistics.
-		var local = (System.Collections.Generic.Dictionary<string, string>)typeof(Localization)
-			.GetField("localDict", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TheGame.localization);
-		local["[Stat/EnemyDie_Data]"] = "<stat name=\"EnemyDie\"/>";
-		local["[Stat/Time_Data]"] = "<stat name=\"spentTime\"/>";
+		stats.addOtherCounter(StatisticsController.Counters.GoldGainFromMonster, 40);
+		stats.addOtherCounter(StatisticsController.Counters.GoldGainFromSell, 15);
+		foreach (var enemy in new[] { "Peasant", "Peasant", "Berserker" })
+			stats.addMonsterKill(enemy);
+		Achievements.instance.completeAchieve("WinWithoutTowers");          // 5 souls
 
 		// The page as the main menu holds it: tabs, the achievements list and the statistics rows.
 		var page = new GameObject("StatObjs");
@@ -127,8 +125,8 @@ public class AchievementsTests
 		statPage.rowGO = Resources.Load("GUI/Statistics/StatRow") as GameObject;
 		statPage.statStrings = new[] {
 			new GUI_StatController.StatisticOutput { text = "Common", type = GUI_StatController.StatisticOutput.OutputType.Title },
-			new GUI_StatController.StatisticOutput { text = "EnemyDie" },
-			new GUI_StatController.StatisticOutput { text = "Time" } };
+			new GUI_StatController.StatisticOutput { text = "Kills" }, new GUI_StatController.StatisticOutput { text = "Gold" },
+			new GUI_StatController.StatisticOutput { text = "Time" }, new GUI_StatController.StatisticOutput { text = "Souls" } };
 		var tabs = page.AddComponent<GUI_StatAchievController>();
 		tabs.achieveWindow = achieve;
 		tabs.statWindow = stat;
@@ -139,19 +137,18 @@ public class AchievementsTests
 
 		var titles = list.GetComponentsInChildren<SpriteText>().Where(t => t.name == "Title").ToList();
 		Assert.Equal((Achievements.instance.Count + 1) / 2, list.Count);
-		var kills = titles.Single(t => t.Text == "[Kill100Enemies/Name]").transform.parent;
+		var kills = titles.Single(t => t.Text == "Hunter").transform.parent;
 		Assert.Equal("37/100", Shown(kills.Find("ProgressBar_Back")));
-		var won = titles.Single(t => t.Text == "[WinWithoutTowers/Name]").transform.parent;
+		var won = titles.Single(t => t.Text == "Bare hands").transform.parent;
 		Assert.False(won.Find("ProgressBar_Back").gameObject.activeSelf);
 
 		GameTest.Click(tabs.statisticButton.transform.Find("ActiveButton").GetComponent<GUI_NinePath_Button>());
 		Frames.Run(1);
 		Assert.False(achieve.activeSelf);
-		Assert.Equal(2, rows.Count);
-		Assert.Equal("37", Shown(rows.GetItem(1).transform.Find("LeftCollumn/Data")));
-		var time = "1 [Stat/Hours] 2 [Stat/Minutes]";
-		Assert.Equal(TheGame.localization.getLocalizedString(time).Replace(" ", ""), Shown(rows.GetItem(1).transform.Find("RightCollumn/Data")));
-		local.Remove("[Stat/EnemyDie_Data]");
-		local.Remove("[Stat/Time_Data]");
+		// The shipped table's rows: a title, then names and counters two to a row.
+		Func<int, string, string> cell = (i, column) => Shown(rows.GetItem(i).transform.Find(column));
+		var time = TheGame.localization.getLocalizedString("1 [Stat/Hours] 2 [Stat/Minutes]").Replace(" ", "");
+		Assert.Equal(new[] { "Overall", "Enemieskilled3", "Goldearned55", "Timeplayed" + time, "Soulsearned5" }, new[] { Shown(rows.GetItem(0).transform),
+			cell(1, "LeftCollumn"), cell(1, "RightCollumn"), cell(2, "LeftCollumn"), cell(2, "RightCollumn") });
 	}
 }

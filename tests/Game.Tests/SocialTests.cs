@@ -224,7 +224,7 @@ public class SocialTests
 		OnClick(victory.transform.Find("LeadersButton").gameObject).DynamicInvoke();
 		var dialog = GUI_LeaderboardDialog.instance;
 		Assert.True(Wait(() => dialog.facebookWindow.gameObject.activeSelf));
-		Assert.Equal("[Level_2_1/Title]", dialog.transform.Find("MissionName").GetComponent<SpriteText>().Text);
+		Assert.Equal("Dry Wells", dialog.transform.Find("MissionName").GetComponent<SpriteText>().Text);
 		AssertSignedOut(dialog.facebookWindow);
 
 		OnClick(dialog.googleplayButton.transform.Find("ActiveButton").gameObject).DynamicInvoke();
