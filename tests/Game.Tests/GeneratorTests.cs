@@ -89,6 +89,10 @@ public class GeneratorTests : IDisposable
 			menu.OpenBriefing(button);
 			var window = menu.missionDialog;
 			Assert.True(window.isShowed);
+			// The level's title, and its description wrapped at the briefing's width (250).
+			Assert.Equal("Dry Wells", window.transform.Find("Title").GetComponent<SpriteText>().Text);
+			Assert.Equal("The:17@0,0 desert:17@42.5,0 tribes:17@110.5,0 march:17@178.5,0 on:17@0,-17.85 the:17@34,-17.85 wells.:17@76.5,-17.85 "
+				+ "Hold:17@144.5,-17.85 them:17@195.5,-17.85 back.:17@0,-35.7", LanguageTests.Layout(window.transform.Find("Description").gameObject));
 			// Weights against the heaviest mode of all levels (6000) on a scale of 24: the level's own difficulty 300
 			// gives 1.2 (easy), mode 1's waves 420 give 1.68 (hard); mode 2 waits for a star in mode 1, Hardcore for
 			// one on Level_1_3.

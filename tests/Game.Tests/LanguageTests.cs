@@ -71,6 +71,25 @@ public class LanguageTests
 		finally { Environment.SetEnvironmentVariable("GAME_RESOURCES_PATH", null); }
 	}
 
+	// The title screen's back key (GUI_MainScene.Exit) asks before quitting: the question's body in the device's
+	// language (English last, as the next tests read it).
+	[Fact]
+	public void QuitQuestionIsLaidOutInBothShippedLanguages()
+	{
+		foreach (var lang in new[] { "ru-RU", "en-GB" })
+		{
+			var menu = MenuTests.Menu();
+			GameTest.ResetStatics(typeof(Dialog_Message));
+			using (new Culture(lang))
+				TheGame.localization = new Localization();               // as a start in that language reads it
+			menu.Exit();
+			Dialog_Message dialog = null;
+			MenuTests.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<Dialog_Message>()) != null);
+			Assert.Equal(lang == "ru-RU" ? "Выйти:17@0,0 из:17@59.5,0 игры?:17@93.5,0" : "Quit:17@0,0 the:17@51,0 game?:17@93.5,0",
+				Layout(dialog.transform.Find("Description").gameObject));
+		}
+	}
+
 	[Fact]
 	public void TowerHintIsLaidOutIntoLines()
 	{

@@ -220,6 +220,9 @@ public class SocialTests
 		Menu_Victory victory = null;
 		Assert.True(Wait(() => (victory = UnityEngine.Object.FindObjectOfType<Menu_Victory>()) != null && OnClick(victory.transform.Find("LeadersButton").gameObject) != null));
 		Assert.True(Wait(() => !victory.twistingSouls.activeSelf));
+		// Signed out of every leaderboard, the leader line gives the player's stars on the level (3 of its 15).
+		Assert.Equal("Your:17@0,0 stars:17@51,0 on:17@110.5,0 this:17@144.5,0 mission::17@195.5,0 3/15:17@280.5,0",
+			LanguageTests.Layout(victory.leaderLabel.gameObject));
 
 		OnClick(victory.transform.Find("LeadersButton").gameObject).DynamicInvoke();
 		var dialog = GUI_LeaderboardDialog.instance;

@@ -147,7 +147,8 @@ public class TowersTests : IDisposable
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, Scene, new WaveSpec(60, 0, Peasant));
+			using (new LanguageTests.Culture("en-US"))
+				Open("Level_2_1", 20, Scene, new WaveSpec(60, 0, Peasant));
 			Frames.RunFor(1.5f);
 			Assert.Equal(100, settings.money);
 			Tap(Spot);
@@ -171,6 +172,10 @@ public class TowersTests : IDisposable
 			Tap(Spot);
 			Click(SellButton());
 			Assert.Equal(20, settings.money);
+			Frames.Run(1);                                               // the last hint's lines go at the frame's end
+			var hint = UnityEngine.Object.FindObjectOfType<GUI_TowerHintParser>().transform;
+			Assert.Equal("Marksmen", hint.Find("Tower_Name").GetComponent<SpriteText>().Text);
+			Assert.Equal("Sell:17@0,0 for:17@51,0 55:17@93.5,0", LanguageTests.Layout(hint.Find("Text").gameObject));
 			Click(SellButton());
 			Assert.Equal(20 + 55, settings.money);                       // 110 x 0.5
 			Frames.RunFor(1.6f);
