@@ -86,21 +86,21 @@ public class TowersTests : IDisposable
 		Camera.main.gameObject.AddComponent<ColorCorrectionCurves>();
 	}
 
-	static void Box(GameObject go, Vector3 position, Vector3 size)
+	internal static void Box(GameObject go, Vector3 position, Vector3 size)
 	{
 		go.transform.position = position;
 		go.AddComponent<BoxCollider>().size = size;
 	}
 
 	// A tap on the map at that point, as the player's finger makes it.
-	static void Tap(Vector3 point)
+	internal static void Tap(Vector3 point)
 	{
 		Input.SimulateMousePosition(Camera.main.WorldToScreenPoint(point));
 		UIManager.instance.SimulatePointer(POINTER_INFO.INPUT_EVENT.TAP, null);
 		Frames.RunFor(0.6f);                                             // the menu grows to full size
 	}
 
-	static GUI_Build_Landmark_MenuButton[] Buttons()
+	internal static GUI_Build_Landmark_MenuButton[] Buttons()
 	{
 		return GUI_BuildMenu.instance.getButtons().Select(b => b.GetComponent<GUI_Build_Landmark_MenuButton>()).ToArray();
 	}
@@ -121,13 +121,13 @@ public class TowersTests : IDisposable
 	}
 
 	// The finger over that GUI object, as the GUI camera sees it.
-	static void Over(Transform target)
+	internal static void Over(Transform target)
 	{
 		Input.SimulateMousePosition(GameObject.FindGameObjectWithTag("GUICamera").camera.WorldToScreenPoint(target.position));
 	}
 
 	// A tap on a button: on its visible face.
-	static void Click(Component button)
+	internal static void Click(Component button)
 	{
 		Over(button.transform);
 		button.GetComponentInChildren<UIButton>().SimulateClick();
@@ -226,7 +226,7 @@ public class TowersTests : IDisposable
 		Assert.Equal(42, settings.money);                                // 70 x 0.6
 	}
 
-	static UIButton AbilityButton(string ability)
+	internal static UIButton AbilityButton(string ability)
 	{
 		return GameObject.Find("Abilities").transform.Find(ability).GetComponent<Ability>().uiButton.GetComponent<UIButton>();
 	}

@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static LevelScene;
+using static TowersTests;
+
+// Issue 21: effects on enemies, Hellboy's blows, a unit that changes side, abilities aimed by a tap on the map.
+public class UnitsTests : IDisposable
+{
+	public void Dispose() { Close(); }
+
+	static readonly Vector3 Mark = new Vector3(40, 0, -60);
+
+	static Landmark landmark { get { return (Landmark)UnityEngine.Object.FindObjectOfType(typeof(Landmark)); } }
+
+	static void RunUntil(Func<bool> done, float seconds = 10)
+	{
+		Assert.True(Frames.RunUntil(done, seconds));
+	}
+
+	// The level's landmark on its spot beside the path, with its sprite and abilities.
+	static GameObject MakeLandmark(Type type, float cooldown, params GameObject[] abilities)
+	{
+		return Make(type.Name, go =>
+		{
+			go.layer = LayerMask.NameToLayer("Landmark");
+			Box(go, Mark, new Vector3(40, 10, 40));
+			go.GetComponent<PackedSprite>().animations = new[] { new UVAnimation { name = "Idle", frameCount = 8, framerate = 20, loopCycles = -1 } };
+			foreach (var ability in abilities)
+				ability.transform.parent = go.transform;
+			go.GetComponent<Landmark>().cooldown = cooldown;
+			go.GetComponent<Landmark>().abilitiesList = abilities;
+		}, type, typeof(PackedSprite));
+	}
+
+	// The altar of Level_1_4 with its gong: enemies within 50 of the path's corner stunned for 5 s, for 50 gold.
+	static void Altar()
+	{
+		var stun = Make("LM_Stun", go =>
+		{
+			var ability = go.GetComponent<LM_Stun>();
+			ability.stunPosition = new GameObject("StunPosition").transform;
+			ability.stunPosition.position = new Vector3(20, 0, 0);
+			ability.stunDuration = 5;
+			ability.stunRadius = 50;
+			ability.landmarkAbilityCost = 50;
+		}, typeof(LM_Stun));
+		MakeLandmark(typeof(Landmark_Highlands_1_4), 20, stun);
+	}
+
+	// Both enemies near the gong stop where they stand for the 5 s of the stun and walk on after; the altar casts
+	// for those 5 s and then cools down for its 20 s.
+	[Fact]
+	public void StunHoldsTheEnemiesForItsTimeAndTheAltarCoolsDownAfter()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Altar, new WaveSpec(1, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 2);
+			Frames.RunFor(0.5f);
+			Tap(Mark);
+			Click(Buttons().Single());
+			Click(Buttons().Single());
+			Assert.Equal(Landmark.State.Casting, landmark.state);
+			var enemies = Enemies();
+			var at = enemies.Select(e => e.transform.position).ToArray();
+			Frames.RunFor(4.8f);
+			Assert.Equal(at, enemies.Select(e => e.transform.position));
+			Assert.All(enemies, e => Assert.True(e.isParalyze));
+			Assert.Equal(Landmark.State.Casting, landmark.state);
+			Frames.RunFor(0.5f);
+			Assert.All(enemies, e => Assert.False(e.isParalyze));
+			Assert.Equal(Landmark.State.Cooling, landmark.state);
+			Frames.RunFor(1);
+			Assert.All(enemies.Zip(at, (e, p) => e.transform.position.x - p.x), moved => Assert.InRange(moved, 20, 30));
+			Frames.RunFor(18.5f);
+			Assert.Equal(Landmark.State.Cooling, landmark.state);
+			Frames.RunFor(0.5f);
+			Assert.Equal(Landmark.State.Ready, landmark.state);
+			Assert.Equal(1, StatisticsController.instance.getCounterValue(StatisticsController.Counters.CastStun));
+		});
+		Assert.Empty(errors);
+	}
+}
