@@ -318,7 +318,7 @@ public class HumanBase : MonoBehaviour, IUnitsCommunication
 		{
 			// The first assignment only sets the tag. The change hooks run only when an already
 			// assigned side actually flips.
-			bool setupComplete = isAllied_ == null;
+			bool setupComplete = isAllied_ != null;
 			if (isAllied_ != null && isAllied_.Value == value)
 				return;
 			if (setupComplete)

@@ -23,7 +23,7 @@ public class TowersTests : IDisposable
 
 	// The level's own objects for these jobs: all gun towers on offer, a build spot beside the path, the road under
 	// the path, the lightning ability, and the level's landmark with its fire wall.
-	static void Scene()
+	internal static void Scene()
 	{
 		GameObject.Find("Settings").GetComponent<GameSettings>().roadLayer = LayerMask.GetMask("Road");
 		GameObject.Find("Settings").GetComponent<GameSettings>().availableTowers =

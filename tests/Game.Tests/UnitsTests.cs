@@ -82,4 +82,27 @@ public class UnitsTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	// Hellboy summoned beside a Berserker: his birth hit leaves it 43 of 80 (50 less its quarter of physical
+	// resistance); then he holds it where it stands and his blows kill it there.
+	[Fact]
+	public void HellboyKillsTheEnemyHeHolds()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Scene, new WaveSpec(1, 0, Berserker), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			Frames.RunFor(0.4f);
+			Click(AbilityButton("Hellboy"));
+			Tap(enemy.transform.position + new Vector3(5, 0, 0));
+			Assert.Equal(43, enemy.health);
+			var at = enemy.transform.position;
+			RunUntil(() => enemy.health == 0, 8);
+			Assert.InRange(enemy.transform.position.x - at.x, 0, 10);
+			Assert.Equal(1, StatisticsController.instance.getCounterValue(StatisticsController.Counters.EnemyDie));
+			Assert.Equal(20, GameSettings.instance.health);
+		});
+		Assert.Empty(errors);
+	}
 }
