@@ -34,6 +34,24 @@ public class UnitsTests : IDisposable
 		}, type, typeof(PackedSprite));
 	}
 
+	// The level's scene of the towers' tests (road, lightning, Hellboy) with one more ability on the HUD.
+	static Action WithAbility<T>(Action<T> setup = null) where T : Ability
+	{
+		return () =>
+		{
+			Scene();
+			var abilities = GameObject.Find("Abilities").GetComponent<Abilities>();
+			var ability = Make(typeof(T).Name, go =>
+			{
+				go.transform.parent = abilities.transform;
+				go.GetComponent<T>().uiButton = (GameObject)Resources.Load("GUI/Abilities/AbilityButton");
+				if (setup != null)
+					setup(go.GetComponent<T>());
+			}, typeof(T));
+			abilities.abilitiesList = abilities.abilitiesList.Concat(new[] { ability }).ToArray();
+		};
+	}
+
 	// The altar of Level_1_4 with its gong: enemies within 50 of the path's corner stunned for 5 s, for 50 gold.
 	static void Altar()
 	{
@@ -102,6 +120,32 @@ public class UnitsTests : IDisposable
 			Assert.InRange(enemy.transform.position.x - at.x, 0, 10);
 			Assert.Equal(1, StatisticsController.instance.getCounterValue(StatisticsController.Counters.EnemyDie));
 			Assert.Equal(20, GameSettings.instance.health);
+		});
+		Assert.Empty(errors);
+	}
+
+	// The ability turns the enemy under the tap allied for 5 s: it stops where it was and waits; then it turns back
+	// and marches on to the exit.
+	[Fact]
+	public void ConvertedEnemyStopsWhileAlliedAndMarchesOnWhenItTurnsBack()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, WithAbility<ConvertToAllied>(), new WaveSpec(1, 0, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			Frames.RunFor(1);
+			Click(AbilityButton("ConvertToAllied"));
+			Tap(enemy.transform.position);
+			Assert.True(enemy.isAllied);
+			Assert.Equal(HumanBase.UnitState.WaitingForOpponent, enemy.State);
+			var at = enemy.transform.position;
+			Frames.RunFor(4);
+			Assert.Equal(at, enemy.transform.position);
+			Assert.Equal(20, GameSettings.instance.health);
+			RunUntil(() => !enemy.isAllied, 1);
+			Assert.Equal(HumanBase.UnitState.Run, enemy.State);
+			RunUntil(() => GameSettings.instance.health == 19, 5);
 		});
 		Assert.Empty(errors);
 	}
