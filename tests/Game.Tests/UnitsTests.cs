@@ -149,4 +149,34 @@ public class UnitsTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	// The teleport cast at the exit takes the first enemy that walks within its reach (30 across, 21 up the screen)
+	// around the path's corner, fades it out for 0.5 s and puts it 30 back along its path, on the first leg, where it
+	// walks on; with its one enemy taken the zone is gone.
+	[Fact]
+	public void TeleportThrowsAnEnemyBackAlongItsPath()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, WithAbility<TeleportAbility>(a =>
+			{
+				a.teleportObject = (GameObject)Resources.Load("Objects/Abilities/Teleport");
+				a.teleportDistance = 30;
+				a.abilityCooldown = 20;
+			}), new WaveSpec(1, 0, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			Click(AbilityButton("TeleportAbility"));
+			Tap(Path[2]);
+			RunUntil(() => StatisticsController.instance.getCounterValue(StatisticsController.Counters.Teleport) == 1);
+			Assert.InRange(enemy.transform.position.x, 70, 73);
+			RunUntil(() => enemy.transform.position.x < 70, 1);
+			Assert.InRange(enemy.transform.position.x, 50, 55);
+			Assert.InRange(enemy.transform.position.z, 0, 1);
+			Frames.RunFor(1);
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(Teleport)));
+			RunUntil(() => GameSettings.instance.health == 19);
+		});
+		Assert.Empty(errors);
+	}
 }
