@@ -47,6 +47,7 @@ static class LevelScene
 		typeof(Abilities), typeof(GUI_TipsPanel), typeof(GUI_BuildMenu), typeof(Tips), typeof(AsyncLoader),
 		typeof(TimewrapEffect), typeof(AudioManager), typeof(Fader), typeof(TimeTracking), typeof(ProfileWatcher),
 		typeof(BackButton), typeof(HomeThreadHelper),
+		typeof(NavigationSystem), typeof(ArtilleryTower),
 	};
 
 	// While a level test runs, each level scene loaded gets its objects and the SceneLoader scene its script.

@@ -19,6 +19,14 @@ public class UnitsTests : IDisposable
 		Assert.True(Frames.RunUntil(done, seconds));
 	}
 
+	// A tap on the road, as the player's finger makes it on the map: the button goes down there on the next frame.
+	static void MapTap(Vector3 point)
+	{
+		Input.SimulateMousePosition(Camera.main.WorldToScreenPoint(point));
+		Input.SimulateMouseButtonPress();
+		Frames.Run(2);
+	}
+
 	// The level's landmark on its spot beside the path, with its sprite and abilities.
 	static GameObject MakeLandmark(Type type, float cooldown, params GameObject[] abilities)
 	{
@@ -52,7 +60,8 @@ public class UnitsTests : IDisposable
 		};
 	}
 
-	// The altar of Level_1_4 with its gong: enemies within 50 of the path's corner stunned for 5 s, for 50 gold.
+	// The altar of Level_1_4 with its gong: enemies within 50 of a spot on the path's first leg stunned for 5 s, for
+	// 50 gold.
 	static void Altar()
 	{
 		var stun = Make("LM_Stun", go =>
@@ -65,6 +74,23 @@ public class UnitsTests : IDisposable
 			ability.landmarkAbilityCost = 50;
 		}, typeof(LM_Stun));
 		MakeLandmark(typeof(Landmark_Highlands_1_4), 20, stun);
+	}
+
+	// The catapult landmark of Level_3_3: its side artillery tower aims at a spot of the road off the path until a cast
+	// of 50 gold turns its next three shots, a second apart, on the spot the player taps.
+	static void Catapult()
+	{
+		GameObject.Find("Settings").GetComponent<GameSettings>().roadLayer = LayerMask.GetMask("Road");
+		Make("Road", go => { go.layer = LayerMask.NameToLayer("Road"); Box(go, new Vector3(40, -0.5f, 10), new Vector3(120, 1, 40)); });
+		var catapult = Make("LM_Catapult", go =>
+		{
+			go.GetComponent<LM_Catapult>().getMenu = true;
+			go.GetComponent<LM_Catapult>().landmarkAbilityCost = 50;
+		}, typeof(LM_Catapult));
+		var landmark = MakeLandmark(typeof(Landmark_Frostland_3_3), 20, catapult).GetComponent<Landmark_Frostland_3_3>();
+		landmark.towerGO = (GameObject)Resources.Load("Objects/Towers/ArtilleryTower/ArtilleryTower");
+		landmark.defaultFirePosition = new GameObject("DefaultFirePosition").transform;
+		landmark.defaultFirePosition.position = new Vector3(-15, 0, 25);
 	}
 
 	// Both enemies near the gong stop where they stand for the 5 s of the stun and walk on after; the altar casts
@@ -176,6 +202,32 @@ public class UnitsTests : IDisposable
 			Frames.RunFor(1);
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(Teleport)));
 			RunUntil(() => GameSettings.instance.health == 19);
+		});
+		Assert.Empty(errors);
+	}
+
+	// The catapult picked in the landmark's menu waits for a tap on the map; its three shells then fall where the tap
+	// was: the first kills the enemy there, not the one 20 behind, which walks into the second.
+	[Fact]
+	public void CatapultShellsFallWhereTheMapWasTapped()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Catapult, new WaveSpec(1, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 2);
+			var enemies = Enemies().OrderByDescending(e => e.transform.position.x).ToArray();
+			Tap(Mark);
+			Click(Buttons().Single());
+			Click(Buttons().Single());
+			Assert.Equal(100, GameSettings.instance.money);
+			var spot = enemies[0].transform.position + new Vector3(4, 0, 0);
+			MapTap(spot);
+			Assert.Equal(50, GameSettings.instance.money);
+			RunUntil(() => enemies[0].health == 0, 0.5f);
+			Assert.InRange(enemies[0].transform.position.x - spot.x, -5, 5);
+			Assert.Equal(30, enemies[1].health);
+			RunUntil(() => enemies[1].health == 0, 1.5f);
+			Assert.InRange(enemies[1].transform.position.x - spot.x, -10, 10);
 		});
 		Assert.Empty(errors);
 	}
