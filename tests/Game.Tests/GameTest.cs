@@ -46,11 +46,14 @@ static class GameTest
 		return go;
 	}
 
-	// A tap on a nine-patch button: its onClick, as the kit raises it for a tap on the button's collider.
+	// A tap on a nine-patch button: its onClick, as the kit raises it for a tap on the button's collider, unless
+	// the button is disabled.
 	public static void Click(Component button)
 	{
-		var onClick = typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic);
-		((Delegate)onClick.GetValue(button.GetComponent<GUI_NinePath_Button>())).DynamicInvoke();
+		var nine = button.GetComponent<GUI_NinePath_Button>();
+		var onClick = (Delegate)typeof(GUI_NinePath_Button).GetField("onClick", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(nine);
+		if (nine.buttonEnable && onClick != null)
+			onClick.DynamicInvoke();
 	}
 
 	// The game server's stand-in on the port the shipped configuration names (another test run on this machine

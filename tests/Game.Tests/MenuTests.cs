@@ -9,33 +9,77 @@ using Xunit;
 // The main menu's settings, library and credits.
 public class MenuTests
 {
-	// A fresh start (in English) in the main menu scene with the objects these jobs look up: the package archive
-	// textures load from (empty), the loader and main-thread helper, the GUI camera, the music, and "Common" with
-	// GUI_MainScene, whose Start (the whole menu: map, skill tree, leaderboards, profiles) is not run here.
-	internal static GUI_MainScene Menu()
+	// A fresh start (in English) in the main menu scene with the objects its jobs look up: the package archive
+	// textures load from (empty), the loader and main-thread helper, the cameras, the music, the social buttons,
+	// the map ("MapObjs") with the buttons and panels its controller moves, the other screens hidden, and "Common"
+	// with GUI_MainScene, whose Start builds the menu and shows the title screen.
+	internal static GUI_MainScene Menu(bool sameData = false)
 	{
-		string data;
+		var statics = new[] { typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(AudioManager),
+			typeof(BackButton), typeof(AsyncLoader), typeof(HomeThreadHelper), typeof(GUI_MainScene), typeof(PoolsAggregator),
+			typeof(Fader), typeof(GameSettings), typeof(GUI_MainMapController), typeof(GUI_SKTDialog), typeof(SkTBook),
+			typeof(SkTSymbol), typeof(SkillTreeController), typeof(GUI_LeaderboardDialog), typeof(Dialog_Message), typeof(VideoPlayer),
+			typeof(Achievements), typeof(RecommendationSkillChecker), typeof(ShopController), typeof(GUI_ShopDialog_Souls),
+			typeof(GoogleIABManager) };
 		using (new LanguageTests.Culture("en-US"))
-			data = GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(AudioManager),
-				typeof(BackButton), typeof(AsyncLoader), typeof(HomeThreadHelper), typeof(GUI_MainScene), typeof(PoolsAggregator),
-				typeof(Fader), typeof(GameSettings));
-		var apk = System.IO.Path.Combine(data, "game.apk");
-		ZipFile.Open(apk, ZipArchiveMode.Create).Dispose();
-		Environment.SetEnvironmentVariable("GAME_APP_DATA_PATH", apk);
+			if (sameData)                                // a new start on the same data folder
+			{
+				Frames.Reset();
+				GameTest.ResetStatics(statics);
+			}
+			else
+			{
+				var apk = System.IO.Path.Combine(GameTest.Restart(statics), "game.apk");
+				ZipFile.Open(apk, ZipArchiveMode.Create).Dispose();
+				Environment.SetEnvironmentVariable("GAME_APP_DATA_PATH", apk);
+			}
 		Application.LoadLevel("MainMenu");
 		GameTest.Make("HomeThreadHelper", typeof(HomeThreadHelper));
 		GameTest.Make("AsyncLoader", typeof(AsyncLoader), typeof(ExecutionManager));
 		GameTest.Make("GUI_Camera", typeof(Camera)).tag = "GUICamera";
+		GameTest.Make("Main Camera", typeof(Camera), typeof(Zoom), typeof(InputController)).tag = "MainCamera";
 		GameTest.Make("Music", typeof(AudioSource));
-		var menu = GameTest.Make("Common", typeof(GUI_MainScene)).GetComponent<GUI_MainScene>();
-		menu.enabled = false;
-		// The screens it switches between, hidden but the map (a test fills in the one it opens).
-		menu.mapObjs = GameTest.Make("MapObjs");
+		foreach (var name in new[] { "SocialGC", "SociaGPGS", "SociaGPGSAchieve", "SociaAGC" })
+			GameTest.Make(name);
+		var map = Hidden("MapObjs");
+		var controller = map.AddComponent<GUI_MainMapController>();
+		controller.iconMaterial = new Material((Shader)null);
+		controller.hellMaterial = new Material((Shader)null);
+		Loader(map, "Map");
+		map.SetActive(true);
+		var gui = Child(map, "GUI");
+		foreach (var name in new[] { "ButtonLibrary", "ButtonProgress", "ButtonUpgrade", "ButtonLeaders", "ButtonPrev", "ButtonOpt", "ButtonShop" })
+			Child(gui, name);
+		Child(gui, "Panel", typeof(StarsAndSoulsPanel));                 // the stars and souls, with the add-souls button
+		var title = Child(map, "GUI_MainScene");
+		Child(title, "PlayButton");
+		Child(title, "Credits", typeof(GUI_NinePath_Button));
+		var social = Child(title, "Social");
+		Child(social, "SocialFB");
+		Child(social, "SocialTwitter", typeof(ScreenPlacement));
+		Child(social, "SocialLike", typeof(ScreenPlacement));
+		Child(map, "MissionSelect");
+		Child(map, "Logo", typeof(PackedSprite));
+		Child(map, "VolcanoInside", typeof(PackedSprite));
+		var common = new GameObject("Common");
+		common.SetActive(false);
+		var menu = common.AddComponent<GUI_MainScene>();
+		menu.mapObjs = menu.defaultObj = map;
 		menu.libObjs = Hidden("Library");
 		menu.statObjs = Hidden("Statistics");
 		menu.creditsObjs = Hidden("Credits");
 		menu.mapShopObjs = Hidden("Shop");
+		common.SetActive(true);
+		RunUntil(() => controller.isMainScreen);
 		return menu;
+	}
+
+	// The art a screen loads before it shows (blank).
+	static void Loader(GameObject screen, string name)
+	{
+		var loader = screen.AddComponent<MaterialLoader>();
+		loader.materialLoaderEnabled = true;
+		loader.materials = new[] { new Material((Shader)null) { name = name } };
 	}
 
 	// Runs frames until done, giving the loader's worker thread time as well.
@@ -44,15 +88,22 @@ public class MenuTests
 		Assert.True(Frames.RunUntil(() => { Thread.Sleep(1); return done(); }, seconds));
 	}
 
+	// The options button: the dialog Start made opens once its art has loaded.
+	static Transform Options(GUI_MainScene menu)
+	{
+		menu.Options();
+		Menu_Pause dialog = null;
+		RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<Menu_Pause>()) != null);
+		return dialog.transform;
+	}
+
 	[Fact]
-	public void VolumesAreSavedOnOkayAndRestoredOnCancel()
+	public void VolumesAreSavedOnOkayAndRestoredOnCancelOrBack()
 	{
 		var menu = Menu();
-		menu.Options();                                  // Start makes the dialog before the button can be pressed
-		var dialog = UnityEngine.Object.FindObjectOfType<Menu_Pause>().transform;
-		Frames.Run(1);
-		menu.Options();
-		RunUntil(() => dialog.gameObject.activeSelf);
+		var input = Camera.main.GetComponent<InputController>();
+		var dialog = Options(menu);
+		Assert.False(input.isInput);                     // the map stays still behind it
 		var music = dialog.Find("Music_Check/Music_Slider").GetComponent<UISlider>();
 		var healthBars = dialog.Find("HelthBar_Check/HelthBar_Slider").GetComponent<UISlider>();
 		Assert.Equal(0.5f, music.Value);
@@ -68,19 +119,53 @@ public class MenuTests
 		Assert.Equal(0, healthBars.Value);
 		GameTest.Click(dialog.Find("OkayButton"));
 		Assert.False(dialog.gameObject.activeSelf);
+		Assert.True(input.isInput);
 
-		GameTest.ResetStatics(typeof(StatisticsController), typeof(ProfilesManager));     // what the next start reads
-		var saved = StatisticsController.instance.sharedData;
-		Assert.Equal(new object[] { 0.2f, 0f, false }, new object[] { saved.musicVolume, saved.sfxVolume, saved.enableHealthBar });
-
-		menu.Options();
-		RunUntil(() => dialog.gameObject.activeSelf);
+		// Back while it is open cancels, as its Cancel button does.
+		Options(menu);
 		dialog.Find("Music_Check/MusicOn_Button").GetComponent<UIButton>().SimulateClick();
 		Assert.Equal(1, AudioManager.instance.musicVolume);
-		GameTest.Click(dialog.Find("CancelButton"));
-		Assert.Equal(0.2f, AudioManager.instance.musicVolume);
+		Input.SimulateKeyDown(KeyCode.Escape);
+		Frames.Run(2);
+		Assert.False(dialog.gameObject.activeSelf);
 		Assert.Equal(0.2f, GameObject.Find("Music").GetComponent<AudioSource>().volume);
-		Assert.Equal(0.2f, StatisticsController.instance.sharedData.musicVolume);
+
+		// What the next start reads.
+		dialog = Options(Menu(sameData: true));
+		Assert.Equal(new[] { 0.2f, 0, 0 }, new[] { "Music_Check/Music_Slider", "Sound_Check/Sound_Slider", "HelthBar_Check/HelthBar_Slider" }
+			.Select(s => dialog.Find(s).GetComponent<UISlider>().Value));
+		Assert.Equal(0.2f, GameObject.Find("Music").GetComponent<AudioSource>().volume);
+	}
+
+	// On the title screen, back asks whether to quit: Cancel stays, Yes saves and quits.
+	[Fact]
+	public void BackOnTheTitleScreenAsksAndQuitsOnYes()
+	{
+		Menu();
+		var quit = false;
+		Application.LogCallback log = (m, s, t) => quit |= m == "Application.Quit";
+		Application.logMessageReceived += log;
+		try
+		{
+			Func<Dialog_Message> ask = () =>
+			{
+				Input.SimulateKeyDown(KeyCode.Escape);
+				Dialog_Message message = null;
+				RunUntil(() => (message = UnityEngine.Object.FindObjectOfType<Dialog_Message>()) != null && message.gameObject.activeSelf);
+				return message;
+			};
+			GameTest.Click(ask().transform.Find("CancelButton"));
+			Frames.Run(2);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<Dialog_Message>());
+			Assert.False(quit);
+
+			StatisticsController.instance.Souls = 7;
+			GameTest.Click(ask().transform.Find("YesButton"));
+			Assert.True(quit);
+		}
+		finally { Application.logMessageReceived -= log; }
+		GameTest.ResetStatics(typeof(StatisticsController), typeof(ProfilesManager));
+		Assert.Equal(7, StatisticsController.instance.Souls);
 	}
 
 	static GameObject Hidden(string name)
@@ -149,11 +234,9 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void CreditsScrollToTheirLastLineAndEndOnTheMap()
+	public void CreditsScrollToTheirLastLineAndCloseBackToTheTitle()
 	{
 		var menu = Menu();
-		// The map screen, whose controller's own start and opening are other jobs.
-		menu.mapObjs.AddComponent<GUI_MainMapController>().enabled = false;
 		// The scene's credits screen: its lines, the lowest 60 below the top.
 		var credits = menu.creditsObjs;
 		var lines = Child(credits, "CreditsStrings");
@@ -163,9 +246,10 @@ public class MenuTests
 
 		menu.Credits();
 		RunUntil(() => credits.activeSelf);
+		Assert.False(menu.mapObjs.activeSelf);
 		RunUntil(() => Fader.instance.onCompleteParameter == (object)menu.mapObjs, 2.5f + 60 / 20f + 0.5f);   // delay, then 20 a second
 		Assert.Equal(60, lines.transform.position.z, 3);
-		Frames.RunFor(1.5f);
-		Assert.Equal(credits, typeof(GUI_MainMapController).GetField("prevOpenObj", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu.mapObjs.GetComponent<GUI_MainMapController>()));
+		RunUntil(() => menu.mapObjs.activeSelf && !credits.activeSelf, 2);
+		Assert.True(menu.mapObjs.GetComponent<GUI_MainMapController>().isMainScreen);
 	}
 }
