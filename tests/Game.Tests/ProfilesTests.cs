@@ -7,29 +7,19 @@ public class ProfilesTests
 {
 	static readonly System.Type[] singletons = { typeof(StatisticsController), typeof(ProfilesManager), typeof(Achievements) };
 
-	// The main menu's GUI camera, which the window's buttons size themselves by.
-	static void MainMenu()
-	{
-		var cam = GameTest.Make("GUI_Camera", typeof(Camera));
-		cam.tag = "GUICamera";
-		cam.camera.orthographicSize = 384;
-	}
-
 	// A new run of the game on the same data folder: its first touch of the statistics reads what the last run saved.
 	static StatisticsController Relaunch()
 	{
 		Frames.Reset();
 		GameTest.ResetStatics(singletons);
-		MainMenu();
 		return StatisticsController.instance;
 	}
 
-	static Window_Profiles OpenProfiles()
+	// The title screen's profiles button.
+	static Window_Profiles OpenProfiles(GUI_MainScene menu)
 	{
-		var window = Window_Profiles.Create();
-		Frames.Run(1);
-		window.Show(false);
-		return window;
+		menu.ShowProfiles();
+		return menu.profilesWin;
 	}
 
 	static Transform Slot(Window_Profiles window, int index)
@@ -46,13 +36,12 @@ public class ProfilesTests
 	[Fact]
 	public void ProfilesAreMadeChosenSavedFoundAfterARestartAndDeleted()
 	{
-		var path = GameTest.Restart(singletons);
-		MainMenu();
+		var menu = MenuTests.Menu();
 		var stats = StatisticsController.instance;
 		var first = stats.currentProfileName;
 		Assert.NotNull(first);
 
-		var window = OpenProfiles();
+		var window = OpenProfiles(menu);
 		Slot(window, 1).Find("NewProfileButton").GetComponent<UIButton>().SimulateClick();
 		var second = stats.currentProfileName;
 		Assert.NotEqual(first, second);
@@ -63,28 +52,28 @@ public class ProfilesTests
 		stats.addCompletedLevel("Level_1_2", 3, 0);
 		stats.saveStorage();
 
-		stats = Relaunch();
+		menu = MenuTests.Menu(sameData: true);
+		stats = StatisticsController.instance;
 		Assert.Equal(second, stats.currentProfileName);
 		Assert.Equal(40, stats.Souls);
 		Assert.Equal(40, stats.getCounterValue(StatisticsController.Counters.SoulGain));
 		Assert.True(stats.containValueInList(StatisticsController.Lists.OpenedMaps, "Level_1_2"));
 		Assert.Equal(3, stats.levelStars("Level_1_2", 0));
 
-		window = OpenProfiles();
+		window = OpenProfiles(menu);
 		Assert.Equal("40", Slot(window, second).Find("ProfileButton/Text_Souls").GetComponent<SpriteText>().Text);
 		Assert.Equal("3/225", Slot(window, second).Find("ProfileButton/Text_Stars").GetComponent<SpriteText>().Text);
 		Slot(window, first).Find("ProfileButton").GetComponent<UIButton>().SimulateClick();
 		Assert.Equal(first, stats.currentProfileName);
 		stats.saveStorage();
 
-		stats = Relaunch();
-		window = OpenProfiles();
+		window = OpenProfiles(MenuTests.Menu(sameData: true));
 		Slot(window, second).Find("ProfileButton/DeleteButton").GetComponent<UIButton>().SimulateClick();
 		var notification = window.transform.Find("Notification");
 		Assert.True(notification.gameObject.activeSelf);
-		GameTest.Click(notification.Find("QuitButton").GetComponent<GUI_NinePath_Button>());
+		GameTest.Click(notification.Find("QuitButton"));
 		Assert.False(notification.gameObject.activeSelf);
-		Assert.False(File.Exists(Path.Combine(path, "profiles", second)));
+		Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "profiles", second)));
 
 		stats = Relaunch();
 		Assert.Equal(first, stats.currentProfileName);
