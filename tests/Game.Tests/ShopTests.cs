@@ -13,24 +13,16 @@ using Xunit;
 // PurchaseProcessor; the souls shop and the map's region shop as the menu opens them.
 public class ShopTests
 {
-	// A new start of the main menu with the scene objects the shop uses, as the engine makes them from the scene.
-	static void Start(string gameType = BuildConfiguration.GameTypePaid, bool keepPurchases = false)
+	// A new start of the main menu (with the game server) in a build of that type.
+	static GUI_MainScene Start(string gameType = BuildConfiguration.GameTypePaid, bool keepPurchases = false)
 	{
 		GameTest.StartServer();
-		string data = GameTest.Restart(typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(Achievements),
-			typeof(HomeThreadHelper), typeof(ShopController), typeof(GUI_ShopDialog_Souls), typeof(Dialog_Message), typeof(Fader),
-			typeof(BackButton), typeof(AsyncLoader), typeof(GoogleIABManager));
 		if (!keepPurchases)
 			GoogleIAB.TestOnly_Reset();
+		var menu = MenuTests.Menu();
 		TheGame.buildConfiguration.gameType = gameType;
 		TheGame.buildConfiguration.bundle = "org.Example.Game";   // a build's bundle id prefixes the stand idents
-		// The package archive the textures load from: no atlases in it, art stays blank.
-		string package = Path.Combine(data, "package.apk");
-		using (ZipFile.Open(package, ZipArchiveMode.Create)) { }
-		Environment.SetEnvironmentVariable("GAME_APP_DATA_PATH", package);
-		GameTest.Make("HomeThreadHelper", typeof(HomeThreadHelper));
-		GameTest.Make("AsyncLoader", typeof(ExecutionManager), typeof(AsyncLoader));
-		GameTest.Make("GUI_Camera", typeof(Camera)).tag = "GUICamera";
+		return menu;
 	}
 
 	// Runs frames while the game server answers (it answers in real time).
@@ -55,28 +47,49 @@ public class ShopTests
 		return Enumerable.Range(0, list.Count).Select(i => list.GetItem(i).gameObject.GetComponent<T>()).ToArray();
 	}
 
-	static GUI_ShopStand_Souls OpenSoulsShop()
+	// The souls shop as an add-souls button opens it (the map panel's, or the region shop's).
+	static GUI_ShopStand_Souls OpenSoulsShop(Action addSoulsButton)
 	{
-		GUI_ShopDialog_Souls.instance.Show(true);
+		addSoulsButton();
 		UIScrollList list = GUI_ShopDialog_Souls.instance.GetComponent<GUI_ShopDialog>().scrollList;
 		Await(() => list.Count > 0);
 		return Stands<GUI_ShopStand_Souls>(list).Single();
 	}
 
-	// The map's shop objects (mapShopObjs' maps page): the region dialog, its scroll list and restore button.
-	static GUI_ShopDialog_Levels OpenRegionShop()
+	static GUI_ShopStand_Souls OpenSoulsShop()
 	{
-		var maps = new GameObject("Maps");
-		var scroller = new GameObject("MapsScroller");
-		scroller.transform.parent = maps.transform;
-		GameTest.Make("ScrollList", typeof(UIScrollList), typeof(BoxCollider)).transform.parent = scroller.transform;
-		GameTest.Make("RestoreButton", typeof(GUI_NinePath_Button)).transform.parent = maps.transform;
-		maps.AddComponent<GUI_ShopDialog>().scrollList = scroller.GetComponentInChildren<UIScrollList>();
+		Start();
+		return OpenSoulsShop(UnityEngine.Object.FindObjectOfType<StarsAndSoulsPanel>().addSoulsButton);
+	}
+
+	// The map's shop button: the scene's shop screen (mapShopObjs) with its maps page (the region dialog, its
+	// scroll list and restore button) and the page's tab.
+	static GUI_ShopDialog_Levels OpenRegionShop(GUI_MainScene menu)
+	{
+		var screen = menu.mapShopObjs;
+		var loader = screen.AddComponent<MaterialLoader>();
+		loader.materialLoaderEnabled = true;
+		loader.materials = new[] { new Material((Shader)null) { name = "Shop" } };
+		var maps = Child(screen, "Maps");
+		maps.AddComponent<GUI_ShopDialog>().scrollList = Child(Child(maps, "MapsScroller"), "ScrollList", typeof(UIScrollList), typeof(BoxCollider)).GetComponent<UIScrollList>();
 		var dialog = maps.AddComponent<GUI_ShopDialog_Levels>();
-		dialog.restoreButton = maps.GetComponentInChildren<GUI_NinePath_Button>();
-		dialog.Show(string.Empty);
+		dialog.restoreButton = Child(maps, "RestoreButton", typeof(GUI_NinePath_Button)).GetComponent<GUI_NinePath_Button>();
+		var shop = screen.AddComponent<GUI_InGameShop>();
+		shop.maps = maps;
+		shop.mapsButton = Child(screen, "MapsButton");
+		Child(shop.mapsButton, "ActiveButton", typeof(GUI_NinePath_Button));
+		Child(shop.mapsButton, "DisabledButton", typeof(GUI_NinePath_Panel));
+
+		menu.Shop();
 		Await(() => maps.GetComponent<GUI_ShopDialog>().scrollList.Count > 0);
 		return dialog;
+	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = GameTest.Make(name, components);
+		go.transform.parent = parent.transform;
+		return go;
 	}
 
 	static StatisticsController stats { get { return StatisticsController.instance; } }
@@ -118,6 +131,35 @@ public class ShopTests
 		Assert.Equal(2000, stats.Souls);
 	}
 
+	// The discount offer, as the map opens it: its stand sells the discount pack at the store's price. An unpaid
+	// purchase leaves it open, a completed one grants the pack, is counted and closes it.
+	[Fact]
+	public void TheDiscountOfferSellsItsPackAndClosesOnceItIsBought()
+	{
+		Start();
+		var window = Window_DiscountDialog.Create();
+		window.Show();
+		var stand = window.GetComponent<GUI_ShopStand_SoulsDiscount>();
+		Await(() => stand.product != null);
+		Assert.Equal("SoulsDiscount", stand.product.identInternal);
+		Assert.Equal(TheGame.store.productById(stand.product.ident).formattedPrice, stand.buyButton.label);
+		Assert.True(stand.buyButton.buttonEnable);
+		Assert.False(Camera.main.GetComponent<InputController>().isInput);
+
+		// What the buy button does once the network answers (it asks a web site first, which the tests cannot reach).
+		stand.shop.Purchase(stand.product.ident);
+		Await(() => Sent("payments:inappFail") && UnityEngine.Object.FindObjectOfType<Dialog_Message>() != null);
+		Assert.True(window.gameObject.activeSelf && stand.buyButton.buttonEnable);
+		Assert.Equal(0, stats.Souls);
+
+		GoogleIAB.TestOnly_CompleteNextPurchase();
+		stand.shop.Purchase(stand.product.ident);
+		Await(() => !window.gameObject.activeSelf);
+		Assert.Equal(5000, stats.Souls);
+		Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.DiscountBuy));
+		Assert.True(Camera.main.GetComponent<InputController>().isInput);
+	}
+
 	[Fact]
 	public void AForgedPurchaseIsRefusedAsPiracyAndGrantsNothing()
 	{
@@ -134,8 +176,7 @@ public class ShopTests
 	[Fact]
 	public void ABoughtRegionOpensWithoutSoulsAndIsRestoredOnANewInstall()
 	{
-		Start(BuildConfiguration.GameTypeShareware);
-		GUI_ShopDialog_Levels dialog = OpenRegionShop();
+		GUI_ShopDialog_Levels dialog = OpenRegionShop(Start(BuildConfiguration.GameTypeShareware));
 		GUI_ShopStand_Levels stand = Stands<GUI_ShopStand_Levels>(dialog.GetComponent<GUI_ShopDialog>().scrollList).Single();
 		Assert.Equal(new[] { "Desert" }, stand.product.regions);
 		GoogleIAB.TestOnly_CompleteNextPurchase();
@@ -145,9 +186,9 @@ public class ShopTests
 		Assert.Equal(0, stats.Souls);   // the stand's souls are its price in souls, not a gift
 
 		// A new install: the data is gone, the purchase stays with the store account.
-		Start(BuildConfiguration.GameTypeShareware, keepPurchases: true);
+		var menu = Start(BuildConfiguration.GameTypeShareware, keepPurchases: true);
 		Assert.False(TheGame.instance.RegionIsUnlock("Desert"));
-		dialog = OpenRegionShop();
+		dialog = OpenRegionShop(menu);
 		bool restored = false;
 		dialog.GetComponent<GUI_ShopDialog>().shop.onRestored += () => restored = true;
 		dialog.GetComponent<GUI_ShopDialog>().shop.Restore();   // what the restore button does once the network answers
@@ -156,18 +197,29 @@ public class ShopTests
 		Assert.Equal(0, stats.Souls);
 	}
 
+	// Too few souls: the stand's souls button is disabled and a tap buys nothing. The shop's add-souls button opens
+	// the souls shop; once a pack is bought and that shop closed, the stand takes the souls.
 	[Fact]
 	public void ARegionBoughtForSoulsOpensAndCostsItsPrice()
 	{
-		Start(BuildConfiguration.GameTypeShareware);
-		stats.Souls = 3500;
-		GUI_ShopDialog_Levels dialog = OpenRegionShop();
+		var menu = Start(BuildConfiguration.GameTypeShareware);
+		stats.Souls = 2500;
+		GUI_ShopDialog_Levels dialog = OpenRegionShop(menu);
 		UIScrollList list = dialog.GetComponent<GUI_ShopDialog>().scrollList;
-		GUI_ShopStand_Levels stand = Stands<GUI_ShopStand_Levels>(list).Single();
-		GUI_NinePath_Button soulsButton = stand.transform.FindChild("BuyButtonSouls").GetComponent<GUI_NinePath_Button>();
-		Assert.True(soulsButton.buttonEnable);
+		Func<GUI_NinePath_Button> soulsButton = () => Stands<GUI_ShopStand_Levels>(list).Single().transform.Find("BuyButtonSouls").GetComponent<GUI_NinePath_Button>();
+		Assert.False(soulsButton().buttonEnable);
+		GameTest.Click(soulsButton());
+		Assert.Equal(2500, stats.Souls);
+		Assert.False(TheGame.instance.RegionIsUnlock("Desert"));
 
-		GameTest.Click(soulsButton);
+		GUI_ShopStand_Souls pack = OpenSoulsShop(dialog.addSoulsButton);
+		GoogleIAB.TestOnly_CompleteNextPurchase();
+		GameTest.Click(pack.buyButton);
+		Await(() => stats.Souls == 3500);
+		GameTest.Click(GUI_ShopDialog_Souls.instance.transform.Find("CloseButton"));
+		Await(() => list.Count == 1 && soulsButton().buttonEnable);
+
+		GameTest.Click(soulsButton());
 		Assert.Equal(500, stats.Souls);
 		Assert.True(stats.containValueInList(StatisticsController.Lists.RegionsOpened, "Desert"));
 		Assert.True(TheGame.instance.RegionIsUnlock("Desert"));
