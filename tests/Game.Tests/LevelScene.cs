@@ -8,7 +8,7 @@ using UnityEngine;
 // Open loads the level (Application.LoadLevel, as SceneLoader does) and builds the cameras, "Settings" and
 // "WavesManager" ("Settings_Hardcore", "WavesManager_Hardcore" in Hardcore) with its Wave and Division
 // children and a spawn point with waypoints, "UnitsLayer", "Placeholders", "AsyncLoader", "Tips", and the HUD
-// objects the play path calls. Units come from the ObjectLibrary's prefabs.
+// objects the play path calls (the speed and upgrade buttons among them). Units come from the ObjectLibrary's prefabs.
 static class LevelScene
 {
 	// One wave: seconds before it starts, its early-start gold, and the library paths of its units
@@ -188,8 +188,12 @@ static class LevelScene
 			var wave = Child(go, "Wave", Vector3.zero);
 			foreach (var n in new[] { "Pause", "Rewind", "Boost", "Panel_Wave" })
 				Child(wave, n, Vector3.zero);
-			Child(wave.transform.Find("Boost").gameObject, "Last", Vector3.zero);
-			Child(wave.transform.Find("Boost").gameObject, "Normal", Vector3.zero);
+			foreach (var look in new[] { "Last", "Normal" })          // the speed button's two looks
+			{
+				var boost = Child(wave.transform.Find("Boost").gameObject, look, Vector3.zero, typeof(UIButton)).GetComponent<UIButton>();
+				boost.scriptWithMethodToInvoke = info;
+				boost.methodToInvoke = "Boost";
+			}
 			wave.AddComponent<GUI_WavePanel>();
 		}, typeof(GUI_Info));
 		Make("Abilities", null, typeof(Abilities));
@@ -216,6 +220,12 @@ static class LevelScene
 			loader.materials = new[] { new Material(Shader.Find("Unlit/Transparent")) { name = "GUI_InGame" } };
 		}, typeof(GUI_InGame), typeof(MaterialLoader));
 		Make("GUI_Startwave", null, typeof(GUI_Startwave));
+		Make("ButtonUpgrade", go =>
+		{
+			// The pause menu's upgrade button, which opens the skill tree.
+			go.GetComponent<UIButton>().scriptWithMethodToInvoke = GameObject.Find("GUI_InGame").GetComponent<GUI_InGame>();
+			go.GetComponent<UIButton>().methodToInvoke = "showSkilltree";
+		}, typeof(GUI_Upgrade), typeof(UIButton));
 		if (extras != null)
 			extras();
 	}

@@ -5,28 +5,39 @@ using TDSkillTree;
 using UnityEngine;
 using Xunit;
 
-public class SkillTreeTests
+public class SkillTreeTests : IDisposable
 {
-	static readonly Type[] statics = { typeof(StatisticsController), typeof(ProfilesManager), typeof(Achievements), typeof(TheGame),
-		typeof(SkillTreeController), typeof(GUI_SKTDialog), typeof(SkTBook), typeof(SkTSymbol), typeof(RecommendationSkillChecker),
-		typeof(BackButton) };
+	public void Dispose() { LevelScene.Close(); }
 
-	// The main menu with a profile of that many souls and stars, and the skill tree dialog as GUI_MainScene creates it.
-	static StatisticsController OpenTree(int souls, int stars = 0, params string[] skills)
+	// What the next start reads.
+	static readonly Type[] saved = { typeof(StatisticsController), typeof(ProfilesManager), typeof(SkillTreeController) };
+
+	// The profile's souls, stars and skills, as earlier play left them.
+	static StatisticsController Profile(int souls, int stars, string[] skills)
 	{
-		GameTest.Restart(statics);
-		Application.LoadLevel("MainMenu");
-		Frames.Run(1);
-		GameTest.Make("Main Camera", typeof(Camera), typeof(InputController), typeof(Zoom)).tag = "MainCamera";
-		GameTest.Make("GUI Camera", typeof(Camera)).tag = "GUICamera";
 		var stat = StatisticsController.instance;
 		stat.Souls = souls;
 		for (int mode = 0; stars > 0; mode++, stars -= 3)
 			stat.addCompletedLevel("Level_1_2", Math.Min(stars, 3), mode);
 		foreach (var skill in skills)
 			stat.addSkillLevel(skill);
-		GUI_SKTDialog.instance.CreateDialog();
-		Frames.RunFor(0.5f);
+		return stat;
+	}
+
+	// The tree opens once its art has loaded, and the fade ends.
+	static void Opened()
+	{
+		MenuTests.RunUntil(() => GUI_SKTDialog.instance.isDialogOpened);
+		Frames.RunFor(1);
+	}
+
+	// The main menu's upgrade button (GUI_MainScene.Skilltree) opens the tree for a profile of that many souls and stars.
+	static StatisticsController OpenTree(int souls, int stars = 0, params string[] skills)
+	{
+		var menu = MenuTests.Menu();
+		var stat = Profile(souls, stars, skills);
+		menu.Skilltree();
+		Opened();
 		return stat;
 	}
 
@@ -59,7 +70,7 @@ public class SkillTreeTests
 		stat.addToList(StatisticsController.Lists.Towers, "GunTower_lvl1");
 		Assert.Equal(2f / 18, DifficultCalc.currentDiffValue, 4);
 
-		GameTest.ResetStatics(statics);
+		GameTest.ResetStatics(saved);
 		stat = StatisticsController.instance;
 		Assert.Equal(0, stat.Souls);
 		Assert.Equal(1, SkillTreeController.instance.getSkillLevel("guntower_damage"));
@@ -74,15 +85,15 @@ public class SkillTreeTests
 		var tree = SkillTreeController.instance;
 
 		Buy("guntower_damage");
-		Assert.False(tree.purchaseSkill("guntower_damage"));
 		stat.Souls = 10;
-		Assert.False(tree.purchaseSkill("guntower_radius"));
+		Buy("guntower_radius");
 
 		Assert.Equal(10, stat.Souls);
 		Assert.Equal(0, tree.getSkillLevel("guntower_damage"));
 		Assert.Equal(3, tree.getSkillLevel("guntower_radius"));
 	}
 
+	// The tree shows the stars as they are when it opens: back closes it, and stars won meanwhile open the page.
 	[Fact]
 	public void SecondPageStaysLockedUntilTheStarsReachItsThreshold()
 	{
@@ -91,26 +102,34 @@ public class SkillTreeTests
 		Buy("guntower_critpower");
 		Assert.Equal(0, SkillTreeController.instance.getSkillLevel("guntower_critpower"));
 
+		Input.SimulateKeyDown(KeyCode.Escape);
+		MenuTests.RunUntil(() => !GUI_SKTDialog.instance.isDialogOpened && GUI_MainScene.instance.mapObjs.activeSelf);
 		stat.addCompletedLevel("Level_1_2", 3, 3);
-		SkTBook.current.updateCurrentChapter();
+		GUI_MainScene.instance.Skilltree();
+		Opened();
 		Buy("guntower_critpower");
 		Assert.Equal(1, SkillTreeController.instance.getSkillLevel("guntower_critpower"));
 		Assert.Equal(8, stat.Souls);
 	}
 
+	// In a level the pause menu's upgrade button opens the tree (GUI_InGame.showSkilltree).
 	[Fact]
 	public void ResetRefundsThePricesLessTwentyPercentRoundedUp()
 	{
-		var stat = OpenTree(0, 0, "guntower_damage", "guntower_damage", "guntower_damage", "guntower_speed");
+		LevelScene.Open("Level_2_1", 20, null, new LevelScene.WaveSpec(60, 0, LevelScene.Peasant));
+		GameTest.ResetStatics(typeof(GUI_SKTDialog), typeof(SkTBook), typeof(SkTSymbol), typeof(RecommendationSkillChecker));
+		var stat = Profile(0, 0, new[] { "guntower_damage", "guntower_damage", "guntower_damage", "guntower_speed" });
+		GameObject.Find("ButtonUpgrade").GetComponent<UIButton>().SimulateClick();
+		Opened();
 		var dialog = GUI_SKTDialog.instance.transform;
 
-		GameTest.Click(dialog.Find("GUI").Find("ResetButton").GetComponent<GUI_NinePath_Button>());
+		GameTest.Click(dialog.Find("GUI").Find("ResetButton"));
 		Frames.Run(1);
-		GameTest.Click(dialog.Find("GUI").Find("Menu_SkillResetNotification").Find("ResetButton").GetComponent<GUI_NinePath_Button>());
+		GameTest.Click(dialog.Find("GUI").Find("Menu_SkillResetNotification").Find("ResetButton"));
 
 		Assert.Equal(5, stat.Souls);
 		Assert.False(dialog.Find("GUI").Find("ResetButton").gameObject.activeSelf);
-		GameTest.ResetStatics(statics);
+		GameTest.ResetStatics(saved);
 		Assert.Equal(5, StatisticsController.instance.Souls);
 		Assert.Empty(StatisticsController.instance.skills);
 	}
