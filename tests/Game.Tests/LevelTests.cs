@@ -30,6 +30,23 @@ public class LevelTests : IDisposable
 		return StatisticsController.instance;
 	}
 
+	// A button of the level's end dialog, once its counters have run and its buttons answer taps.
+	static void Press<T>(string button) where T : WindowWithCounter
+	{
+		T dialog = null;
+		RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<T>()) != null, 10);
+		var nine = dialog.transform.Find(button).GetComponent<GUI_NinePath_Button>();
+		RunUntil(() => typeof(GUI_NinePath_Button).GetField("onClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(nine) != null, 10);
+		GameTest.Click(nine);
+	}
+
+	// The level is loaded again through the loader scene.
+	static void Reloading(int health)
+	{
+		RunUntil(() => Application.loadedLevelName == "SceneLoader", 3);
+		RunUntil(() => Application.loadedLevelName == "Level_2_1" && settings != null && settings.health == health, 1);
+	}
+
 	[Fact]
 	public void LevelIsPlayedToVictoryWithStarsAndSoulsSaved()
 	{
@@ -53,6 +70,9 @@ public class LevelTests : IDisposable
 			Assert.True(TheGame.instance.levelComplete);
 			Assert.Equal(3, TheGame.lastMissionStarsCount);
 			AchievementShown();
+
+			Press<Menu_Victory>("NextButton");
+			RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName, 3);
 		});
 		Assert.Empty(errors);
 
@@ -134,7 +154,8 @@ public class LevelTests : IDisposable
 		Assert.Equal(stars, Reloaded().levelStars("Level_2_1", 0));
 	}
 
-	// A repeat win pays no souls for stars held before and half the mode's bonus; the best stars stay.
+	// A repeat win (the victory dialog's Restart) pays no souls for stars held before and half the mode's bonus; the
+	// best stars stay.
 	[Fact]
 	public void RepeatWinPaysLessThanTheFirst()
 	{
@@ -145,7 +166,8 @@ public class LevelTests : IDisposable
 		Assert.Equal(0 + 5 + 40 + 850 + 50 + achievements, stats.Souls);   // kills 1 x 5/10, gold 105 x 5/100, health 20 x 2
 
 		maxHealth = 9;
-		Load("Level_2_1");
+		Press<Menu_Victory>("RestartButton");
+		Reloading(9);
 		WinWithOneKill();
 		Assert.Equal(1, TheGame.lastMissionStarsCount);
 		Assert.Equal(0, settings.achievementsSoulsOnThisLevel[1]);
@@ -160,18 +182,18 @@ public class LevelTests : IDisposable
 		return volumes.Distinct().ToArray();
 	}
 
-	// The speed button's boost doubles the time scale; pausing stops time, turns input off and fades the
-	// sounds, and resuming brings them back at the chosen speed. Quitting loads the main menu through the
-	// loader scene at normal speed.
+	// The speed button's boost doubles the time scale; back pauses: time stops, input is off, the sounds fade out
+	// and the pause dialog opens. Its Resume brings them back at the chosen speed; its Quit, confirmed, loads the main
+	// menu through the loader scene at normal speed.
 	[Fact]
 	public void PauseStopsTimeAndBoostSpeedsItUp()
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, null, new WaveSpec(1, 0, Peasant));
+			Open("Level_2_1", 20, null, new WaveSpec(1, 0, Peasant), new WaveSpec(60, 0, Peasant));
 			RunUntil(() => Enemies().Length == 1);
 			var enemy = Enemies()[0];
-			settings.ChangeBoost(2);
+			GUI_Info.instance.transform.Find("Wave/Boost/Last").GetComponent<UIButton>().SimulateClick();
 			Frames.RunFor(0.6f);
 			Assert.Equal(2f, Time.timeScale);
 			float x = enemy.transform.position.x;
@@ -179,46 +201,56 @@ public class LevelTests : IDisposable
 			Assert.InRange(enemy.transform.position.x - x, 39f, 41f);         // speed 20, two seconds a second
 
 			Assert.Equal(new[] { 1f }, SoundVolumes());
-			TheGame.pause = true;
+			Func<Transform> pauseMenu = () =>
+			{
+				Menu_Pause dialog = null;
+				RunUntil(() => (dialog = (Menu_Pause)UnityEngine.Object.FindObjectOfType(typeof(Menu_Pause))) != null, 3);
+				return dialog.transform;
+			};
+			Input.SimulateKeyDown(KeyCode.Escape);
+			RunUntil(() => SoundVolumes().SequenceEqual(new[] { 0f }), 1);
+			var menu = pauseMenu();
+			Assert.True(TheGame.pause);
 			Assert.Equal(0f, Time.timeScale);
 			x = enemy.transform.position.x;
 			Frames.RunFor(1);
 			Assert.Equal(x, enemy.transform.position.x);
 			Assert.False(((InputController)UnityEngine.Object.FindObjectOfType(typeof(InputController))).enabled);
-			Assert.Equal(new[] { 0f }, SoundVolumes());
 
-			TheGame.pause = false;
+			GameTest.Click(menu.Find("ResumeButton"));
+			Assert.False(TheGame.pause);
 			Assert.Equal(2f, Time.timeScale);
 			Assert.True(((InputController)UnityEngine.Object.FindObjectOfType(typeof(InputController))).enabled);
 			Frames.RunFor(1);
 			Assert.Equal(new[] { 1f }, SoundVolumes());
 
-			TheGame.instance.QuitLevel();
+			Input.SimulateKeyDown(KeyCode.Escape);
+			GameTest.Click(pauseMenu().Find("QuitButton"));
+			Frames.Run(1);
+			GameTest.Click(((Menu_Notification)UnityEngine.Object.FindObjectOfType(typeof(Menu_Notification))).transform.Find("QuitButton"));
 			Assert.Equal(1f, Time.timeScale);
 			RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName, 3);
 		});
 		Assert.Empty(errors);
 	}
 
-	// Adaptive play: a defeat adds 2 points, a restart 1; at the top border (10) the next level plays Easy,
-	// with the most damage help. The restart loads the level again through the loader scene, unpaused.
+	// Adaptive play: a defeat adds 2 points, a restart (the defeat dialog's) 1; at 3, half the normal width, the
+	// next play is Easy, with the least damage help. The restart loads the level again through the loader scene,
+	// unpaused.
 	[Fact]
 	public void DefeatAndRestartMakeTheNextLevelEasier()
 	{
 		Open("Level_2_1", 1, null, new WaveSpec(1, 0, Peasant));
-		stats.easyPlayPoints = 7;                                            // as earlier levels left them
-		Load("Level_2_1");
-		Assert.Equal(EasyPlay.Mode.Easy, EasyPlay.instance.mode);
+		Assert.Equal(EasyPlay.Mode.Normal, EasyPlay.instance.mode);
 		RunUntil(() => TheGame.instance.levelComplete);
 		Assert.Equal(0, settings.health);
 
-		TheGame.instance.RestartLevel();
-		Assert.Equal(10f, stats.easyPlayPoints);
-		RunUntil(() => Application.loadedLevelName == "SceneLoader", 3);
-		RunUntil(() => Application.loadedLevelName == "Level_2_1" && settings != null && settings.health == 1, 1);
+		Press<Menu_Defeat>("RestartButton");
+		Assert.Equal(3f, stats.easyPlayPoints);
+		Reloading(1);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(EasyPlay.Mode.Easy, EasyPlay.instance.mode);
-		Assert.Equal(0.6f, EasyPlay.instance.minDamage, 3);
+		Assert.Equal(0.1f, EasyPlay.instance.minDamage, 3);
 	}
 
 	// Skills at level 2: start gold x1.2, rewards x1.1 rounded down, 4 more health in Softcore only. Hardcore
