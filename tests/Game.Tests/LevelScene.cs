@@ -8,7 +8,8 @@ using UnityEngine;
 // Open loads the level (Application.LoadLevel, as SceneLoader does) and builds the cameras, "Settings" and
 // "WavesManager" ("Settings_Hardcore", "WavesManager_Hardcore" in Hardcore) with its Wave and Division
 // children and a spawn point with waypoints, "UnitsLayer", "Placeholders", "AsyncLoader", "Tips", and the HUD
-// objects the play path calls (the speed and upgrade buttons among them). Units come from the ObjectLibrary's prefabs.
+// objects the play path calls (the speed and upgrade buttons among them). Units come from the ObjectLibrary's
+// prefabs.
 static class LevelScene
 {
 	// One wave: seconds before it starts, its early-start gold, and the library paths of its units

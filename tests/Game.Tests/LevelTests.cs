@@ -36,7 +36,8 @@ public class LevelTests : IDisposable
 		T dialog = null;
 		RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<T>()) != null, 10);
 		var nine = dialog.transform.Find(button).GetComponent<GUI_NinePath_Button>();
-		RunUntil(() => typeof(GUI_NinePath_Button).GetField("onClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(nine) != null, 10);
+		var onClick = typeof(GUI_NinePath_Button).GetField("onClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		RunUntil(() => onClick.GetValue(nine) != null, 10);
 		GameTest.Click(nine);
 	}
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -75,7 +74,7 @@ public class MenuTests
 	}
 
 	// The art a screen loads before it shows (blank).
-	static void Loader(GameObject screen, string name)
+	internal static void Loader(GameObject screen, string name)
 	{
 		var loader = screen.AddComponent<MaterialLoader>();
 		loader.materialLoaderEnabled = true;
@@ -175,7 +174,7 @@ public class MenuTests
 		return go;
 	}
 
-	static GameObject Child(GameObject parent, string name, params Type[] components)
+	internal static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
 		var go = new GameObject(name, components);
 		go.transform.parent = parent.transform;
@@ -190,9 +189,7 @@ public class MenuTests
 		StatisticsController.instance.addToList(StatisticsController.Lists.Tips, "Tip_Gold");
 		// The scene's library screen, hidden until the Library button: its pages, tabs and the prefabs they use.
 		var library = menu.libObjs;
-		var loader = library.AddComponent<MaterialLoader>();
-		loader.materialLoaderEnabled = true;
-		loader.materials = new[] { new Material((Shader)null) { name = "Library" } };
+		Loader(library, "Library");
 		var controller = library.AddComponent<LibraryController>();
 		controller.enemies = Child(library, "Enemies");
 		controller.towers = Child(library, "Towers");

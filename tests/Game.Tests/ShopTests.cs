@@ -1,10 +1,6 @@
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -67,9 +63,7 @@ public class ShopTests
 	static GUI_ShopDialog_Levels OpenRegionShop(GUI_MainScene menu)
 	{
 		var screen = menu.mapShopObjs;
-		var loader = screen.AddComponent<MaterialLoader>();
-		loader.materialLoaderEnabled = true;
-		loader.materials = new[] { new Material((Shader)null) { name = "Shop" } };
+		MenuTests.Loader(screen, "Shop");
 		var maps = Child(screen, "Maps");
 		maps.AddComponent<GUI_ShopDialog>().scrollList = Child(Child(maps, "MapsScroller"), "ScrollList", typeof(UIScrollList), typeof(BoxCollider)).GetComponent<UIScrollList>();
 		var dialog = maps.AddComponent<GUI_ShopDialog_Levels>();
@@ -87,9 +81,7 @@ public class ShopTests
 
 	static GameObject Child(GameObject parent, string name, params Type[] components)
 	{
-		var go = GameTest.Make(name, components);
-		go.transform.parent = parent.transform;
-		return go;
+		return MenuTests.Child(parent, name, components);
 	}
 
 	static StatisticsController stats { get { return StatisticsController.instance; } }
@@ -146,7 +138,7 @@ public class ShopTests
 		Assert.True(stand.buyButton.buttonEnable);
 		Assert.False(Camera.main.GetComponent<InputController>().isInput);
 
-		// What the buy button does once the network answers (it asks a web site first, which the tests cannot reach).
+		// What the buy button does once a web request has found the network (a request these tests cannot make).
 		stand.shop.Purchase(stand.product.ident);
 		Await(() => Sent("payments:inappFail") && UnityEngine.Object.FindObjectOfType<Dialog_Message>() != null);
 		Assert.True(window.gameObject.activeSelf && stand.buyButton.buttonEnable);
