@@ -139,6 +139,7 @@ public class AchievementsTests
 		Assert.Equal((Achievements.instance.Count + 1) / 2, list.Count);
 		var kills = titles.Single(t => t.Text == "Hunter").transform.parent;
 		Assert.Equal("37/100", Shown(kills.Find("ProgressBar_Back")));
+		Assert.Equal("Kill100enemies.", Shown(kills.Find("Description")));
 		var won = titles.Single(t => t.Text == "Bare hands").transform.parent;
 		Assert.False(won.Find("ProgressBar_Back").gameObject.activeSelf);
 

@@ -171,6 +171,7 @@ public class ShopTests
 		GUI_ShopDialog_Levels dialog = OpenRegionShop(Start(BuildConfiguration.GameTypeShareware));
 		GUI_ShopStand_Levels stand = Stands<GUI_ShopStand_Levels>(dialog.GetComponent<GUI_ShopDialog>().scrollList).Single();
 		Assert.Equal(new[] { "Desert" }, stand.product.regions);
+		Assert.Equal("OpentheDesertanditsthreemissionsnow.", string.Concat(stand.transform.Find("Description").GetComponentsInChildren<SpriteText>().Select(t => t.Text)).Replace(" ", ""));
 		GoogleIAB.TestOnly_CompleteNextPurchase();
 		GameTest.Click(stand.buyButton);
 		Await(() => TheGame.instance.RegionIsUnlock("Desert"));

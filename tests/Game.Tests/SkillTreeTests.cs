@@ -59,7 +59,10 @@ public class SkillTreeTests : IDisposable
 		var tree = SkillTreeController.instance;
 		Assert.True(Symbol("guntower_damage").recommendEffect.gameObject.activeSelf);
 
-		Buy("guntower_damage");
+		var button = Symbol("guntower_damage").transform.Find("Button").GetComponent<UIButton>();
+		button.SimulateClick();                 // the first tap shows its hint, the second buys
+		Assert.Equal("Crossbowmendealmoredamage.", string.Concat(SkTBook.current.skillTreeHint.outputObject.GetComponentsInChildren<SpriteText>().Select(t => t.Text)).Replace(" ", ""));
+		button.SimulateClick();
 		Buy("guntower_critchance");
 
 		Assert.Equal(0, stat.Souls);
