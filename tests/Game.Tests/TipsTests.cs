@@ -35,10 +35,14 @@ public class TipsTests
 		Assert.True(popup == null);
 	}
 
-	static GUI_Tips OpenedTip()
+	// A new tip dialog is active on its first frame only, until its Start hides it while its art loads: an
+	// opened tip is active after that.
+	internal static GUI_Tips OpenedTip()
 	{
 		GUI_Tips tip = null;
-		MenuTests.RunUntil(() => (tip = tip ?? Object.FindObjectOfType<GUI_Tips>()) != null && tip.gameObject.activeSelf);
+		MenuTests.RunUntil(() => (tip = Object.FindObjectOfType<GUI_Tips>()) != null);
+		Frames.Run(1);
+		MenuTests.RunUntil(() => tip.gameObject.activeSelf);
 		return tip;
 	}
 
@@ -51,7 +55,7 @@ public class TipsTests
 			using (new LanguageTests.Culture("en-US"))
 				Open("Level_1_2", 20, () => Object.DestroyImmediate(GameObject.Find("Tips")), new WaveSpec(5, 10, Peasant));
 			GameTest.ResetStatics(typeof(GUI_TipIcon));            // the time of the last tap on a tip icon
-			var tip = OpenedTip();                                  // Level_1_2's wave 0 tip, after its second
+			var tip = OpenedTip();                                  // Level_1_2's wave 0 tip, after its 2 s
 			Assert.True(TheGame.pause);
 			Assert.Equal("Gold", tip.transform.Find("Title").GetComponent<SpriteText>().Text);
 			// "Every enemy killed brings <font size="20">gold</font> <image .. name="Gold"/><br/>Spend it on towers." in 200 wide
