@@ -386,4 +386,110 @@ public class TowersTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	static string Path(string tower, int level)
+	{
+		return "Objects/Towers/" + tower + "/" + tower + "_lvl" + level;
+	}
+
+	// A first level's own objects: its tips come from the Tips prefab (no "Tips" object), two build spots beside
+	// the path that offer these towers, the training script on them and the popups it shows there.
+	static void Training<T>(params string[] towers) where T : MonoBehaviour
+	{
+		UnityEngine.Object.DestroyImmediate(GameObject.Find("Tips"));
+		Scene();
+		var offer = towers.Select(t => TheGame.instance.objectsLibrary.getObjectByPath(Path(t, 1))).ToArray();
+		spot.GetComponent<BuildOrder>().towersToBuild = offer;
+		var second = Make("Placeholder_2", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Placeholder");
+			go.transform.parent = GameObject.Find("Placeholders").transform;
+			Box(go, Spot + new Vector3(80, 0, 0), new Vector3(40, 10, 40));
+			go.GetComponent<BuildOrder>().isPlaceholder = true;
+			go.GetComponent<BuildOrder>().towersToBuild = offer;
+		}, typeof(Placeholder), typeof(BuildOrder));
+		Make("PopupList", go => go.GetComponent<PopupList>().popups = new[] { "Training_2", "Training_3" }.Select(id => new PopupList.PopupDescription
+		{
+			popupId = id, objectiveGO = spot.gameObject, popupPos = PopupList.PopupPosition.Left,
+			textFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" }, additionalEffectSetting = new PopupList.EffectSetting()
+		}).ToArray(), typeof(PopupList));
+		Make("TrainingMission", go =>
+		{
+			typeof(T).GetField("firstPlaceholder").SetValue(go.GetComponent<T>(), spot.gameObject);
+			typeof(T).GetField("secondPlaceholder").SetValue(go.GetComponent<T>(), second);
+		}, typeof(T));
+	}
+
+	static string[] Offered()
+	{
+		return settings.availableTowers.Select(t => t.name).ToArray();
+	}
+
+	// The first level trains on the mortar alone: the other towers of the spot are locked, the waves wait for the
+	// wave button, which shows once a tower stands; the gold tip pauses the game until its button.
+	[Fact]
+	public void FirstLevelOffersOnlyTheMortarAndItsWavesComeOnTheButton()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_1_2", 20, () => Training<TrainingMission>("MortarTower", "UnitsTower", "GunTower"),
+				new WaveSpec(5, 10, Peasant), new WaveSpec(5, 10, Peasant), new WaveSpec(5, 10, Peasant));
+			var tip = TipsTests.OpenedTip();
+			Assert.True(TheGame.pause);
+			Assert.Equal("[Tip_Gold/Title]", tip.transform.Find("Title").GetComponent<LocalText>().template);
+			GameTest.Click(tip.transform.Find("TipButton"));
+			Assert.False(TheGame.pause);
+			Assert.Equal(new[] { "MortarTower_lvl1", "MortarTower_lvl2", "MortarTower_lvl3" }, Offered());
+			Frames.RunFor(1);                                            // the HUD comes back
+
+			Frames.RunFor(8);
+			Assert.Empty(Enemies());
+			var waveButton = GameObject.Find("Startwave_Button(Clone)_SpawnPoint_1");
+			Assert.False(waveButton.GetComponentInChildren<MeshRenderer>().enabled);
+			Tap(Spot);
+			Assert.Equal(new[] { GUI_Build_Landmark_MenuButton.ButtonType.MortarTower, GUI_Build_Landmark_MenuButton.ButtonType.LockTower,
+				GUI_Build_Landmark_MenuButton.ButtonType.LockTower }, Buttons().Select(b => b.buttonType));
+			Click(TowerButton("MortarTower_lvl1"));
+			Click(TowerButton("MortarTower_lvl1"));
+			Assert.Equal("MortarTower_lvl1", spot.tower.name);
+			Assert.True(waveButton.GetComponentInChildren<MeshRenderer>().enabled);
+			waveButton.GetComponentInChildren<UIButton>().SimulateClick();
+			RunUntil(() => Enemies().Length == 1, 1);
+			Assert.Equal(10, Enemies()[0].health);                      // the training's first wave is weak
+			RunUntil(() => Enemies().Length == 0, 20);
+		});
+		Assert.Empty(errors);
+	}
+
+	// The second level trains on one tower at a time: the magic tower, none once it stands, and after the first
+	// wave (its enemies made strong) the tower tip and then the slow tower.
+	[Fact]
+	public void SecondLevelOffersTheMagicTowerThenTheSlowTowerAfterTheFirstWave()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_1_3", 20, () => Training<TrainingMission2>("MagicTower", "SlowTower"),
+				new WaveSpec(6, 10, Peasant), new WaveSpec(60, 10, Peasant));
+			Frames.RunFor(1.5f);
+			Assert.Equal(new[] { "MagicTower_lvl1", "MagicTower_lvl2", "MagicTower_lvl3" }, Offered());
+			Tap(Spot);
+			Assert.Equal(new[] { GUI_Build_Landmark_MenuButton.ButtonType.MagicTower, GUI_Build_Landmark_MenuButton.ButtonType.LockTower },
+				Buttons().Select(b => b.buttonType));
+			Click(TowerButton("MagicTower_lvl1"));
+			Click(TowerButton("MagicTower_lvl1"));
+			Frames.Run(2);
+			Assert.Empty(Offered());
+
+			RunUntil(() => Enemies().Length == 1);
+			Assert.Equal(150, Enemies()[0].health);
+			RunUntil(() => Enemies().Length == 0);
+			var tip = TipsTests.OpenedTip();
+			Assert.Equal("Slowing tower", tip.transform.Find("Title").GetComponent<SpriteText>().Text);
+			GameTest.Click(tip.transform.Find("TipButton"));
+			Frames.RunFor(1.1f);
+			Assert.Equal(new[] { "SlowTower_lvl1", "SlowTower_lvl2", "SlowTower_lvl3" }, Offered());
+		});
+		Assert.Empty(errors);
+	}
 }
+
