@@ -491,5 +491,61 @@ public class TowersTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	static AlliedUnit[] Soldiers()
+	{
+		return UnitsLayer.instance.GetUnits(UnitsLayer.liveAllies).Cast<AlliedUnit>().ToArray();
+	}
+
+	static GUI_BuildMenuButton RallyButton()
+	{
+		return GUI_BuildMenu.instance.getButtons().Single(b => b.priority == GUI_BuildMenu.specialButtonPriority);
+	}
+
+	// A press of the finger on the map at that point, as the player's finger makes it.
+	static void Press(Vector3 point)
+	{
+		Input.SimulateMousePosition(Camera.main.WorldToScreenPoint(point));
+		Input.SimulateMouseButtonPress();
+		Frames.Run(2);
+	}
+
+	// The barracks' three soldiers stand on the road by it. Its rally point button, then a tap on the road in its
+	// range, sends them there; a tap off the road leaves them where they are.
+	[Fact]
+	public void BarracksRallyPointMovesToATapOnTheRoadOnly()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () =>
+			{
+				GameTest.ResetStatics(typeof(NavigationSystem));
+				Scene();
+				GameObject.Find("Road").AddComponent<RoadPassport>();
+				settings.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Path("UnitsTower", 1)) };
+				spot.GetComponent<BuildOrder>().towersToBuild = new[] { settings.availableTowers[0].gameObject };
+			}, new WaveSpec(60, 0, Peasant));
+			Frames.RunFor(1.5f);
+			Build("UnitsTower_lvl1");
+			var tower = (UnitsTower)spot.tower;
+			Func<Vector3> rallyPoint = () => (Vector3)tower.getSharedData()["ExitPoint"];
+			var start = rallyPoint();
+			Assert.Equal(3, Soldiers().Length);
+			Assert.All(Soldiers(), u => Assert.True(Vector3.Distance(u.transform.position, start) < 10));
+
+			Tap(Spot);
+			Click(RallyButton());
+			Press(new Vector3(40, 0, 80));
+			Assert.Equal(start, rallyPoint());
+
+			Frames.RunFor(1);
+			Tap(Spot);
+			Click(RallyButton());
+			Press(new Vector3(20, 0, 10));
+			Assert.True(Vector3.Distance(new Vector3(20, 5, 10), rallyPoint()) < 0.1f);
+			RunUntil(() => Soldiers().All(u => Vector3.Distance(u.transform.position, rallyPoint()) < 15));   // 7 apart, each stops 5 short
+		});
+		Assert.Empty(errors);
+	}
 }
 
