@@ -547,5 +547,73 @@ public class TowersTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		foreach (var c in components)
+			go.AddComponent(c);
+		return go;
+	}
+
+	// The library's towers page: a tree of the library's first four tower lines, where only the unlocked one (the
+	// first level's mortar) shows its icon and, selected, its three levels.
+	[Fact]
+	public void TowersPageDescribesTheUnlockedTowerAndLocksTheOthers()
+	{
+		var errors = Errors(() =>
+		{
+			var menu = MenuTests.Menu();
+			foreach (var level in new[] { 1, 2, 3 })
+				stats.addToList(StatisticsController.Lists.Towers, "MortarTower_lvl" + level);     // as the first level saves them
+			// The scene's library screen, its tabs and its towers page: the list, its scroll list and the description.
+			var library = menu.libObjs;
+			var loader = library.AddComponent<MaterialLoader>();
+			loader.materialLoaderEnabled = true;
+			loader.materials = new[] { new Material((Shader)null) { name = "Library" } };
+			var controller = library.AddComponent<LibraryController>();
+			controller.enemies = Child(library, "Enemies");
+			controller.towers = Child(library, "Towers");
+			controller.hints = Child(library, "Hints");
+			controller.enemiesButton = Child(library, "EnemiesButton");
+			controller.towersButton = Child(library, "TowersButton");
+			controller.hintsButton = Child(library, "HintsButton");
+			foreach (var tab in new[] { controller.enemiesButton, controller.towersButton, controller.hintsButton })
+			{
+				Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
+				Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
+			}
+			var description = Child(controller.towers, "TowersDescription");
+			Child(description, "Title", typeof(SpriteText), typeof(LocalText));
+			foreach (var level in new[] { 1, 2, 3 })
+			{
+				var hint = Child(description, "TowerDescription_lvl" + level, typeof(GUI_TowerHintParser), typeof(GUI_NinePath_Panel));
+				Child(hint, "Tower_Name", typeof(SpriteText));
+				hint.GetComponent<GUI_TowerHintParser>().outputObject = Child(hint, "Text");
+				hint.GetComponent<GUI_TowerHintParser>().curTextFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" };
+			}
+			var list = Child(controller.towers, "TowersList", typeof(GUI_TowersList)).GetComponent<GUI_TowersList>();
+			list.towersTree = (GameObject)Resources.Load("GUI/Library/TowersTree");
+			list.towerDescrGO = description;
+			list.scrollList = Child(controller.towers, "TowersScroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+
+			menu.Library();
+			MenuTests.RunUntil(() => library.activeSelf);
+			Frames.Run(3);                                   // the tabs start, and the enemies page is set as the default
+			GameTest.Click(controller.towersButton.transform.Find("ActiveButton"));
+			Frames.Run(1);
+			var avatars = controller.towers.GetComponentsInChildren<GUI_AvatarSelector>();
+			Assert.Equal(new[] { false, false, true, false }, avatars.Select(a => a.isActive));      // gun, barracks, mortar, magic
+			Assert.Equal(new[] { "Unknown", "Unknown", "MortarTowerIcon", "Unknown" }, avatars.Select(a => a.icon.GetCurAnim().name));
+			Assert.True(avatars[2].isSelect);
+			Assert.Equal("Mortar", description.transform.Find("Title").GetComponent<SpriteText>().Text);
+			Assert.Equal(new[] { "Mortar", "Heavy mortar", "Great mortar" },
+				new[] { 1, 2, 3 }.Select(level => description.transform.Find("TowerDescription_lvl" + level + "/Tower_Name").GetComponent<SpriteText>().Text));
+			Assert.Equal("Hits:17@0,0 every:17@51,0 enemy:17@110.5,0 where:17@170,0 the:17@0,-17.85 shell:17@42.5,-17.85 lands.:17@102,-17.85 Damage::17@0,-35.7 8:17@76.5,-35.7 -:17@102,-35.7 14:17@127.5,-35.7 Speed::17@0,-53.55 average:17@68,-53.55",
+				LanguageTests.Layout(description.transform.Find("TowerDescription_lvl1/Text").gameObject));
+		});
+		Assert.Empty(errors);
+	}
 }
 
