@@ -1,0 +1,142 @@
+using System;
+using UnityEngine;
+using Xunit;
+using static LevelScene;
+
+// The world map's reveal after a mission and its tutorial.
+public class MapTests
+{
+	// A scene object with its children and components, set up before it wakes, as the scene file makes it.
+	static GameObject Scene(GameObject parent, string name, Action<GameObject> children, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null)
+			go.transform.parent = parent.transform;
+		if (children != null)
+			children(go);
+		foreach (var type in components)
+			go.AddComponent(type);
+		go.SetActive(true);
+		return go;
+	}
+
+	static GameObject Scene(GameObject parent, string name, params Type[] components)
+	{
+		return Scene(parent, name, null, components);
+	}
+
+	// A mission's icon on the map: its button (opening the briefing through "Common"), lock, stars and photo.
+	static void Icon(GameObject missions, string level, GUI_MainScene menu)
+	{
+		Scene(missions, level, go =>
+		{
+			Scene(go, "Button", b =>
+			{
+				Scene(b, "Icon", typeof(PackedSprite));
+				Scene(b, "Desaturate", typeof(PackedSprite));
+			}, typeof(UIButton)).GetComponent<UIButton>().scriptWithMethodToInvoke = menu;
+			Scene(go, "Hardcore", typeof(PackedSprite));
+			Scene(go, "Lock", typeof(PackedSprite));
+			Scene(go, "StarPanel", p =>
+			{
+				Scene(p, "Star", typeof(PackedSprite));
+				Scene(p, "label", typeof(SpriteText));
+			}, typeof(PackedSprite));
+			Scene(go, "Photo", p =>
+			{
+				Scene(p, "Image", i => i.AddComponent<MeshRenderer>().material = new Material((Shader)null));
+				Scene(p, "Border", typeof(PackedSprite));
+			});
+		}, typeof(GUI_MapIcon));
+	}
+
+	// The main menu scene's map ("MapObjs"): the buttons and panels its controller moves, the main screen's
+	// buttons, the first two missions' icons, the logo; the map camera, and the popup of its tutorial.
+	static GUI_MainMapController Map(GUI_MainScene menu)
+	{
+		Scene(null, "Main Camera", typeof(Camera), typeof(Zoom), typeof(InputController)).tag = "MainCamera";
+		var map = menu.mapObjs;
+		map.SetActive(false);
+		var gui = Scene(map, "GUI", go =>
+		{
+			foreach (var name in new[] { "ButtonLibrary", "ButtonProgress", "ButtonLeaders", "Panel", "ButtonPrev", "ButtonOpt", "ButtonShop" })
+				Scene(go, name);
+			Scene(go, "ButtonUpgrade", b => Scene(b, "Back", typeof(UIButton)));
+		});
+		Scene(map, "GUI_MainScene", go =>
+		{
+			Scene(go, "PlayButton");
+			Scene(go, "Credits", typeof(GUI_NinePath_Button));
+			Scene(go, "Social", s =>
+			{
+				Scene(s, "SocialTwitter", typeof(ScreenPlacement));
+				Scene(s, "SocialLike", typeof(ScreenPlacement));
+			});
+		});
+		var missions = Scene(map, "MissionSelect");
+		Icon(missions, "Level_1_2", menu);
+		Icon(missions, "Level_1_3", menu);
+		Scene(map, "Logo", typeof(PackedSprite));
+		Scene(map, "VolcanoInside", typeof(PackedSprite));
+		var controller = map.AddComponent<GUI_MainMapController>();
+		controller.iconMaterial = new Material((Shader)null) { name = "MapIcons" };
+		controller.hellMaterial = new Material((Shader)null) { name = "HellIcons" };
+		controller.showStarEffect = new GameObject[2];
+		var loader = map.AddComponent<MaterialLoader>();
+		loader.materialLoaderEnabled = true;
+		loader.materials = new[] { new Material((Shader)null) { name = "Map" } };
+		map.SetActive(true);
+		Scene(null, "PopupList", go => go.AddComponent<PopupList>().popups = new[] { new PopupList.PopupDescription
+		{
+			popupId = "Training_7", objectiveGO = gui.transform.Find("Panel").gameObject, popupPos = PopupList.PopupPosition.Left,
+			textFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" }, additionalEffectSetting = new PopupList.EffectSetting()
+		} });
+		return controller;
+	}
+
+	// Back on the map after the first win of the first mission: its stars come with the first win's tip (the menu
+	// paused until its button), the next mission is revealed and takes a tap, the buttons are presented (the skill
+	// tree's tip, the panel's popup), and the back key goes to the main screen.
+	[Fact]
+	public void FirstWinRevealsTheNextMissionAndPresentsTheButtons()
+	{
+		var errors = Errors(() =>
+		{
+			var menu = MenuTests.Menu();
+			GameTest.ResetStatics(typeof(GUI_MainMapController), typeof(Tips), typeof(PopupList), typeof(GUI_MapIcon));
+			// What the first visit of the map and the first win left: the map seen, its first mission open and won.
+			var stats = StatisticsController.instance;
+			stats.addOtherCounter(StatisticsController.Counters.MainMapOpenCount, 1);
+			stats.addToList(StatisticsController.Lists.OpenedMaps, "Level_1_2");
+			stats.addToList(StatisticsController.Lists.OpenedMaps, "Level_1_2_Unlock");
+			stats.addCompletedLevel("Level_1_2", 3, 0);
+			TheGame.firstLaunch = false;
+			TheGame.lastMissionStarsCount = 3;
+			var map = Map(menu);
+			Frames.Run(1);
+
+			map.OpenDialog();
+			var tip = TipsTests.OpenedTip();
+			Assert.True(TheGame.pause);
+			Assert.Equal("Well done", tip.transform.Find("Title").GetComponent<SpriteText>().Text);
+			var next = GameObject.Find("MissionSelect").transform.Find("Level_1_3").GetComponent<GUI_MapIcon>();
+			GameTest.Click(tip.transform.Find("TipButton"));
+
+			MenuTests.RunUntil(() => GameObject.Find("Panel").GetComponentInChildren<GUI_PopupParser>() != null);    // Training_7
+			var button = next.transform.Find("Button").GetComponent<UIButton>();
+			Assert.True(next.isShowed && next.isUnlock && button.gameObject.activeInHierarchy && button.controlIsEnabled);
+			Assert.Equal(3, GameObject.Find("Level_1_2").GetComponent<GUI_MapIcon>().starsCount);
+			Assert.Equal(2, stats.getCounterValue(StatisticsController.Counters.MenuTraining));
+			Assert.Equal("Skill tree", TipsTests.OpenedTip().transform.Find("Title").GetComponent<SpriteText>().Text);
+
+			button.SimulateClick();
+			Assert.True(menu.missionDialog.isShowed);
+			menu.missionDialog.Close();
+			Input.SimulateKeyDown(KeyCode.Escape);
+			Frames.Run(2);
+			Assert.True(map.isMainScreen);
+		});
+		Assert.Empty(errors);
+	}
+}
