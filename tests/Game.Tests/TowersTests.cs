@@ -440,9 +440,8 @@ public class TowersTests : IDisposable
 			GameTest.Click(tip.transform.Find("TipButton"));
 			Assert.False(TheGame.pause);
 			Assert.Equal(new[] { "MortarTower_lvl1", "MortarTower_lvl2", "MortarTower_lvl3" }, Offered());
-			Frames.RunFor(1);                                            // the HUD comes back
 
-			Frames.RunFor(8);
+			Frames.RunFor(8);                                            // no wave comes on its timer
 			Assert.Empty(Enemies());
 			var waveButton = GameObject.Find("Startwave_Button(Clone)_SpawnPoint_1");
 			Assert.False(waveButton.GetComponentInChildren<MeshRenderer>().enabled);
