@@ -391,4 +391,233 @@ public class TowersTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	static string Path(string tower, int level)
+	{
+		return "Objects/Towers/" + tower + "/" + tower + "_lvl" + level;
+	}
+
+	// A first level's own objects: its tips come from the Tips prefab (no "Tips" object), two build spots beside
+	// the path that offer these towers, the training script on them and the popups it shows there.
+	static void Training<T>(params string[] towers) where T : MonoBehaviour
+	{
+		UnityEngine.Object.DestroyImmediate(GameObject.Find("Tips"));
+		Scene();
+		var offer = towers.Select(t => TheGame.instance.objectsLibrary.getObjectByPath(Path(t, 1))).ToArray();
+		spot.GetComponent<BuildOrder>().towersToBuild = offer;
+		var second = Make("Placeholder_2", go =>
+		{
+			go.layer = LayerMask.NameToLayer("Placeholder");
+			go.transform.parent = GameObject.Find("Placeholders").transform;
+			Box(go, Spot + new Vector3(80, 0, 0), new Vector3(40, 10, 40));
+			go.GetComponent<BuildOrder>().isPlaceholder = true;
+			go.GetComponent<BuildOrder>().towersToBuild = offer;
+		}, typeof(Placeholder), typeof(BuildOrder));
+		Make("PopupList", go => go.GetComponent<PopupList>().popups = new[] { "Training_2", "Training_3" }.Select(id => new PopupList.PopupDescription
+		{
+			popupId = id, objectiveGO = spot.gameObject, popupPos = PopupList.PopupPosition.Left,
+			textFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" }, additionalEffectSetting = new PopupList.EffectSetting()
+		}).ToArray(), typeof(PopupList));
+		Make("TrainingMission", go =>
+		{
+			typeof(T).GetField("firstPlaceholder").SetValue(go.GetComponent<T>(), spot.gameObject);
+			typeof(T).GetField("secondPlaceholder").SetValue(go.GetComponent<T>(), second);
+		}, typeof(T));
+	}
+
+	static string[] Offered()
+	{
+		return settings.availableTowers.Select(t => t.name).ToArray();
+	}
+
+	// The first level trains on the mortar alone: the other towers of the spot are locked, the waves wait for the
+	// wave button, which shows once a tower stands; the gold tip pauses the game until its button.
+	[Fact]
+	public void FirstLevelOffersOnlyTheMortarAndItsWavesComeOnTheButton()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_1_2", 20, () => Training<TrainingMission>("MortarTower", "UnitsTower", "GunTower"),
+				new WaveSpec(5, 10, Peasant), new WaveSpec(5, 10, Peasant), new WaveSpec(5, 10, Peasant));
+			var tip = TipsTests.OpenedTip();
+			Assert.True(TheGame.pause);
+			Assert.Equal("[Tip_Gold/Title]", tip.transform.Find("Title").GetComponent<LocalText>().template);
+			GameTest.Click(tip.transform.Find("TipButton"));
+			Assert.False(TheGame.pause);
+			Assert.Equal(new[] { "MortarTower_lvl1", "MortarTower_lvl2", "MortarTower_lvl3" }, Offered());
+
+			Frames.RunFor(8);                                            // no wave comes on its timer
+			Assert.Empty(Enemies());
+			var waveButton = GameObject.Find("Startwave_Button(Clone)_SpawnPoint_1");
+			Assert.False(waveButton.GetComponentInChildren<MeshRenderer>().enabled);
+			Tap(Spot);
+			Assert.Equal(new[] { GUI_Build_Landmark_MenuButton.ButtonType.MortarTower, GUI_Build_Landmark_MenuButton.ButtonType.LockTower,
+				GUI_Build_Landmark_MenuButton.ButtonType.LockTower }, Buttons().Select(b => b.buttonType));
+			Click(TowerButton("MortarTower_lvl1"));
+			Click(TowerButton("MortarTower_lvl1"));
+			Assert.Equal("MortarTower_lvl1", spot.tower.name);
+			Assert.True(waveButton.GetComponentInChildren<MeshRenderer>().enabled);
+			waveButton.GetComponentInChildren<UIButton>().SimulateClick();
+			RunUntil(() => Enemies().Length == 1, 1);
+			Assert.Equal(10, Enemies()[0].health);                      // the training's first wave is weak
+			RunUntil(() => Enemies().Length == 0, 20);
+		});
+		Assert.Empty(errors);
+	}
+
+	// The second level trains on one tower at a time: the magic tower, none once it stands, and after the first
+	// wave (its enemies made strong) the tower tip and then the slow tower.
+	[Fact]
+	public void SecondLevelOffersTheMagicTowerThenTheSlowTowerAfterTheFirstWave()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_1_3", 20, () => Training<TrainingMission2>("MagicTower", "SlowTower"),
+				new WaveSpec(6, 10, Peasant), new WaveSpec(60, 10, Peasant));
+			Frames.RunFor(1.5f);
+			Assert.Equal(new[] { "MagicTower_lvl1", "MagicTower_lvl2", "MagicTower_lvl3" }, Offered());
+			Tap(Spot);
+			Assert.Equal(new[] { GUI_Build_Landmark_MenuButton.ButtonType.MagicTower, GUI_Build_Landmark_MenuButton.ButtonType.LockTower },
+				Buttons().Select(b => b.buttonType));
+			Click(TowerButton("MagicTower_lvl1"));
+			Click(TowerButton("MagicTower_lvl1"));
+			Frames.Run(2);
+			Assert.Empty(Offered());
+
+			RunUntil(() => Enemies().Length == 1);
+			Assert.Equal(150, Enemies()[0].health);
+			RunUntil(() => Enemies().Length == 0);
+			var tip = TipsTests.OpenedTip();
+			Assert.Equal("Slowing tower", tip.transform.Find("Title").GetComponent<SpriteText>().Text);
+			GameTest.Click(tip.transform.Find("TipButton"));
+			Frames.RunFor(1.1f);
+			Assert.Equal(new[] { "SlowTower_lvl1", "SlowTower_lvl2", "SlowTower_lvl3" }, Offered());
+		});
+		Assert.Empty(errors);
+	}
+
+	static AlliedUnit[] Soldiers()
+	{
+		return UnitsLayer.instance.GetUnits(UnitsLayer.liveAllies).Cast<AlliedUnit>().ToArray();
+	}
+
+	static GUI_BuildMenuButton RallyButton()
+	{
+		return GUI_BuildMenu.instance.getButtons().Single(b => b.priority == GUI_BuildMenu.specialButtonPriority);
+	}
+
+	// A press of the finger on the map at that point, as the player's finger makes it.
+	static void Press(Vector3 point)
+	{
+		Input.SimulateMousePosition(Camera.main.WorldToScreenPoint(point));
+		Input.SimulateMouseButtonPress();
+		Frames.Run(2);
+	}
+
+	// The barracks' three soldiers stand on the road by it. Its rally point button, then a tap on the road in its
+	// range, sends them there; a tap off the road leaves them where they are.
+	[Fact]
+	public void BarracksRallyPointMovesToATapOnTheRoadOnly()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () =>
+			{
+				GameTest.ResetStatics(typeof(NavigationSystem));
+				Scene();
+				GameObject.Find("Road").AddComponent<RoadPassport>();
+				settings.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Path("UnitsTower", 1)) };
+				spot.GetComponent<BuildOrder>().towersToBuild = new[] { settings.availableTowers[0].gameObject };
+			}, new WaveSpec(60, 0, Peasant));
+			Frames.RunFor(1.5f);
+			Build("UnitsTower_lvl1");
+			var tower = (UnitsTower)spot.tower;
+			Func<Vector3> rallyPoint = () => (Vector3)tower.getSharedData()["ExitPoint"];
+			var start = rallyPoint();
+			Assert.Equal(3, Soldiers().Length);
+			Assert.All(Soldiers(), u => Assert.True(Vector3.Distance(u.transform.position, start) < 10));
+
+			Tap(Spot);
+			Click(RallyButton());
+			Press(new Vector3(40, 0, 80));
+			Assert.Equal(start, rallyPoint());
+
+			Frames.RunFor(1);
+			Tap(Spot);
+			Click(RallyButton());
+			Press(new Vector3(20, 0, 10));
+			Assert.True(Vector3.Distance(new Vector3(20, 5, 10), rallyPoint()) < 0.1f);
+			RunUntil(() => Soldiers().All(u => Vector3.Distance(u.transform.position, rallyPoint()) < 15));   // 7 apart, each stops 5 short
+		});
+		Assert.Empty(errors);
+	}
+
+	static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		foreach (var c in components)
+			go.AddComponent(c);
+		return go;
+	}
+
+	// The library's towers page: a tree of the library's first four tower lines, where only the unlocked one (the
+	// first level's mortar) shows its icon and, selected, its three levels.
+	[Fact]
+	public void TowersPageDescribesTheUnlockedTowerAndLocksTheOthers()
+	{
+		var errors = Errors(() =>
+		{
+			var menu = MenuTests.Menu();
+			foreach (var level in new[] { 1, 2, 3 })
+				stats.addToList(StatisticsController.Lists.Towers, "MortarTower_lvl" + level);     // as the first level saves them
+			// The scene's library screen, its tabs and its towers page: the list, its scroll list and the description.
+			var library = menu.libObjs;
+			var loader = library.AddComponent<MaterialLoader>();
+			loader.materialLoaderEnabled = true;
+			loader.materials = new[] { new Material((Shader)null) { name = "Library" } };
+			var controller = library.AddComponent<LibraryController>();
+			controller.enemies = Child(library, "Enemies");
+			controller.towers = Child(library, "Towers");
+			controller.hints = Child(library, "Hints");
+			controller.enemiesButton = Child(library, "EnemiesButton");
+			controller.towersButton = Child(library, "TowersButton");
+			controller.hintsButton = Child(library, "HintsButton");
+			foreach (var tab in new[] { controller.enemiesButton, controller.towersButton, controller.hintsButton })
+			{
+				Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
+				Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
+			}
+			var description = Child(controller.towers, "TowersDescription");
+			Child(description, "Title", typeof(SpriteText), typeof(LocalText));
+			foreach (var level in new[] { 1, 2, 3 })
+			{
+				var hint = Child(description, "TowerDescription_lvl" + level, typeof(GUI_TowerHintParser), typeof(GUI_NinePath_Panel));
+				Child(hint, "Tower_Name", typeof(SpriteText));
+				hint.GetComponent<GUI_TowerHintParser>().outputObject = Child(hint, "Text");
+				hint.GetComponent<GUI_TowerHintParser>().curTextFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" };
+			}
+			var list = Child(controller.towers, "TowersList", typeof(GUI_TowersList)).GetComponent<GUI_TowersList>();
+			list.towersTree = (GameObject)Resources.Load("GUI/Library/TowersTree");
+			list.towerDescrGO = description;
+			list.scrollList = Child(controller.towers, "TowersScroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+
+			menu.Library();
+			MenuTests.RunUntil(() => library.activeSelf);
+			Frames.Run(3);                                   // the tabs start, and the enemies page is set as the default
+			GameTest.Click(controller.towersButton.transform.Find("ActiveButton"));
+			Frames.Run(1);
+			var avatars = controller.towers.GetComponentsInChildren<GUI_AvatarSelector>();
+			Assert.Equal(new[] { false, false, true, false }, avatars.Select(a => a.isActive));      // gun, barracks, mortar, magic
+			Assert.Equal(new[] { "Unknown", "Unknown", "MortarTowerIcon", "Unknown" }, avatars.Select(a => a.icon.GetCurAnim().name));
+			Assert.True(avatars[2].isSelect);
+			Assert.Equal("Mortar", description.transform.Find("Title").GetComponent<SpriteText>().Text);
+			Assert.Equal(new[] { "Mortar", "Heavy mortar", "Great mortar" },
+				new[] { 1, 2, 3 }.Select(level => description.transform.Find("TowerDescription_lvl" + level + "/Tower_Name").GetComponent<SpriteText>().Text));
+			Assert.Equal("Hits:17@0,0 every:17@51,0 enemy:17@110.5,0 where:17@170,0 the:17@0,-17.85 shell:17@42.5,-17.85 lands.:17@102,-17.85 Damage::17@0,-35.7 8:17@76.5,-35.7 -:17@102,-35.7 14:17@127.5,-35.7 Speed::17@0,-53.55 average:17@68,-53.55",
+				LanguageTests.Layout(description.transform.Find("TowerDescription_lvl1/Text").gameObject));
+		});
+		Assert.Empty(errors);
+	}
 }
+
