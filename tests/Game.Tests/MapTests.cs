@@ -51,50 +51,6 @@ public class MapTests
 		}, typeof(GUI_MapIcon));
 	}
 
-	// The main menu scene's map ("MapObjs"): the buttons and panels its controller moves, the main screen's
-	// buttons, the first two missions' icons, the logo; the map camera, and the popup of its tutorial.
-	static GUI_MainMapController Map(GUI_MainScene menu)
-	{
-		Scene(null, "Main Camera", typeof(Camera), typeof(Zoom), typeof(InputController)).tag = "MainCamera";
-		var map = menu.mapObjs;
-		map.SetActive(false);
-		var gui = Scene(map, "GUI", go =>
-		{
-			foreach (var name in new[] { "ButtonLibrary", "ButtonProgress", "ButtonLeaders", "Panel", "ButtonPrev", "ButtonOpt", "ButtonShop" })
-				Scene(go, name);
-			Scene(go, "ButtonUpgrade", b => Scene(b, "Back", typeof(UIButton)));
-		});
-		Scene(map, "GUI_MainScene", go =>
-		{
-			Scene(go, "PlayButton");
-			Scene(go, "Credits", typeof(GUI_NinePath_Button));
-			Scene(go, "Social", s =>
-			{
-				Scene(s, "SocialTwitter", typeof(ScreenPlacement));
-				Scene(s, "SocialLike", typeof(ScreenPlacement));
-			});
-		});
-		var missions = Scene(map, "MissionSelect");
-		Icon(missions, "Level_1_2", menu);
-		Icon(missions, "Level_1_3", menu);
-		Scene(map, "Logo", typeof(PackedSprite));
-		Scene(map, "VolcanoInside", typeof(PackedSprite));
-		var controller = map.AddComponent<GUI_MainMapController>();
-		controller.iconMaterial = new Material((Shader)null) { name = "MapIcons" };
-		controller.hellMaterial = new Material((Shader)null) { name = "HellIcons" };
-		controller.showStarEffect = new GameObject[2];
-		var loader = map.AddComponent<MaterialLoader>();
-		loader.materialLoaderEnabled = true;
-		loader.materials = new[] { new Material((Shader)null) { name = "Map" } };
-		map.SetActive(true);
-		Scene(null, "PopupList", go => go.AddComponent<PopupList>().popups = new[] { new PopupList.PopupDescription
-		{
-			popupId = "Training_7", objectiveGO = gui.transform.Find("Panel").gameObject, popupPos = PopupList.PopupPosition.Left,
-			textFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" }, additionalEffectSetting = new PopupList.EffectSetting()
-		} });
-		return controller;
-	}
-
 	// Back on the map after the first win of the first mission: its stars come with the first win's tip (the menu
 	// paused until its button), the next mission is revealed and takes a tap, the buttons are presented (the skill
 	// tree's tip, the panel's popup), and the back key goes to the main screen.
@@ -103,20 +59,31 @@ public class MapTests
 	{
 		var errors = Errors(() =>
 		{
-			var menu = MenuTests.Menu();
-			GameTest.ResetStatics(typeof(GUI_MainMapController), typeof(Tips), typeof(PopupList), typeof(GUI_MapIcon));
-			// What the first visit of the map and the first win left: the map seen, its first mission open and won.
-			var stats = StatisticsController.instance;
-			stats.addOtherCounter(StatisticsController.Counters.MainMapOpenCount, 1);
-			stats.addToList(StatisticsController.Lists.OpenedMaps, "Level_1_2");
-			stats.addToList(StatisticsController.Lists.OpenedMaps, "Level_1_2_Unlock");
-			stats.addCompletedLevel("Level_1_2", 3, 0);
-			TheGame.firstLaunch = false;
-			TheGame.lastMissionStarsCount = 3;
-			var map = Map(menu);
-			Frames.Run(1);
-
-			map.OpenDialog();
+			GameTest.ResetStatics(typeof(Tips), typeof(PopupList), typeof(GUI_MapIcon));
+			StatisticsController stats = null;
+			var menu = MenuTests.Menu(false, scene =>
+			{
+				// What the first visit of the map and the first win left: the map seen, its first mission open and won.
+				stats = StatisticsController.instance;
+				stats.addOtherCounter(StatisticsController.Counters.MainMapOpenCount, 1);
+				stats.addToList(StatisticsController.Lists.OpenedMaps, "Level_1_2");
+				stats.addToList(StatisticsController.Lists.OpenedMaps, "Level_1_2_Unlock");
+				stats.addCompletedLevel("Level_1_2", 3, 0);
+				TheGame.firstLaunch = false;
+				TheGame.lastMissionStarsCount = 3;
+				// The first two missions' icons, the upgrade button's face, and the popup of the map's tutorial.
+				var map = scene.mapObjs;
+				var missions = map.transform.Find("MissionSelect").gameObject;
+				Icon(missions, "Level_1_2", scene);
+				Icon(missions, "Level_1_3", scene);
+				Scene(map.transform.Find("GUI/ButtonUpgrade").gameObject, "Back", typeof(UIButton));
+				Scene(null, "PopupList", go => go.AddComponent<PopupList>().popups = new[] { new PopupList.PopupDescription
+				{
+					popupId = "Training_7", objectiveGO = map.transform.Find("GUI/Panel").gameObject, popupPos = PopupList.PopupPosition.Left,
+					textFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" }, additionalEffectSetting = new PopupList.EffectSetting()
+				} });
+			});
+			var map = GUI_MainMapController.instance;
 			var tip = TipsTests.OpenedTip();
 			Assert.True(TheGame.pause);
 			Assert.Equal("Well done", tip.transform.Find("Title").GetComponent<SpriteText>().Text);

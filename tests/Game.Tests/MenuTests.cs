@@ -12,7 +12,7 @@ public class MenuTests
 	// textures load from (empty), the loader and main-thread helper, the cameras, the music, the social buttons,
 	// the map ("MapObjs") with the buttons and panels its controller moves, the other screens hidden, and "Common"
 	// with GUI_MainScene, whose Start builds the menu and shows the title screen.
-	internal static GUI_MainScene Menu(bool sameData = false)
+	internal static GUI_MainScene Menu(bool sameData = false, Action<GUI_MainScene> moreObjects = null)
 	{
 		var statics = new[] { typeof(TheGame), typeof(StatisticsController), typeof(ProfilesManager), typeof(AudioManager),
 			typeof(BackButton), typeof(AsyncLoader), typeof(HomeThreadHelper), typeof(GUI_MainScene), typeof(PoolsAggregator),
@@ -44,6 +44,7 @@ public class MenuTests
 		var controller = map.AddComponent<GUI_MainMapController>();
 		controller.iconMaterial = new Material((Shader)null);
 		controller.hellMaterial = new Material((Shader)null);
+		controller.showStarEffect = new GameObject[2];
 		Loader(map, "Map");
 		map.SetActive(true);
 		var gui = Child(map, "GUI");
@@ -68,8 +69,10 @@ public class MenuTests
 		menu.statObjs = Hidden("Statistics");
 		menu.creditsObjs = Hidden("Credits");
 		menu.mapShopObjs = Hidden("Shop");
+		if (moreObjects != null)
+			moreObjects(menu);                          // what a test's scene holds beyond these
 		common.SetActive(true);
-		RunUntil(() => controller.isMainScreen);
+		RunUntil(() => controller.isMainScreen || controller.isMapScreen);
 		return menu;
 	}
 

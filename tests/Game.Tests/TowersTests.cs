@@ -523,7 +523,6 @@ public class TowersTests : IDisposable
 		{
 			Open("Level_2_1", 20, () =>
 			{
-				GameTest.ResetStatics(typeof(NavigationSystem));
 				Scene();
 				GameObject.Find("Road").AddComponent<RoadPassport>();
 				settings.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Path("UnitsTower", 1)) };
