@@ -184,13 +184,9 @@ public class MenuTests
 		return go;
 	}
 
-	[Fact]
-	public void LibraryShowsOnlyTheEnemiesSeenAndTheTipsOpened()
+	// The scene's library screen: its pages and their tabs.
+	internal static LibraryController LibraryScreen(GUI_MainScene menu)
 	{
-		var menu = Menu();
-		StatisticsController.instance.addToList(StatisticsController.Lists.Enemies, "Berserker");
-		StatisticsController.instance.addToList(StatisticsController.Lists.Tips, "Tip_Gold");
-		// The scene's library screen, hidden until the Library button: its pages, tabs and the prefabs they use.
 		var library = menu.libObjs;
 		Loader(library, "Library");
 		var controller = library.AddComponent<LibraryController>();
@@ -205,6 +201,18 @@ public class MenuTests
 			Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
 			Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
 		}
+		return controller;
+	}
+
+	[Fact]
+	public void LibraryShowsOnlyTheEnemiesSeenAndTheTipsOpened()
+	{
+		var menu = Menu();
+		StatisticsController.instance.addToList(StatisticsController.Lists.Enemies, "Berserker");
+		StatisticsController.instance.addToList(StatisticsController.Lists.Tips, "Tip_Gold");
+		// The scene's library screen, hidden until the Library button: its pages, tabs and the prefabs they use.
+		var controller = LibraryScreen(menu);
+		var library = menu.libObjs;
 		foreach (var name in new[] { "EnemiesListScroll", "HidePanelTop", "HidePanelBottom" })
 			Child(controller.enemies, name, name == "EnemiesListScroll" ? new[] { typeof(UIScrollList) } : new Type[0]);
 		var enemies = controller.enemies.AddComponent<GUI_EnemiesList>();

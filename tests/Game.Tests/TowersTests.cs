@@ -572,21 +572,7 @@ public class TowersTests : IDisposable
 				stats.addToList(StatisticsController.Lists.Towers, "MortarTower_lvl" + level);     // as the first level saves them
 			// The scene's library screen, its tabs and its towers page: the list, its scroll list and the description.
 			var library = menu.libObjs;
-			var loader = library.AddComponent<MaterialLoader>();
-			loader.materialLoaderEnabled = true;
-			loader.materials = new[] { new Material((Shader)null) { name = "Library" } };
-			var controller = library.AddComponent<LibraryController>();
-			controller.enemies = Child(library, "Enemies");
-			controller.towers = Child(library, "Towers");
-			controller.hints = Child(library, "Hints");
-			controller.enemiesButton = Child(library, "EnemiesButton");
-			controller.towersButton = Child(library, "TowersButton");
-			controller.hintsButton = Child(library, "HintsButton");
-			foreach (var tab in new[] { controller.enemiesButton, controller.towersButton, controller.hintsButton })
-			{
-				Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
-				Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
-			}
+			var controller = MenuTests.LibraryScreen(menu);
 			var description = Child(controller.towers, "TowersDescription");
 			Child(description, "Title", typeof(SpriteText), typeof(LocalText));
 			foreach (var level in new[] { 1, 2, 3 })
