@@ -514,6 +514,15 @@ public class TowersTests : IDisposable
 		Frames.Run(2);
 	}
 
+	// The towers' scene with the barracks on offer at the spot and a road its soldiers can stand on.
+	static void Barracks()
+	{
+		Scene();
+		GameObject.Find("Road").AddComponent<RoadPassport>();
+		settings.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Path("UnitsTower", 1)) };
+		spot.GetComponent<BuildOrder>().towersToBuild = new[] { settings.availableTowers[0].gameObject };
+	}
+
 	// The barracks' three soldiers stand on the road by it. Its rally point button, then a tap on the road in its
 	// range, sends them there; a tap off the road leaves them where they are.
 	[Fact]
@@ -521,13 +530,7 @@ public class TowersTests : IDisposable
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () =>
-			{
-				Scene();
-				GameObject.Find("Road").AddComponent<RoadPassport>();
-				settings.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Path("UnitsTower", 1)) };
-				spot.GetComponent<BuildOrder>().towersToBuild = new[] { settings.availableTowers[0].gameObject };
-			}, new WaveSpec(60, 0, Peasant));
+			Open("Level_2_1", 20, Barracks, new WaveSpec(60, 0, Peasant));
 			Frames.RunFor(1.5f);
 			Build("UnitsTower_lvl1");
 			var tower = (UnitsTower)spot.tower;
@@ -547,6 +550,27 @@ public class TowersTests : IDisposable
 			Press(new Vector3(20, 0, 10));
 			Assert.True(Vector3.Distance(new Vector3(20, 5, 10), rallyPoint()) < 0.1f);
 			RunUntil(() => Soldiers().All(u => Vector3.Distance(u.transform.position, rallyPoint()) < 15));   // 7 apart, each stops 5 short
+		});
+		Assert.Empty(errors);
+	}
+
+	// The soldiers stop a Peasant on the road by the barracks and their blows kill it there; it hits back at them.
+	[Fact]
+	public void BarracksSoldiersKillTheEnemyTheyHoldWhileItHitsBack()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, Barracks, new WaveSpec(5, 0, Peasant));
+			Frames.RunFor(1.5f);
+			Build("UnitsTower_lvl1");
+			RunUntil(() => Enemies().Length == 1 && Enemies()[0].State == HumanBase.UnitState.Fight);
+			var enemy = Enemies()[0];
+			var at = enemy.transform.position;
+			RunUntil(() => enemy.health == 0);
+			Assert.Equal(at, enemy.transform.position);
+			Assert.Contains(Soldiers(), u => u.health < 50);
+			Assert.Equal(1, stats.getCounterValue(StatisticsController.Counters.EnemyDie));
+			Assert.Equal(20, settings.health);
 		});
 		Assert.Empty(errors);
 	}
