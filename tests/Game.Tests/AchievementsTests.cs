@@ -73,20 +73,11 @@ public class AchievementsTests
 		Assert.Equal(2, stats.getCounterValue(StatisticsController.Counters.SoulGain));
 	}
 
-	static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		foreach (var c in components)
-			go.AddComponent(c);
-		return go;
-	}
-
 	static GameObject Tab(GameObject page, string name)
 	{
-		var tab = Child(page, name);
-		Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
-		Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
+		var tab = GameTest.Child(page, name);
+		GameTest.Child(tab, "ActiveButton", typeof(GUI_NinePath_Button));
+		GameTest.Child(tab, "DisabledButton", typeof(GUI_NinePath_Panel));
 		return tab;
 	}
 
@@ -111,13 +102,13 @@ public class AchievementsTests
 		// The page as the main menu holds it: tabs, the achievements list and the statistics rows.
 		var page = new GameObject("StatObjs");
 		page.SetActive(false);
-		var achieve = Child(page, "Achievements", typeof(GUI_AchieveController));
-		var list = Child(achieve, "Scroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+		var achieve = GameTest.Child(page, "Achievements", typeof(GUI_AchieveController));
+		var list = GameTest.Child(achieve, "Scroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
 		achieve.GetComponent<GUI_AchieveController>().statScroll = list;
 		achieve.GetComponent<GUI_AchieveController>().achieveLineGO = Resources.Load("Achievements/AchieveLine") as GameObject;
-		var stat = Child(page, "Statistics");
+		var stat = GameTest.Child(page, "Statistics");
 		stat.SetActive(false);
-		var rows = Child(stat, "Scroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+		var rows = GameTest.Child(stat, "Scroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
 		stat.AddComponent<GUI_StatParser>().curTextFormat.textGO = "GUI/Statistics/StatText";
 		var statPage = stat.AddComponent<GUI_StatController>();
 		statPage.scroll = rows;

@@ -46,6 +46,16 @@ static class GameTest
 		return go;
 	}
 
+	// A child object under its parent before its components wake.
+	public static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		foreach (var c in components)
+			go.AddComponent(c);
+		return go;
+	}
+
 	// A tap on a nine-patch button: its onClick, as the kit raises it for a tap on the button's collider, unless
 	// the button is disabled.
 	public static void Click(Component button)

@@ -575,15 +575,6 @@ public class TowersTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	static GameObject Child(GameObject parent, string name, params Type[] components)
-	{
-		var go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		foreach (var c in components)
-			go.AddComponent(c);
-		return go;
-	}
-
 	// The library's towers page: a tree of the library's first four tower lines, where only the unlocked one (the
 	// first level's mortar) shows its icon and, selected, its three levels.
 	[Fact]
@@ -597,19 +588,19 @@ public class TowersTests : IDisposable
 			// The scene's library screen, its tabs and its towers page: the list, its scroll list and the description.
 			var library = menu.libObjs;
 			var controller = MenuTests.LibraryScreen(menu);
-			var description = Child(controller.towers, "TowersDescription");
-			Child(description, "Title", typeof(SpriteText), typeof(LocalText));
+			var description = GameTest.Child(controller.towers, "TowersDescription");
+			GameTest.Child(description, "Title", typeof(SpriteText), typeof(LocalText));
 			foreach (var level in new[] { 1, 2, 3 })
 			{
-				var hint = Child(description, "TowerDescription_lvl" + level, typeof(GUI_TowerHintParser), typeof(GUI_NinePath_Panel));
-				Child(hint, "Tower_Name", typeof(SpriteText));
-				hint.GetComponent<GUI_TowerHintParser>().outputObject = Child(hint, "Text");
+				var hint = GameTest.Child(description, "TowerDescription_lvl" + level, typeof(GUI_TowerHintParser), typeof(GUI_NinePath_Panel));
+				GameTest.Child(hint, "Tower_Name", typeof(SpriteText));
+				hint.GetComponent<GUI_TowerHintParser>().outputObject = GameTest.Child(hint, "Text");
 				hint.GetComponent<GUI_TowerHintParser>().curTextFormat = new HintParser.TextFormat { textGO = "GUI/Text/TextLine" };
 			}
-			var list = Child(controller.towers, "TowersList", typeof(GUI_TowersList)).GetComponent<GUI_TowersList>();
+			var list = GameTest.Child(controller.towers, "TowersList", typeof(GUI_TowersList)).GetComponent<GUI_TowersList>();
 			list.towersTree = (GameObject)Resources.Load("GUI/Library/TowersTree");
 			list.towerDescrGO = description;
-			list.scrollList = Child(controller.towers, "TowersScroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
+			list.scrollList = GameTest.Child(controller.towers, "TowersScroll", typeof(UIScrollList)).GetComponent<UIScrollList>();
 
 			menu.Library();
 			MenuTests.RunUntil(() => library.activeSelf);
