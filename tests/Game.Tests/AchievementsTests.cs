@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -25,12 +24,6 @@ public class AchievementsTests
 		return StatisticsController.instance;
 	}
 
-	// Textures load on a worker thread, so frames are given real time too.
-	static void RunUntil(Func<bool> done)
-	{
-		Assert.True(Frames.RunUntil(() => { Thread.Sleep(1); return done(); }, 20));
-	}
-
 	[Fact]
 	public void ACounterPassingTwoCountsEarnsBothOnceWithTheirSoulsAndTheWindowShowsThemInTurn()
 	{
@@ -46,9 +39,9 @@ public class AchievementsTests
 		var window = GameObject.Find("AchievementWindow(Clone)");
 		var title = window.transform.Find("Title").GetComponent<SpriteText>();
 		var souls = window.transform.Find("SoulsCount").GetComponent<SpriteText>();
-		RunUntil(() => title.Text == "Hunter");
+		MenuTests.RunUntil(() => title.Text == "Hunter", 20);
 		Assert.Equal("2", souls.Text);
-		RunUntil(() => title.Text == "Slayer");
+		MenuTests.RunUntil(() => title.Text == "Slayer", 20);
 		Assert.Equal("5", souls.Text);
 	}
 

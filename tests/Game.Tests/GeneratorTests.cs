@@ -127,7 +127,7 @@ public class GeneratorTests : IDisposable
 			VideoPlayer.instance.onPlayEnd += () => played = true;
 			GameTest.Click(window.transform.Find("WatchButton"));
 			Assert.False(window.isShowed);
-			Assert.True(Frames.RunUntil(() => played, 2));
+			RunUntil(() => played, 2);
 		});
 		Assert.Empty(errors);
 	}
@@ -164,7 +164,7 @@ public class GeneratorTests : IDisposable
 
 			// Wave 2 starts at 90 s: until then only wave 1's units come (dressed on the loader's worker thread, which
 			// is given real time too).
-			Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(1); return Enemies().Length == 2; }, 80));
+			MenuTests.RunUntil(() => Enemies().Length == 2, 80);
 			Assert.All(Enemies(), e => Assert.StartsWith("Peasant", e.name));
 		});
 		Assert.Empty(errors);
@@ -191,11 +191,11 @@ public class GeneratorTests : IDisposable
 			var button = GameObject.Find("GUI_Startwave").transform.Find("Startwave_Button(Clone)_SpawnPoint_1");
 			for (int i = 0; i < 5; i++)
 			{
-				Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(1); return button.gameObject.activeSelf; }, 60));
+				MenuTests.RunUntil(() => button.gameObject.activeSelf, 60);
 				button.GetComponentInChildren<UIButton>().SimulateClick();
 			}
 			Assert.Equal(WavesManager.StateType.NoMoreWaves, manager.State);
-			Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(1); return manager.waves[4].leftWaveUnits == 0; }, 60));
+			MenuTests.RunUntil(() => manager.waves[4].leftWaveUnits == 0, 60);
 			Assert.NotEmpty(Enemies());
 		});
 		Assert.Empty(errors);

@@ -12,6 +12,12 @@ using UnityEngine;
 // prefabs.
 static class LevelScene
 {
+	// Runs frames until done; the test fails if it is not done within the seconds.
+	internal static void RunUntil(Func<bool> done, float seconds = 10)
+	{
+		Xunit.Assert.True(Frames.RunUntil(done, seconds));
+	}
+
 	// One wave: seconds before it starts, its early-start gold, and the library paths of its units
 	// (one division on the spawn point, one unit a second).
 	public class WaveSpec

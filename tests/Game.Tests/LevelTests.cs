@@ -11,11 +11,6 @@ public class LevelTests : IDisposable
 	static GameSettings settings { get { return GameSettings.instance; } }
 	static StatisticsController stats { get { return StatisticsController.instance; } }
 
-	static void RunUntil(Func<bool> done, float seconds = 60)
-	{
-		Assert.True(Frames.RunUntil(done, seconds));
-	}
-
 	// A first win completes achievements; their banner loads its art on a worker thread and shows on a later
 	// frame: wait for it, so that its call does not land in the next test.
 	static void AchievementShown()
@@ -56,14 +51,14 @@ public class LevelTests : IDisposable
 			Open("Level_2_1", 20, null, new WaveSpec(5, 10, Peasant, Peasant), new WaveSpec(10, 10, Peasant, Berserker));
 			Assert.Equal(100, settings.money);
 
-			RunUntil(() => Enemies().Length == 1);
+			RunUntil(() => Enemies().Length == 1, 60);
 			Enemies()[0].kill();
 			Assert.Equal(105, settings.money);                       // a Peasant's reward
-			RunUntil(() => settings.health < 20);
+			RunUntil(() => settings.health < 20, 60);
 			Assert.Equal(19, settings.health);                       // the second Peasant got through
 			Assert.False(TheGame.instance.levelComplete);
 
-			RunUntil(() => Enemies().Length == 2);
+			RunUntil(() => Enemies().Length == 2, 60);
 			Enemies()[0].kill();
 			Assert.False(TheGame.instance.levelComplete);
 			Enemies()[0].kill();
@@ -101,7 +96,7 @@ public class LevelTests : IDisposable
 		Assert.Equal(23, stats.getCounterValue(StatisticsController.Counters.GoldGainFromPrewave));
 		Assert.Equal(0, stats.getCounterValue(StatisticsController.Counters.PrewaveCount));
 
-		RunUntil(() => WavesManager.instance.State == WavesManager.StateType.NoMoreWaves);
+		RunUntil(() => WavesManager.instance.State == WavesManager.StateType.NoMoreWaves, 60);
 		Assert.Equal(123, settings.money);
 	}
 
@@ -113,11 +108,11 @@ public class LevelTests : IDisposable
 		var errors = Errors(() =>
 		{
 			Open("Level_2_1", 3, null, new WaveSpec(1, 0, Peasant, Berserker));
-			RunUntil(() => settings.health < 3);
+			RunUntil(() => settings.health < 3, 60);
 			Assert.Equal(2, settings.health);
 			Assert.False(TheGame.instance.levelComplete);
 
-			RunUntil(() => settings.health < 2);
+			RunUntil(() => settings.health < 2, 60);
 			Assert.Equal(0, settings.health);
 			Assert.True(TheGame.instance.levelComplete);
 			Assert.True(TheGame.pause);
@@ -135,7 +130,7 @@ public class LevelTests : IDisposable
 
 	static void WinWithOneKill()
 	{
-		RunUntil(() => Enemies().Length == 1);
+		RunUntil(() => Enemies().Length == 1, 60);
 		Enemies()[0].kill();
 		Assert.True(TheGame.instance.levelComplete);
 	}
@@ -192,7 +187,7 @@ public class LevelTests : IDisposable
 		var errors = Errors(() =>
 		{
 			Open("Level_2_1", 20, null, new WaveSpec(1, 0, Peasant), new WaveSpec(60, 0, Peasant));
-			RunUntil(() => Enemies().Length == 1);
+			RunUntil(() => Enemies().Length == 1, 60);
 			var enemy = Enemies()[0];
 			GUI_Info.instance.transform.Find("Wave/Boost/Last").GetComponent<UIButton>().SimulateClick();
 			Frames.RunFor(0.6f);
@@ -243,7 +238,7 @@ public class LevelTests : IDisposable
 	{
 		Open("Level_2_1", 1, null, new WaveSpec(1, 0, Peasant));
 		Assert.Equal(EasyPlay.Mode.Normal, EasyPlay.instance.mode);
-		RunUntil(() => TheGame.instance.levelComplete);
+		RunUntil(() => TheGame.instance.levelComplete, 60);
 		Assert.Equal(0, settings.health);
 
 		Press<Menu_Defeat>("RestartButton");
@@ -269,7 +264,7 @@ public class LevelTests : IDisposable
 		Assert.Equal(120, settings.money);
 		Assert.Equal(4, settings.levelIndex);
 		Assert.Equal(new[] { "GunTower_lvl1" }, settings.availableTowers.Select(t => t.name));
-		RunUntil(() => Enemies().Length == 1);
+		RunUntil(() => Enemies().Length == 1, 60);
 		Enemies()[0].kill();
 		Assert.Equal(133, settings.money);
 		AchievementShown();
@@ -282,7 +277,7 @@ public class LevelTests : IDisposable
 		Assert.Equal(24, settings.levelIndex);
 		Assert.Equal(new[] { "GunTower_lvl1", "GunTower_lvl2" }, settings.availableTowers.Select(t => t.name));
 		int souls = stats.Souls;
-		RunUntil(() => Enemies().Length == 1);
+		RunUntil(() => Enemies().Length == 1, 60);
 		Enemies()[0].kill();
 		// Hardcore pays no stars: kills 1 x 5/10, gold 133 x 5/100, health 20 x 2 x 2, and its achievements
 		Assert.Equal(souls + 0 + 6 + 80 + settings.achievementsSoulsOnThisLevel[1], stats.Souls);

@@ -175,7 +175,7 @@ public class SocialTests
 		GameTest.StartServer();
 		GameTest.ResetStatics(typeof(Stat), typeof(GUI_LeaderboardDialog), typeof(Dialog_Message));
 		LevelScene.Open("Level_2_1", 20, null, new LevelScene.WaveSpec(1, 10, LevelScene.Peasant));
-		Assert.True(Frames.RunUntil(() => LevelScene.Enemies().Length == 1, 30));
+		LevelScene.RunUntil(() => LevelScene.Enemies().Length == 1, 30);
 		LevelScene.Enemies()[0].kill();
 		Assert.True(TheGame.instance.levelComplete);
 	}

@@ -34,7 +34,7 @@ public class StartTests
 
 			Frames.RunFor(0.9f);
 			Assert.Equal("", Application.loadedLevelName);   // the Fader's one-second fade to black runs first
-			Assert.True(Frames.RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName, 0.5f));
+			LevelScene.RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName, 0.5f);
 		});
 		Assert.Equal(new[] { "SceneLoader", "MainMenu" }, scenes);
 	}
@@ -56,7 +56,7 @@ public class StartTests
 		var scenes = Scenes(() =>
 		{
 			GameTest.Make("VideoScene", typeof(VideoScene));
-			Assert.True(Frames.RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName, 5));
+			LevelScene.RunUntil(() => Application.loadedLevelName == TheGame.MainMenuName, 5);
 		});
 		Assert.Equal(TheGame.MainMenuName, TheGame.sceneToLoad);
 		Assert.Equal(new[] { "SceneLoader", "MainMenu" }, scenes);

@@ -16,11 +16,6 @@ public class TowersTests : IDisposable
 	static StatisticsController stats { get { return StatisticsController.instance; } }
 	static Placeholder spot { get { return GameObject.Find("Placeholder_1").GetComponent<Placeholder>(); } }
 
-	static void RunUntil(Func<bool> done, float seconds = 10)
-	{
-		Assert.True(Frames.RunUntil(done, seconds));
-	}
-
 	// The level's own objects for these jobs: all gun towers on offer, a build spot beside the path, the road under
 	// the path, the lightning ability, and the level's landmark with its fire wall.
 	internal static void Scene()

@@ -14,11 +14,6 @@ public class UnitsTests : IDisposable
 
 	static Landmark landmark { get { return (Landmark)UnityEngine.Object.FindObjectOfType(typeof(Landmark)); } }
 
-	static void RunUntil(Func<bool> done, float seconds = 10)
-	{
-		Assert.True(Frames.RunUntil(done, seconds));
-	}
-
 	// A tap on the road, as the player's finger makes it on the map: the button goes down there on the next frame.
 	static void MapTap(Vector3 point)
 	{

@@ -16,16 +16,16 @@ public class VictoryTests : IDisposable
 		var errors = Errors(() =>
 		{
 			Open("Level_2_1", 17, null, new WaveSpec(1, 0, Peasant));
-			Assert.True(Frames.RunUntil(() => Enemies().Length == 1, 60));
+			RunUntil(() => Enemies().Length == 1, 60);
 			Enemies()[0].kill();
 			Assert.Equal(2, TheGame.lastMissionStarsCount);
 			Menu_Victory dialog = null;
-			Assert.True(Frames.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<Menu_Victory>()) != null, 5));
+			RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<Menu_Victory>()) != null, 5);
 			var total = dialog.totalObject.transform.Find("Reward").GetComponent<SpriteText>();
-			Assert.True(Frames.RunUntil(() => total.Text != "", 10));        // the counters, one a second, then the total
+			RunUntil(() => total.Text != "", 10);        // the counters, one a second, then the total
 			Assert.Equal(new[] { true, true, false }, dialog.stars.Select(s => s.renderer.enabled));
 			// The first win's achievement banner loads on a worker thread: let it show before the next test.
-			Assert.True(Frames.RunUntil(() => { System.Threading.Thread.Sleep(1); return GameObject.Find("SoulsCount") != null && GameObject.Find("SoulsCount").GetComponent<SpriteText>().Text != ""; }, 5));
+			MenuTests.RunUntil(() => GameObject.Find("SoulsCount") != null && GameObject.Find("SoulsCount").GetComponent<SpriteText>().Text != "", 5);
 		});
 		Assert.Empty(errors);
 	}
