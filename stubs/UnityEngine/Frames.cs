@@ -137,6 +137,7 @@ namespace UnityEngine
 			Resources.ResetCache();
 			PlayerPrefs.Forget();
 			Input.Reset();
+			Physics.Reset();
 		}
 
 		static void Frame()
@@ -156,6 +157,7 @@ namespace UnityEngine
 				{
 					Time.fixedTime += Time.fixedDeltaTime;
 					ForScripts("FixedUpdate");
+					Physics.Step();
 					Resume(c => c.wait is WaitForFixedUpdate);
 				}
 				ForScripts("Update");

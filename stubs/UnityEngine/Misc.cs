@@ -103,7 +103,7 @@ namespace UnityEngine
 	public class ParticleAnimator : Component { public bool autodestruct { get; set; } }
 
 	// Rays hit the enabled colliders of active scene objects (a box as its world box, a sphere as its sphere, others
-	// as their bounds); nothing else collides: overlaps find nothing, no trigger message is sent.
+	// as their bounds); triggers see them by their bounds (Physics.Step); overlap queries find nothing.
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
@@ -146,6 +146,15 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 s = transform.lossyScale;
+				float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+				return new Bounds(transform.TransformPoint(center), Vector3.one * (2 * r));
+			}
+		}
 		internal override bool Hit(Ray ray, out float t)
 		{
 			Vector3 s = transform.lossyScale, c = transform.TransformPoint(center) - ray.origin;
@@ -209,6 +218,42 @@ namespace UnityEngine
 		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { }
+
+		// The trigger messages of a physics step (Frames runs one after each FixedUpdate): while an enabled trigger
+		// collider and another enabled collider of active objects (not of the same object) overlap by their bounds,
+		// OnTriggerEnter on the first step, OnTriggerStay on each, OnTriggerExit when they part or one goes inactive,
+		// disabled or destroyed; the scripts of both objects get them with the other collider. No Rigidbody is needed.
+		static readonly List<KeyValuePair<Collider, Collider>> touching = new List<KeyValuePair<Collider, Collider>>();
+		internal static void Reset() { touching.Clear(); }
+		internal static void Step()
+		{
+			Collider[] all = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToArray();
+			if (touching.Count == 0 && !all.Any(c => c.isTrigger)) return;
+			Bounds[] bounds = all.Select(c => c.bounds).ToArray();
+			var now = new List<KeyValuePair<Collider, Collider>>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = 0; j < all.Length && all[i].isTrigger; j++)
+					if ((!all[j].isTrigger || j > i) && all[i].gameObject != all[j].gameObject && bounds[i].Intersects(bounds[j]))
+						now.Add(new KeyValuePair<Collider, Collider>(all[i], all[j]));
+			var before = touching.ToArray();
+			touching.Clear();
+			touching.AddRange(now);
+			foreach (var pair in before.Where(p => !now.Any(n => Same(n, p)))) Send("OnTriggerExit", pair);
+			foreach (var pair in now)
+			{
+				if (!before.Any(p => Same(p, pair))) Send("OnTriggerEnter", pair);
+				Send("OnTriggerStay", pair);
+			}
+		}
+		static bool Same(KeyValuePair<Collider, Collider> a, KeyValuePair<Collider, Collider> b)
+		{
+			return ReferenceEquals(a.Key, b.Key) && ReferenceEquals(a.Value, b.Value);
+		}
+		static void Send(string message, KeyValuePair<Collider, Collider> pair)
+		{
+			pair.Key.gameObject.SendMessage(message, pair.Value, SendMessageOptions.DontRequireReceiver);
+			pair.Value.gameObject.SendMessage(message, pair.Key, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	// No navigation mesh: the agent walks straight to its destination on the ground plane (x/z) at its speed.
