@@ -23,7 +23,7 @@ public class UnitsTests : IDisposable
 	}
 
 	// The level's landmark on its spot beside the path, with its sprite and abilities.
-	static GameObject MakeLandmark(Type type, float cooldown, params GameObject[] abilities)
+	internal static GameObject MakeLandmark(Type type, float cooldown, params GameObject[] abilities)
 	{
 		return Make(type.Name, go =>
 		{
