@@ -277,30 +277,68 @@ namespace UnityEngine
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
 	}
-	// No touches, no keys, no mouse buttons; the mouse stands where a test put it (SimulateMousePosition), else at 0.
+	// Nothing moves but at a test's call: the mouse stands where a test put it (SimulateMousePosition), else at 0; its left
+	// button, a key and fingers go down, move and up on the frame after the call.
 	public sealed class Input
 	{
+		// A finger a test placed: the frames it begins, was last placed and lifts on; where it is and was before that placement.
+		sealed class Finger { public int id, began, placed, lifted = int.MaxValue; public Vector2 position, from; }
+		static readonly List<Finger> fingers = new List<Finger>();
 		static Vector3 mouse;
-		static int pressFrame = -1, keyFrame = -1;
+		static int pressFrame = -1, releaseFrame = -1, keyFrame = -1;
 		static KeyCode key;
 		/// <summary>Stand-in only: puts the mouse at that screen point (pixels); Frames.Reset puts it back at 0 and releases everything.</summary>
 		public static void SimulateMousePosition(Vector3 position) { mouse = position; }
 		/// <summary>Stand-in only: the left button goes down where the mouse is on the next frame and up on the one after.</summary>
-		public static void SimulateMouseButtonPress() { pressFrame = Time.frameCount + 1; }
+		public static void SimulateMouseButtonPress() { pressFrame = Time.frameCount + 1; releaseFrame = pressFrame + 1; }
+		/// <summary>Stand-in only: the left button goes down where the mouse is on the next frame and stays down, the mouse moved by SimulateMousePosition, until SimulateMouseButtonUp.</summary>
+		public static void SimulateMouseButtonDown() { pressFrame = Time.frameCount + 1; releaseFrame = int.MaxValue; }
+		/// <summary>Stand-in only: the left button, if down, goes up on the next frame (at the earliest the one after it went down).</summary>
+		public static void SimulateMouseButtonUp() { if (releaseFrame > Time.frameCount) releaseFrame = Math.Max(Time.frameCount, pressFrame) + 1; }
 		/// <summary>Stand-in only: that key goes down on the next frame.</summary>
 		public static void SimulateKeyDown(KeyCode code) { key = code; keyFrame = Time.frameCount + 1; }
-		internal static void Reset() { mouse = Vector3.zero; pressFrame = keyFrame = -1; }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static int touchCount { get { return 0; } }
-		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+		/// <summary>Stand-in only: that finger touches the screen point (pixels) on the next frame (Began), or moves there (Moved, deltaPosition from its last placement); on frames without a placement it is Stationary.</summary>
+		public static void SimulateTouch(int fingerId, Vector2 position)
+		{
+			fingers.RemoveAll(f => f.lifted < Time.frameCount);
+			Finger finger = fingers.Find(f => f.id == fingerId && f.lifted == int.MaxValue);
+			if (finger == null)
+				fingers.Add(finger = new Finger { id = fingerId, began = Time.frameCount + 1, from = position });
+			else if (finger.placed <= Time.frameCount)
+				finger.from = finger.position;     // else moved again before the last placement showed
+			finger.position = position;
+			finger.placed = Time.frameCount + 1;
+		}
+		/// <summary>Stand-in only: that finger lifts on the next frame (at the earliest the one after its last placement): Ended there, gone after.</summary>
+		public static void SimulateTouchEnd(int fingerId)
+		{
+			foreach (Finger f in fingers)
+				if (f.id == fingerId && f.lifted == int.MaxValue) f.lifted = Math.Max(Time.frameCount, f.placed) + 1;
+		}
+		internal static void Reset() { mouse = Vector3.zero; pressFrame = releaseFrame = keyFrame = -1; fingers.Clear(); }
+		static Touch Shown(Finger f)
+		{
+			int now = Time.frameCount;
+			TouchPhase phase = now == f.lifted ? TouchPhase.Ended : now == f.began ? TouchPhase.Began
+				: now == f.placed && f.position != f.from ? TouchPhase.Moved : TouchPhase.Stationary;
+			return new Touch { fingerId = f.id, position = f.position, deltaPosition = phase == TouchPhase.Moved ? f.position - f.from : Vector2.zero, phase = phase };
+		}
+		public static Touch[] touches { get { return fingers.Where(f => f.began <= Time.frameCount && Time.frameCount <= f.lifted).Select(Shown).ToArray(); } }
+		public static int touchCount { get { return touches.Length; } }
+		public static Touch GetTouch(int index)
+		{
+			Touch[] all = touches;
+			if (index < 0 || index >= all.Length) throw new ArgumentException("Index out of bounds.");
+			return all[index];
+		}
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
 		public static bool anyKey { get { return false; } }
 		public static bool anyKeyDown { get { return false; } }
-		public static bool GetMouseButton(int button) { return GetMouseButtonDown(button); }
+		public static bool GetMouseButton(int button) { return button == 0 && pressFrame <= Time.frameCount && Time.frameCount < releaseFrame; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == pressFrame; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == pressFrame + 1; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == releaseFrame; }
 		public static bool GetKey(KeyCode code) { return GetKeyDown(code); }
 		public static bool GetKeyDown(KeyCode code) { return code == key && Time.frameCount == keyFrame; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
