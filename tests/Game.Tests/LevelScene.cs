@@ -55,6 +55,7 @@ static class LevelScene
 		typeof(TimewrapEffect), typeof(AudioManager), typeof(Fader), typeof(TimeTracking), typeof(ProfileWatcher),
 		typeof(BackButton), typeof(HomeThreadHelper),
 		typeof(NavigationSystem), typeof(ArtilleryTower),
+		typeof(InputController), typeof(Zoom).GetNestedType("scrollTranslate", System.Reflection.BindingFlags.NonPublic),
 	};
 
 	// While a level test runs, each level scene loaded gets its objects and the SceneLoader scene its script.
