@@ -10,11 +10,6 @@ public class LandmarksTests : IDisposable
 {
 	public void Dispose() { Close(); }
 
-	static readonly Vector3 Mark = new Vector3(40, 0, -60);
-
-	static Landmark landmark { get { return (Landmark)UnityEngine.Object.FindObjectOfType(typeof(Landmark)); } }
-	static StatisticsController stats { get { return StatisticsController.instance; } }
-
 	// A trigger zone of the scene: a box of that size there.
 	static GameObject Zone(string name, Vector3 position, Vector3 size, params Type[] components)
 	{
@@ -23,14 +18,6 @@ public class LandmarksTests : IDisposable
 			Box(go, position, size);
 			go.GetComponent<BoxCollider>().isTrigger = true;
 		}, components);
-	}
-
-	// Both taps of the landmark's one button: the hint, then the cast.
-	static void Cast()
-	{
-		Tap(Mark);
-		Click(Buttons().Single());
-		Click(Buttons().Single());
 	}
 
 	// The oil river of Level_2_2 across the path's first leg (x 25 to 35), lit by its landmark for 10 s, 5 a second.
@@ -106,24 +93,11 @@ public class LandmarksTests : IDisposable
 
 	static readonly Vector3 SpotA = new Vector3(20, 0, 40), SpotB = new Vector3(60, 0, 40);
 
-	// A build spot beside the path that takes a gun tower.
-	static GameObject Spot(string name, Vector3 position)
-	{
-		return Make(name, go =>
-		{
-			go.layer = LayerMask.NameToLayer("Placeholder");
-			go.transform.parent = GameObject.Find("Placeholders").transform;
-			Box(go, position, new Vector3(40, 10, 40));
-			go.GetComponent<BuildOrder>().isPlaceholder = true;
-			go.GetComponent<BuildOrder>().towersToBuild = new[] { TheGame.instance.objectsLibrary.getObjectByPath("Objects/Towers/GunTower/GunTower_lvl1") };
-		}, typeof(Placeholder), typeof(BuildOrder));
-	}
-
 	// The blizzard of Level_3_2: two build spots, a snowdrift on the road, and the storm every 10 s for 10 s.
 	static void Blizzard()
 	{
-		Spot("Placeholder_1", SpotA);
-		Spot("Placeholder_2", SpotB);
+		BuildSpot("Placeholder_1", SpotA);
+		BuildSpot("Placeholder_2", SpotB);
 		var drift = Zone("SnowDrift", new Vector3(30, 0, 0), new Vector3(10, 10, 60), typeof(SnowDrift));
 		GameTest.Child(drift, "Sprite", typeof(PackedSprite));
 		Make("Landmark_Frostland_3_2", go =>

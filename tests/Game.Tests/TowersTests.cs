@@ -10,10 +10,10 @@ public class TowersTests : IDisposable
 	public void Dispose() { Close(); }
 
 	const string Guns = "Objects/Towers/GunTower/GunTower_lvl";
-	static readonly Vector3 Spot = new Vector3(40, 0, 40), Mark = new Vector3(40, 0, -60);
+	internal static readonly Vector3 Spot = new Vector3(40, 0, 40), Mark = new Vector3(40, 0, -60);
 
 	static GameSettings settings { get { return GameSettings.instance; } }
-	static StatisticsController stats { get { return StatisticsController.instance; } }
+	internal static StatisticsController stats { get { return StatisticsController.instance; } }
 	static Placeholder spot { get { return GameObject.Find("Placeholder_1").GetComponent<Placeholder>(); } }
 
 	// The level's own objects for these jobs: all gun towers on offer, a build spot beside the path, the road under
@@ -24,14 +24,7 @@ public class TowersTests : IDisposable
 		GameObject.Find("Settings").GetComponent<GameSettings>().availableTowers =
 			new[] { 1, 2, 3 }.Select(level => TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Guns + level)).ToArray();
 		Make("Road", go => { go.layer = LayerMask.NameToLayer("Road"); Box(go, new Vector3(40, -0.5f, 10), new Vector3(120, 1, 40)); });
-		Make("Placeholder_1", go =>
-		{
-			go.layer = LayerMask.NameToLayer("Placeholder");
-			go.transform.parent = GameObject.Find("Placeholders").transform;
-			Box(go, Spot, new Vector3(40, 10, 40));
-			go.GetComponent<BuildOrder>().isPlaceholder = true;
-			go.GetComponent<BuildOrder>().towersToBuild = new[] { TheGame.instance.objectsLibrary.getObjectByPath(Guns + 1) };
-		}, typeof(Placeholder), typeof(BuildOrder));
+		BuildSpot("Placeholder_1", Spot);
 
 		var lightning = Make("Lightning", go =>
 		{
@@ -71,6 +64,19 @@ public class TowersTests : IDisposable
 		}, typeof(Landmark_Desert_2_1));
 	}
 
+	// A build spot beside the path that takes a gun tower.
+	internal static GameObject BuildSpot(string name, Vector3 position)
+	{
+		return Make(name, go =>
+		{
+			go.layer = LayerMask.NameToLayer("Placeholder");
+			go.transform.parent = GameObject.Find("Placeholders").transform;
+			Box(go, position, new Vector3(40, 10, 40));
+			go.GetComponent<BuildOrder>().isPlaceholder = true;
+			go.GetComponent<BuildOrder>().towersToBuild = new[] { TheGame.instance.objectsLibrary.getObjectByPath(Guns + 1) };
+		}, typeof(Placeholder), typeof(BuildOrder));
+	}
+
 	// The HUD panels the time machine's dialog slides in and the camera effects of its rewind.
 	static void TimeMachine()
 	{
@@ -93,6 +99,14 @@ public class TowersTests : IDisposable
 		Input.SimulateMousePosition(Camera.main.WorldToScreenPoint(point));
 		UIManager.instance.SimulatePointer(POINTER_INFO.INPUT_EVENT.TAP, null);
 		Frames.RunFor(0.6f);                                             // the menu grows to full size
+	}
+
+	// Both taps of the landmark's one button: the hint, then the cast.
+	internal static void Cast()
+	{
+		Tap(Mark);
+		Click(Buttons().Single());
+		Click(Buttons().Single());
 	}
 
 	internal static GUI_Build_Landmark_MenuButton[] Buttons()
@@ -285,7 +299,7 @@ public class TowersTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	static Landmark landmark { get { return (Landmark)UnityEngine.Object.FindObjectOfType(typeof(Landmark)); } }
+	internal static Landmark landmark { get { return (Landmark)UnityEngine.Object.FindObjectOfType(typeof(Landmark)); } }
 
 	// The landmark's button: the first tap shows its hint, the second casts the fire wall for its cost; the landmark
 	// casts for 5 s, cools down for 20 s, then is ready again.

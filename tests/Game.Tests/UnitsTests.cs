@@ -10,10 +10,6 @@ public class UnitsTests : IDisposable
 {
 	public void Dispose() { Close(); }
 
-	static readonly Vector3 Mark = new Vector3(40, 0, -60);
-
-	static Landmark landmark { get { return (Landmark)UnityEngine.Object.FindObjectOfType(typeof(Landmark)); } }
-
 	// A tap on the road, as the player's finger makes it on the map: the button goes down there on the next frame.
 	static void MapTap(Vector3 point)
 	{
@@ -98,9 +94,7 @@ public class UnitsTests : IDisposable
 			Open("Level_2_1", 20, Altar, new WaveSpec(1, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
 			RunUntil(() => Enemies().Length == 2);
 			Frames.RunFor(0.5f);
-			Tap(Mark);
-			Click(Buttons().Single());
-			Click(Buttons().Single());
+			Cast();
 			Assert.Equal(Landmark.State.Casting, landmark.state);
 			var enemies = Enemies();
 			var at = enemies.Select(e => e.transform.position).ToArray();
@@ -211,9 +205,7 @@ public class UnitsTests : IDisposable
 			Open("Level_2_1", 20, Catapult, new WaveSpec(1, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
 			RunUntil(() => Enemies().Length == 2);
 			var enemies = Enemies().OrderByDescending(e => e.transform.position.x).ToArray();
-			Tap(Mark);
-			Click(Buttons().Single());
-			Click(Buttons().Single());
+			Cast();
 			Assert.Equal(100, GameSettings.instance.money);
 			var spot = enemies[0].transform.position + new Vector3(4, 0, 0);
 			MapTap(spot);
