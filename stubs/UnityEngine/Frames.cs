@@ -21,6 +21,7 @@ namespace UnityEngine
 		internal float until;
 		internal int frame;
 		internal bool done;
+		internal long made;   // the order the waits were made in
 	}
 
 	public sealed class Time
@@ -95,6 +96,7 @@ namespace UnityEngine
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+		static long waits;
 		static string pendingLevel;
 		static bool inFrame;
 		internal static float levelStart;
@@ -273,9 +275,10 @@ namespace UnityEngine
 			if (w is WaitForEndOfFrame || w is WaitForFixedUpdate) return false;
 			return Time.frameCount >= c.frame;
 		}
+		// Waits that fall due together resume in the order of their due time, then in the order they were made.
 		static void Resume(Func<Coroutine, bool> ready)
 		{
-			foreach (Coroutine c in coroutines.ToArray())
+			foreach (Coroutine c in coroutines.OrderBy(c => c.wait is WaitForSeconds ? c.until : float.MinValue).ThenBy(c => c.made).ToArray())
 			{
 				if (c.done) continue;
 				if (c.owner.destroyed) { c.done = true; coroutines.Remove(c); continue; }
@@ -301,6 +304,7 @@ namespace UnityEngine
 				object w = top.Current;
 				if (w is IEnumerator) { c.stack.Push((IEnumerator)w); continue; }
 				c.wait = w;
+				c.made = ++waits;
 				c.frame = Time.frameCount + 1;
 				if (w is WaitForSeconds) c.until = Time.time + ((WaitForSeconds)w).seconds;
 				return;

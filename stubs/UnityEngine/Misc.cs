@@ -221,8 +221,9 @@ namespace UnityEngine
 
 		// The trigger messages of a physics step (Frames runs one after each FixedUpdate): while an enabled trigger
 		// collider and another enabled collider of active objects (not of the same object) overlap by their bounds,
-		// OnTriggerEnter on the first step, OnTriggerStay on each, OnTriggerExit when they part or one goes inactive,
-		// disabled or destroyed; the scripts of both objects get them with the other collider. No Rigidbody is needed.
+		// OnTriggerEnter on the first step, OnTriggerStay on each, OnTriggerExit when they part while both are still enabled
+		// on active objects (a contact that ends as one goes inactive, is disabled or destroyed ends without a message);
+		// the scripts of both objects get them with the other collider. No Rigidbody is needed.
 		static readonly List<KeyValuePair<Collider, Collider>> touching = new List<KeyValuePair<Collider, Collider>>();
 		internal static void Reset() { touching.Clear(); }
 		internal static void Step()
@@ -238,13 +239,14 @@ namespace UnityEngine
 			var before = touching.ToArray();
 			touching.Clear();
 			touching.AddRange(now);
-			foreach (var pair in before.Where(p => !now.Any(n => Same(n, p)))) Send("OnTriggerExit", pair);
+			foreach (var pair in before.Where(p => !now.Any(n => Same(n, p)) && Live(p.Key) && Live(p.Value))) Send("OnTriggerExit", pair);
 			foreach (var pair in now)
 			{
 				if (!before.Any(p => Same(p, pair))) Send("OnTriggerEnter", pair);
 				Send("OnTriggerStay", pair);
 			}
 		}
+		static bool Live(Collider c) { return c && c.enabled && c.gameObject.activeInHierarchy; }
 		static bool Same(KeyValuePair<Collider, Collider> a, KeyValuePair<Collider, Collider> b)
 		{
 			return ReferenceEquals(a.Key, b.Key) && ReferenceEquals(a.Value, b.Value);
@@ -330,7 +332,8 @@ namespace UnityEngine
 		sealed class Finger { public int id, began, placed, lifted = int.MaxValue; public Vector2 position, from; }
 		static readonly List<Finger> fingers = new List<Finger>();
 		static Vector3 mouse;
-		static int pressFrame = -1, releaseFrame = -1, keyFrame = -1;
+		static int pressFrame = -1, releaseFrame = -1, keyFrame = -1, wheelFrame = -1;
+		static float wheel;
 		static KeyCode key;
 		/// <summary>Stand-in only: puts the mouse at that screen point (pixels); Frames.Reset puts it back at 0 and releases everything.</summary>
 		public static void SimulateMousePosition(Vector3 position) { mouse = position; }
@@ -342,6 +345,8 @@ namespace UnityEngine
 		public static void SimulateMouseButtonUp() { if (releaseFrame > Time.frameCount) releaseFrame = Math.Max(Time.frameCount, pressFrame) + 1; }
 		/// <summary>Stand-in only: that key goes down on the next frame.</summary>
 		public static void SimulateKeyDown(KeyCode code) { key = code; keyFrame = Time.frameCount + 1; }
+		/// <summary>Stand-in only: the mouse wheel turns by that much (up is positive) on the next frame, its "Mouse ScrollWheel" axis.</summary>
+		public static void SimulateMouseWheel(float amount) { wheel = amount; wheelFrame = Time.frameCount + 1; }
 		/// <summary>Stand-in only: that finger touches the screen point (pixels) on the next frame (Began), or moves there (Moved, deltaPosition from its last placement); on frames without a placement it is Stationary.</summary>
 		public static void SimulateTouch(int fingerId, Vector2 position)
 		{
@@ -360,7 +365,7 @@ namespace UnityEngine
 			foreach (Finger f in fingers)
 				if (f.id == fingerId && f.lifted == int.MaxValue) f.lifted = Math.Max(Time.frameCount, f.placed) + 1;
 		}
-		internal static void Reset() { mouse = Vector3.zero; pressFrame = releaseFrame = keyFrame = -1; fingers.Clear(); }
+		internal static void Reset() { mouse = Vector3.zero; pressFrame = releaseFrame = keyFrame = wheelFrame = -1; fingers.Clear(); }
 		static Touch Shown(Finger f)
 		{
 			int now = Time.frameCount;
@@ -390,7 +395,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetButton(string buttonName) { return false; }
 		public static bool GetButtonDown(string buttonName) { return false; }
-		public static float GetAxis(string axisName) { return 0; }
+		public static float GetAxis(string axisName) { return axisName == "Mouse ScrollWheel" && Time.frameCount == wheelFrame ? wheel : 0; }
 	}
 
 	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }

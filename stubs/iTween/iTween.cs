@@ -13,7 +13,7 @@ public class iTween : MonoBehaviour
 
 	Kind kind;
 	Hashtable args;
-	float delay, time, elapsed;
+	float delay, time, elapsed, moved;
 	bool started, paused, stopped, realTime, isFloat, pingPong;
 	EaseType ease;
 	Vector3 from, to;
@@ -130,7 +130,7 @@ public class iTween : MonoBehaviour
 		{
 			Vector3 swap = from; from = to; to = swap;
 			if (path != null) Array.Reverse(path);
-			elapsed = 0f;
+			elapsed = moved = 0f;
 			return;
 		}
 		Dispose();
@@ -210,8 +210,9 @@ public class iTween : MonoBehaviour
 			case Kind.MoveTo:
 				tr.position = path != null ? PathPoint(e) : value;
 				break;
-			case Kind.MoveBy:
-				tr.position = value;
+			case Kind.MoveBy:   // by this frame's share of the amount, so a move of the parent meanwhile is kept
+				tr.position += (to - from) * (e - moved);
+				moved = e;
 				break;
 			case Kind.Scale:
 				tr.localScale = value;
