@@ -20,7 +20,7 @@ public class LandmarksTests : IDisposable
 		}, components);
 	}
 
-	// The oil river of Level_2_2 across the path's first leg (x 25 to 35), lit by its landmark for 10 s, 5 a second.
+	// The oil river of Level_2_2 across the path's first leg (x 25 to 35), lit by its landmark for 10 s, 15 magic damage a second.
 	static void FireRiver()
 	{
 		var river = Zone("FireRiver", new Vector3(30, 0, 0), new Vector3(10, 10, 60), typeof(Firewall)).GetComponent<Firewall>();
@@ -28,27 +28,32 @@ public class LandmarksTests : IDisposable
 		{
 			var ability = go.GetComponent<LM_Firewall>();
 			ability.landmarkAbilityCost = 50;
-			ability.damage = new DamageRange(5, 5);
+			ability.damage = new DamageRange(15, 15);
+			ability.type = HumanBase.DamageType.Magic;
 			ability.firewallObject = river;
 		}, typeof(LM_Firewall));
 		UnitsTests.MakeLandmark(typeof(Landmark_Desert_2_1), 20, fire);
 	}
 
 	// Each enemy is burnt on entering the river and once more a second later, before it wades out 1.5 s after it came
-	// in; the landmark counts both.
+	// in: the Berserker walks through, the Peasant dies in the river (its contact ends without an exit); the landmark
+	// counts both.
 	[Fact]
 	public void FireRiverBurnsTheEnemiesWalkingThroughAndCountsThem()
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, FireRiver, new WaveSpec(3, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
+			Open("Level_2_1", 20, FireRiver, new WaveSpec(3, 0, Berserker, Peasant), new WaveSpec(100, 0, Peasant));
 			Frames.RunFor(1.5f);
 			Cast();
 			RunUntil(() => Enemies().Length == 2);
 			var enemies = Enemies();
-			RunUntil(() => enemies.All(e => e.transform.position.x > 50), 5);
-			Assert.All(enemies, e => Assert.Equal(20, e.health));
-			Assert.All(enemies, e => Assert.False(e.ContainsBuff(HumanEffect.EffectType.LMFirewallEffect)));
+			RunUntil(() => enemies[0].transform.position.x > 50, 5);
+			Assert.Equal(50, enemies[0].health);
+			Assert.False(enemies[0].ContainsBuff(HumanEffect.EffectType.LMFirewallEffect));
+			RunUntil(() => enemies[1].health == 0, 1);
+			Assert.InRange(enemies[1].transform.position.x, 25, 40);
+			RunUntil(() => !enemies[1]);   // the corpse fades and its shell goes back to the pool
 			Assert.Equal(2, stats.getCounterValue(StatisticsController.Counters.FireRiverDamage));
 		});
 		Assert.Empty(errors);

@@ -92,7 +92,7 @@ public class MapTests
 
 			MenuTests.RunUntil(() => GameObject.Find("Panel").GetComponentInChildren<GUI_PopupParser>() != null);    // Training_7
 			var button = next.transform.Find("Button").GetComponent<UIButton>();
-			Assert.True(next.isShowed && next.isUnlock && button.gameObject.activeInHierarchy && button.controlIsEnabled);
+			Assert.Equal("True True True True", next.isShowed + " " + next.isUnlock + " " + button.gameObject.activeInHierarchy + " " + button.controlIsEnabled);
 			Assert.Equal(3, GameObject.Find("Level_1_2").GetComponent<GUI_MapIcon>().starsCount);
 			Assert.Equal(2, stats.getCounterValue(StatisticsController.Counters.MenuTraining));
 			Assert.Equal("Skill tree", TipsTests.OpenedTip().transform.Find("Title").GetComponent<SpriteText>().Text);
@@ -103,6 +103,41 @@ public class MapTests
 			Input.SimulateKeyDown(KeyCode.Escape);
 			Frames.Run(2);
 			Assert.True(map.isMainScreen);
+		});
+		Assert.Empty(errors);
+	}
+
+	// Back on the map after a win that is not the player's first (Level_1_3's first, its tip shown): the next
+	// mission is revealed, and its icon takes a tap once the map gives the input back.
+	[Fact]
+	public void LaterWinRevealsTheNextMissionAndItTakesATap()
+	{
+		var errors = Errors(() =>
+		{
+			GameTest.ResetStatics(typeof(Tips), typeof(PopupList), typeof(GUI_MapIcon));
+			var menu = MenuTests.Menu(false, scene =>
+			{
+				// What the earlier visits and wins left: Level_1_2 won with its stars shown, Level_1_3 open and now won.
+				var stats = StatisticsController.instance;
+				stats.addOtherCounter(StatisticsController.Counters.MainMapOpenCount, 2);
+				foreach (var opened in new[] { "Level_1_2", "Level_1_2_Unlock", "Level_1_3", "Level_1_3_Unlock" })
+					stats.addToList(StatisticsController.Lists.OpenedMaps, opened);
+				stats.addCompletedLevel("Level_1_2", 3, 0);
+				stats.addOtherCounter("Level_1_2_ShowedStars", 3);
+				stats.addCompletedLevel("Level_1_3", 2, 0);
+				TheGame.firstLaunch = false;
+				TheGame.lastMissionStarsCount = 2;
+				var missions = scene.mapObjs.transform.Find("MissionSelect").gameObject;
+				foreach (var level in new[] { "Level_1_2", "Level_1_3", "Level_1_4" })
+					Icon(missions, level, scene);
+			});
+			GameTest.Click(TipsTests.OpenedTip().transform.Find("TipButton"));
+			var next = GameObject.Find("MissionSelect").transform.Find("Level_1_4").GetComponent<GUI_MapIcon>();
+			var button = next.transform.Find("Button").GetComponent<UIButton>();
+			MenuTests.RunUntil(() => button.gameObject.activeInHierarchy);
+			Assert.True(next.isShowed && next.isUnlock && button.controlIsEnabled);
+			button.SimulateClick();
+			Assert.True(menu.missionDialog.isShowed);
 		});
 		Assert.Empty(errors);
 	}

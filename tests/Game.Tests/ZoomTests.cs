@@ -3,7 +3,8 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-// Issue 27: the level's map dragged and pinched with a finger; InputController hands the gestures to Zoom.
+// Issue 27: the level's map dragged and pinched with a finger, or zoomed by the wheel; InputController hands the
+// gestures to Zoom.
 public class ZoomTests : IDisposable
 {
 	public void Dispose() { Close(); }
@@ -66,15 +67,21 @@ public class ZoomTests : IDisposable
 		Frames.Run(2);
 	}
 
-	// Pinches zoom by 0.05 a pixel of spread, between 300 and the background's width; a press that does not move
-	// scrolls nothing; the map follows the finger, the camera 5 units a pixel the other way (one unit a pixel at the
-	// start), and stays over the background, also when zooming out.
+	// A notch of the wheel zooms in or out by 1 (20 at 0.05); pinches zoom by 0.05 a pixel of spread, between 300 and
+	// the background's width; a press that does not move scrolls nothing; the map follows the finger, the camera 5
+	// units a pixel the other way (one unit a pixel at the start), and stays over the background, also when zooming out.
 	[Fact]
 	public void DragScrollsAndPinchZoomsWithinTheBackground()
 	{
 		var errors = Errors(() =>
 		{
 			Open("Level_2_1", 20, Scene, new WaveSpec(100, 0, Peasant));
+			Assert.Equal(500, size);
+			Input.SimulateMouseWheel(0.1f);
+			Frames.RunFor(1);
+			Assert.Equal(499, size);
+			Input.SimulateMouseWheel(-0.1f);
+			Frames.RunFor(1);
 			Assert.Equal(500, size);
 			for (int i = 0; i < 5; i++)
 				Pinch(100, 1100);
