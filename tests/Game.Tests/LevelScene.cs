@@ -8,8 +8,8 @@ using UnityEngine;
 // Open loads the level (Application.LoadLevel, as SceneLoader does) and builds the cameras, "Settings" and
 // "WavesManager" ("Settings_Hardcore", "WavesManager_Hardcore" in Hardcore) with its Wave and Division
 // children and a spawn point with waypoints, "UnitsLayer", "Placeholders", "AsyncLoader", "Tips", and the HUD
-// objects the play path calls (the speed and upgrade buttons among them). Units come from the ObjectLibrary's
-// prefabs.
+// objects the play path calls (the speed and upgrade buttons and the speed icon among them). Units come from the
+// ObjectLibrary's prefabs.
 static class LevelScene
 {
 	// Runs frames until done; the test fails if it is not done within the seconds.
@@ -203,6 +203,7 @@ static class LevelScene
 				boost.scriptWithMethodToInvoke = info;
 				boost.methodToInvoke = "Boost";
 			}
+			Child(wave.transform.Find("Boost").gameObject, "Icons", Vector3.zero, typeof(PackedSprite));    // and its speed icon
 			wave.AddComponent<GUI_WavePanel>();
 		}, typeof(GUI_Info));
 		Make("Abilities", null, typeof(Abilities));

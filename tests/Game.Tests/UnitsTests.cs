@@ -33,14 +33,15 @@ public class UnitsTests : IDisposable
 		}, type, typeof(PackedSprite));
 	}
 
-	// The level's scene of the towers' tests (road, lightning, Hellboy) with one more ability on the HUD.
-	static Action WithAbility<T>(Action<T> setup = null) where T : Ability
+	// The level's scene of the towers' tests (road, lightning, Hellboy) with one more ability on the HUD (named by its
+	// class unless named here).
+	internal static Action WithAbility<T>(Action<T> setup = null, string name = null) where T : Ability
 	{
 		return () =>
 		{
 			Scene();
 			var abilities = GameObject.Find("Abilities").GetComponent<Abilities>();
-			var ability = Make(typeof(T).Name, go =>
+			var ability = Make(name ?? typeof(T).Name, go =>
 			{
 				go.transform.parent = abilities.transform;
 				go.GetComponent<T>().uiButton = (GameObject)Resources.Load("GUI/Abilities/AbilityButton");
