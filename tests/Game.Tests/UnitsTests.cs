@@ -1,11 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 using static LevelScene;
 using static TowersTests;
 
-// Issue 21: effects on enemies, Hellboy's blows, a unit that changes side, abilities aimed by a tap on the map.
+// Issue 21: effects on enemies, Hellboy's blows, a unit that changes side, abilities aimed by a tap on the map. Issue
+// 31: scene objects that act on units through triggers.
 public class UnitsTests : IDisposable
 {
 	public void Dispose() { Close(); }
@@ -216,6 +218,76 @@ public class UnitsTests : IDisposable
 			Assert.Equal(30, enemies[1].health);
 			RunUntil(() => enemies[1].health == 0, 1.5f);
 			Assert.InRange(enemies[1].transform.position.x - spot.x, -10, 10);
+		});
+		Assert.Empty(errors);
+	}
+
+	// A trigger zone of the scene across the path's first leg between those x, with this component.
+	static T Zone<T>(float from, float to, Action<T> setup) where T : MonoBehaviour
+	{
+		return Make(typeof(T).Name, go =>
+		{
+			Box(go, new Vector3((from + to) / 2, 0, 0), new Vector3(to - from, 10, 60));
+			go.collider.isTrigger = true;
+			setup(go.GetComponent<T>());
+		}, typeof(T)).GetComponent<T>();
+	}
+
+	// The cannon's zone (x 10 to 50) takes the first Peasant as it comes; the second walks in 1 s behind while the
+	// cannon shoots the first (2 a shot, 10 a second, its muzzle flash on) and is left alone. The first dies of the
+	// shots in the zone and pays its 5 gold; the cannon drops it (the flash goes off) and the second walks on whole.
+	[Fact]
+	public void DualBarrelCannonShootsTheFirstEnemyInItsZoneDeadAndIgnoresTheSecond()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Zone<DualBarrelCannon>(10, 50, c =>
+			{
+				c.damage = 2;
+				c.muzzleEffects = new List<GameObject> { new GameObject("MuzzleFlash") };
+			}), new WaveSpec(1, 0, Peasant, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 2);
+			var enemies = Enemies().OrderByDescending(e => e.transform.position.x).ToArray();
+			var flash = GameObject.Find("MuzzleFlash");
+			Assert.InRange(enemies[0].health, 2, 20);
+			Assert.Equal(30, enemies[1].health);
+			Assert.True(flash.activeSelf);
+			RunUntil(() => enemies[0].health == 0, 1);
+			Assert.InRange(enemies[0].transform.position.x, 20, 40);
+			Assert.Equal(100 + 5, GameSettings.instance.money);
+			Assert.False(flash.activeSelf);
+			Frames.RunFor(1);
+			Assert.Equal(30, enemies[1].health);
+			RunUntil(() => GameSettings.instance.health == 19);
+		});
+		Assert.Empty(errors);
+	}
+
+	// The zone where walkers go into the background (x 40 to 60; 0.8 the size, untagged, casting every 200 s: no unit
+	// we ship casts) changes the Peasant that walks in; Hellboy summoned in it is left as he is unless the zone is set
+	// for allied units too.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ChangeHumanPropertiesChangesTheEnemiesEnteringItAndAlliesOnlyIfSet(bool onAllied)
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () =>
+			{
+				Scene();
+				Zone<ChangeHumanProperties>(40, 60, z => { z.newScale = 0.8f; z.newTag = Tag.Untagged; z.newCastDelay = 200; z.onAllied = onAllied; });
+			}, new WaveSpec(1, 0, Peasant), new WaveSpec(100, 0, Peasant));
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			Assert.Equal(Tag.Enemy, enemy.tag);
+			RunUntil(() => enemy.tag == Tag.Untagged, 2);
+			Assert.Equal(0.8f * Vector3.one, enemy.transform.localScale);
+			Click(AbilityButton("Hellboy"));
+			Tap(new Vector3(50, 0, 20));
+			var hellboy = (HellboyUnit)UnityEngine.Object.FindObjectOfType(typeof(HellboyUnit));
+			Assert.Equal(onAllied ? Tag.Untagged : Tag.Allied, hellboy.tag);
+			Assert.Equal((onAllied ? 0.8f : 1) * Vector3.one, hellboy.transform.localScale);
 		});
 		Assert.Empty(errors);
 	}
