@@ -35,6 +35,7 @@ static class LevelScene
 
 	public const string Peasant = "Objects/Enemies/Peasant/Peasant";
 	public const string Berserker = "Objects/Enemies/Berserker/Berserker";
+	public const string Paladin = "Objects/Enemies/Paladin/Paladin";
 
 	// The path: spawn at the first waypoint, walk 100 units to the last.
 	public static readonly Vector3[] Path = { new Vector3(0, 0, 0), new Vector3(80, 0, 0), new Vector3(80, 0, 20) };

@@ -81,7 +81,7 @@ public class PresentationTests : IDisposable
 	}
 
 	// Hellboy's presentation in Level_4_1: its trigger across the path's first leg (x 20), its Hell down the path (a
-	// sphere growing to 10 at x 60), and the alt wave that takes the first wave's place, the scene's third wave, which
+	// sphere growing to 10 at x 45), and the alt wave that takes the first wave's place, the scene's third wave, which
 	// the waves' list leaves out.
 	static void HellboyScene(HellboyPresentation presentation)
 	{
@@ -94,7 +94,7 @@ public class PresentationTests : IDisposable
 		hell.SetActive(false);
 		Box(presentation.gameObject, new Vector3(20, 0, 0), new Vector3(10, 10, 60));
 		presentation.collider.isTrigger = true;
-		hell.transform.position = new Vector3(60, 0, 0);
+		hell.transform.position = new Vector3(45, 0, 0);
 		var waves = WavesManager.instance;
 		presentation.waveToReplace = waves.waves[0].gameObject;
 		presentation.altWave = waves.waves[2].gameObject;
@@ -102,9 +102,10 @@ public class PresentationTests : IDisposable
 		presentation.tipAbilityName = "Tip_Hellboy";
 	}
 
-	// Hellboy's button waits 70 back and the next wave 100 s more. The first of the alt wave (its Peasants half again
-	// as strong) to walk into the trigger starts the cutscene: the Hell kills it, Hellboy rises at the trigger and kills
-	// the rest. Then the tip opens, the button slides back, the first wave is back in the list, the next one on its
+	// Hellboy's button waits 70 back and the next wave 100 s more. The first of the alt wave (its units half again as
+	// strong), a Paladin, walks into the trigger and starts the cutscene, which makes it stop and cast where the Hell
+	// rises: the Hell spares it and kills the Peasant walking in behind it, Hellboy rises at the trigger and kills the
+	// rest. Then the tip opens, the button slides back, the first wave is back in the list, the next one on its
 	// time, and the presentation is counted. A player who has seen it gets none of this.
 	[Fact]
 	public void HellboyPresentationRunsToItsEndTheFirstTime()
@@ -112,21 +113,26 @@ public class PresentationTests : IDisposable
 		var errors = Errors(() =>
 		{
 			Open("Level_4_1", 20, With<HellboyPresentation>(HellboyScene, Scene), new WaveSpec(1, 0, Peasant), new WaveSpec(10, 0, Peasant),
-				new WaveSpec(0, 0, Peasant, Peasant, Peasant, Peasant, Peasant, Peasant));
+				new WaveSpec(0, 0, Paladin, Peasant, Peasant, Peasant, Peasant, Peasant));
 			var input = Camera.main.GetComponent<InputController>();
 			Frames.Run(1);
 			Assert.Equal(ButtonZ("Lightning") - 70, ButtonZ("Hellboy"));
 			Assert.Equal(110, WavesManager.instance.waves[1].timeToStart);
 			RunUntil(() => Enemies().Length == 1);
 			var first = Enemies()[0];
-			Assert.Equal("Peasant_custom", first.name);
-			Assert.Equal(45, first.health);
+			Assert.Equal("Paladin_custom", first.name);
+			Assert.Equal(150, first.health);
 			Frames.RunFor(0.1f);                                     // it reaches the trigger 0.25 s after it appears
 			Assert.True(input.isInput);
 			RunUntil(() => !input.isInput, 0.2f);
-			RunUntil(() => first.health == 0, 3);
+			RunUntil(() => Enemies().Length == 2);
+			var second = Enemies()[1];
+			RunUntil(() => second.health == 0, 3);
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(HellboyUnit)));
 			RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(HellboyUnit)) != null);
+			Assert.Equal(HumanBase.UnitState.Cast, first.State);
+			Assert.True(first.collider.bounds.Intersects(GameObject.Find("Hell").collider.bounds));
+			Assert.Equal(150, first.health);
 			var left = Enemies();
 			Assert.NotEmpty(left);
 			RunUntil(() => Opened("Tip_Hellboy"));

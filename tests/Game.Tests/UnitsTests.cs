@@ -263,9 +263,8 @@ public class UnitsTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	// The zone where walkers go into the background (x 40 to 60; 0.8 the size, untagged, casting every 200 s: no unit
-	// we ship casts) changes the Peasant that walks in; Hellboy summoned in it is left as he is unless the zone is set
-	// for allied units too.
+	// The zone where walkers go into the background (x 40 to 60; 0.8 the size, untagged, casting every 200 s) changes
+	// the Paladin that walks in; Hellboy summoned in it is left as he is unless the zone is set for allied units too.
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -277,12 +276,13 @@ public class UnitsTests : IDisposable
 			{
 				Scene();
 				Zone<ChangeHumanProperties>(40, 60, z => { z.newScale = 0.8f; z.newTag = Tag.Untagged; z.newCastDelay = 200; z.onAllied = onAllied; });
-			}, new WaveSpec(1, 0, Peasant), new WaveSpec(100, 0, Peasant));
+			}, new WaveSpec(1, 0, Paladin), new WaveSpec(100, 0, Peasant));
 			RunUntil(() => Enemies().Length == 1);
 			var enemy = Enemies()[0];
 			Assert.Equal(Tag.Enemy, enemy.tag);
 			RunUntil(() => enemy.tag == Tag.Untagged, 2);
 			Assert.Equal(0.8f * Vector3.one, enemy.transform.localScale);
+			Assert.Equal(200, enemy.GetComponent<MobsAbilities>().castDelay);
 			Click(AbilityButton("Hellboy"));
 			Tap(new Vector3(50, 0, 20));
 			var hellboy = (HellboyUnit)UnityEngine.Object.FindObjectOfType(typeof(HellboyUnit));
