@@ -10,13 +10,19 @@ public class LandmarksTests : IDisposable
 {
 	public void Dispose() { Close(); }
 
-	// A trigger zone of the scene: a box of that size there.
+	// A trigger zone of the scene: a box of that size there, its components' fields set up before it wakes.
 	static GameObject Zone(string name, Vector3 position, Vector3 size, params Type[] components)
+	{
+		return Zone(name, position, size, null, components);
+	}
+	internal static GameObject Zone(string name, Vector3 position, Vector3 size, Action<GameObject> setup, params Type[] components)
 	{
 		return Make(name, go =>
 		{
 			Box(go, position, size);
 			go.GetComponent<BoxCollider>().isTrigger = true;
+			if (setup != null)
+				setup(go);
 		}, components);
 	}
 

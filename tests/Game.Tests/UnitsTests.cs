@@ -225,12 +225,8 @@ public class UnitsTests : IDisposable
 	// A trigger zone of the scene across the path's first leg between those x, with this component.
 	static T Zone<T>(float from, float to, Action<T> setup) where T : MonoBehaviour
 	{
-		return Make(typeof(T).Name, go =>
-		{
-			Box(go, new Vector3((from + to) / 2, 0, 0), new Vector3(to - from, 10, 60));
-			go.collider.isTrigger = true;
-			setup(go.GetComponent<T>());
-		}, typeof(T)).GetComponent<T>();
+		return LandmarksTests.Zone(typeof(T).Name, new Vector3((from + to) / 2, 0, 0), new Vector3(to - from, 10, 60),
+			go => setup(go.GetComponent<T>()), typeof(T)).GetComponent<T>();
 	}
 
 	// The cannon's zone (x 10 to 50) takes the first Peasant as it comes; the second walks in 1 s behind while the
