@@ -12,9 +12,9 @@ public class TowersTests : IDisposable
 	const string Guns = "Objects/Towers/GunTower/GunTower_lvl";
 	internal static readonly Vector3 Spot = new Vector3(40, 0, 40), Mark = new Vector3(40, 0, -60);
 
-	static GameSettings settings { get { return GameSettings.instance; } }
+	internal static GameSettings settings { get { return GameSettings.instance; } }
 	internal static StatisticsController stats { get { return StatisticsController.instance; } }
-	static Placeholder spot { get { return GameObject.Find("Placeholder_1").GetComponent<Placeholder>(); } }
+	internal static Placeholder spot { get { return GameObject.Find("Placeholder_1").GetComponent<Placeholder>(); } }
 
 	// The level's own objects for these jobs: all gun towers on offer, a build spot beside the path, the road under
 	// the path, the lightning ability, and the level's landmark with its fire wall.
@@ -119,12 +119,12 @@ public class TowersTests : IDisposable
 		return b.GetComponent<GUI_BuildMenuButton>().priority == GUI_BuildMenu.sellButtonPriority;
 	}
 
-	static GUI_Build_Landmark_MenuButton TowerButton(string name)
+	internal static GUI_Build_Landmark_MenuButton TowerButton(string name)
 	{
 		return Buttons().Single(b => !IsSell(b) && b.userData.name == name);
 	}
 
-	static GUI_Build_Landmark_MenuButton SellButton()
+	internal static GUI_Build_Landmark_MenuButton SellButton()
 	{
 		return Buttons().Single(IsSell);
 	}
@@ -143,7 +143,7 @@ public class TowersTests : IDisposable
 	}
 
 	// Both taps of a build menu button on the spot: the first previews, the second builds.
-	static void Build(string tower)
+	internal static void Build(string tower)
 	{
 		Tap(Spot);
 		Click(TowerButton(tower));
@@ -584,7 +584,7 @@ public class TowersTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	// The library's towers page: a tree of the library's first four tower lines, where only the unlocked one (the
+	// The library's towers page: a tree for each base line with its three branches, where only the unlocked one (the
 	// first level's mortar) shows its icon and, selected, its three levels.
 	[Fact]
 	public void TowersPageDescribesTheUnlockedTowerAndLocksTheOthers()
@@ -617,9 +617,10 @@ public class TowersTests : IDisposable
 			GameTest.Click(controller.towersButton.transform.Find("ActiveButton"));
 			Frames.Run(1);
 			var avatars = controller.towers.GetComponentsInChildren<GUI_AvatarSelector>();
-			Assert.Equal(new[] { false, false, true, false }, avatars.Select(a => a.isActive));      // gun, barracks, mortar, magic
-			Assert.Equal(new[] { "Unknown", "Unknown", "MortarTowerIcon", "Unknown" }, avatars.Select(a => a.icon.GetCurAnim().name));
-			Assert.True(avatars[2].isSelect);
+			Assert.Equal(20, avatars.Length);                                // five trees: a base line and its three branches each
+			Assert.Equal(new[] { 8 }, Enumerable.Range(0, 20).Where(i => avatars[i].isActive));         // the third tree's base line
+			Assert.Equal(new[] { "Unknown", "MortarTowerIcon", "Unknown" }, avatars.Skip(7).Take(3).Select(a => a.icon.GetCurAnim().name));
+			Assert.True(avatars[8].isSelect);
 			Assert.Equal("Mortar", description.transform.Find("Title").GetComponent<SpriteText>().Text);
 			Assert.Equal(new[] { "Mortar", "Heavy mortar", "Great mortar" },
 				new[] { 1, 2, 3 }.Select(level => description.transform.Find("TowerDescription_lvl" + level + "/Tower_Name").GetComponent<SpriteText>().Text));
