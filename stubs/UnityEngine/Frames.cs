@@ -167,6 +167,7 @@ namespace UnityEngine
 				Resume(Ready);
 				NavMeshAgent.StepAll(Time.deltaTime);
 				ForScripts("LateUpdate");
+				ForScripts("OnGUI");     // one call a frame, with that frame's mouse event
 				Resume(c => c.wait is WaitForEndOfFrame);
 				RunDestroys();
 			}

@@ -325,7 +325,8 @@ namespace UnityEngine
 		public static Color contentColor { get; set; } = Color.white;
 		public static bool enabled { get; set; } = true;
 		public static int depth { get; set; }
-		public static bool Button(Rect position, string text) { return false; }
+		// Clicked on the frame the left button comes up with the mouse inside the rect (y down from the top).
+		public static bool Button(Rect position, string text) { return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y)); }
 		public static void Box(Rect position, string text) { }
 		public static void Label(Rect position, string text) { }
 		public static string TextArea(Rect position, string text) { return text; }
