@@ -744,7 +744,7 @@ public class HumanBase : MonoBehaviour, IUnitsCommunication
 		{
 			Debug.Log("Error!");
 		}
-		navMeshAgent_.Stop(true);
+		GetComponent<NavMeshAgent>().Stop(true);
 		isUnitStoped = true;
 	}
 
