@@ -284,4 +284,18 @@ public class LevelTests : IDisposable
 		Assert.Equal(3, stats.levelStars("Level_2_1", 4));
 		Assert.True(stats.containValueInList(StatisticsController.Lists.HardcoreMaps, "Level_2_1"));
 	}
+
+	// The debug object's panel at the map's centre, on the GUI camera: its money button, the first, at the screen's
+	// centre, gives 1000 gold.
+	[Fact]
+	public void DebugPanelMoneyButtonGivesGold()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Make("Debug", null, typeof(GameHelper)), new WaveSpec(100, 0, Peasant));
+			UnitsTests.GuiClick(700, 420);
+			Assert.Equal(100 + 1000, settings.money);
+		});
+		Assert.Empty(errors);
+	}
 }

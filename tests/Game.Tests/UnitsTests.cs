@@ -7,7 +7,7 @@ using static LevelScene;
 using static TowersTests;
 
 // Issue 21: effects on enemies, Hellboy's blows, a unit that changes side, abilities aimed by a tap on the map. Issue
-// 31: scene objects that act on units through triggers.
+// 31: scene objects that act on units through triggers. Issue 35: the unit preview screen.
 public class UnitsTests : IDisposable
 {
 	public void Dispose() { Close(); }
@@ -18,6 +18,15 @@ public class UnitsTests : IDisposable
 		Input.SimulateMousePosition(Camera.main.WorldToScreenPoint(point));
 		Input.SimulateMouseButtonPress();
 		Frames.Run(2);
+	}
+
+	// A click on an OnGUI screen at that point of its rects (y down from the top): the button comes up there on the
+	// second frame; on the third, what the click made has started.
+	internal static void GuiClick(float x, float y)
+	{
+		Input.SimulateMousePosition(new Vector3(x, Screen.height - y));
+		Input.SimulateMouseButtonPress();
+		Frames.Run(3);
 	}
 
 	// The level's landmark on its spot beside the path, with its sprite and abilities.
@@ -284,6 +293,34 @@ public class UnitsTests : IDisposable
 			var hellboy = (HellboyUnit)UnityEngine.Object.FindObjectOfType(typeof(HellboyUnit));
 			Assert.Equal(onAllied ? Tag.Untagged : Tag.Allied, hellboy.tag);
 			Assert.Equal((onAllied ? 0.8f : 1) * Vector3.one, hellboy.transform.localScale);
+		});
+		Assert.Empty(errors);
+	}
+
+	// The unit preview screen at the map's centre, its menu at the screen's centre on the GUI camera: the state row 50
+	// below (45-wide cells: Run, Idle, Fight, Cast, Die), the Peasant's button the fourth spawn row under it. The Peasant
+	// comes out, fights and dies; the next click brings another, and the one after removes it.
+	[Fact]
+	public void CharacterDemoSpawnsTheUnitSwitchesItsStateKillsAndRemovesIt()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Make("CharacterDemo", go =>
+			{
+				go.GetComponent<CharacterDemo>().lookAt = new GameObject("LookAt");
+				go.GetComponent<CharacterDemo>().peasant = TheGame.instance.objectsLibrary.getObjectByPath(Peasant);
+			}, typeof(CharacterDemo)), new WaveSpec(100, 0, Peasant));
+			GuiClick(700, 600);
+			var unit = Enemies().Single();
+			Assert.Equal(new Vector2(400, 155), new Vector2(unit.transform.position.x, unit.transform.position.z));   // its height is its depth
+			GuiClick(750, 460);
+			Assert.Equal(HumanBase.UnitState.Fight, unit.State);
+			GuiClick(840, 460);
+			Assert.Equal(0, unit.health);
+			GuiClick(700, 600);
+			Assert.Single(Enemies());
+			GuiClick(700, 600);
+			Assert.Empty(Enemies());
 		});
 		Assert.Empty(errors);
 	}
