@@ -259,7 +259,7 @@ public class AudioManager : MonoBehaviour
         }
         AudioSource source = sound.GetComponent<AudioSource>();
         source.clip = audioClip;
-        if (loop) source.loop = true;        
+        source.loop = loop;        
         source.volume = sfxVolume_;
         // Voice clips are recognised only by "voice" in the clip name.
         if (!audioClip.name.Contains("voice")) source.volume -= source.volume * notVoicesVolumeReducePercent;        
