@@ -298,4 +298,27 @@ public class LevelTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	// An effect's looping sound (the shipped SnowRoad clip) goes back to the pool when DestroyThisTimed ends the effect;
+	// the one-shot that gets it next ends and goes back too.
+	[Fact]
+	public void PooledSoundOnceLoopedPlaysAOneShotOnce()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Make("Effect", go =>
+			{
+				go.GetComponent<DestroyThisTimed>().lifetime = 1;
+				go.GetComponent<SoundPlayer>().sound = "landmarksSFX/SnowRoad";
+				go.GetComponent<SoundPlayer>().loop = true;
+				go.GetComponent<SoundPlayer>().playOnAwake = true;
+			}, typeof(DestroyThisTimed), typeof(SoundPlayer)), new WaveSpec(100, 0, Peasant));
+			var sound = GameObject.Find("Effect").GetComponentInChildren<PlayingSound>().gameObject;
+			RunUntil(() => !sound.activeSelf, 2);
+			while (!sound.activeSelf)
+				AudioManager.instance.playSound("landmarksSFX/SnowRoad", null, false);
+			RunUntil(() => !sound.activeSelf, 1);
+		});
+		Assert.Empty(errors);
+	}
 }
