@@ -284,4 +284,41 @@ public class LevelTests : IDisposable
 		Assert.Equal(3, stats.levelStars("Level_2_1", 4));
 		Assert.True(stats.containValueInList(StatisticsController.Lists.HardcoreMaps, "Level_2_1"));
 	}
+
+	// The debug object's panel at the map's centre, on the GUI camera: its money button, the first, at the screen's
+	// centre, gives 1000 gold.
+	[Fact]
+	public void DebugPanelMoneyButtonGivesGold()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Make("Debug", null, typeof(GameHelper)), new WaveSpec(100, 0, Peasant));
+			UnitsTests.GuiClick(700, 420);
+			Assert.Equal(100 + 1000, settings.money);
+		});
+		Assert.Empty(errors);
+	}
+
+	// An effect's looping sound (the shipped SnowRoad clip) goes back to the pool when DestroyThisTimed ends the effect;
+	// the one-shot that gets it next ends and goes back too.
+	[Fact]
+	public void PooledSoundOnceLoopedPlaysAOneShotOnce()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Make("Effect", go =>
+			{
+				go.GetComponent<DestroyThisTimed>().lifetime = 1;
+				go.GetComponent<SoundPlayer>().sound = "landmarksSFX/SnowRoad";
+				go.GetComponent<SoundPlayer>().loop = true;
+				go.GetComponent<SoundPlayer>().playOnAwake = true;
+			}, typeof(DestroyThisTimed), typeof(SoundPlayer)), new WaveSpec(100, 0, Peasant));
+			var sound = GameObject.Find("Effect").GetComponentInChildren<PlayingSound>().gameObject;
+			RunUntil(() => !sound.activeSelf, 2);
+			while (!sound.activeSelf)
+				AudioManager.instance.playSound("landmarksSFX/SnowRoad", null, false);
+			RunUntil(() => !sound.activeSelf, 1);
+		});
+		Assert.Empty(errors);
+	}
 }
