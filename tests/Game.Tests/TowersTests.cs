@@ -510,13 +510,13 @@ public class TowersTests : IDisposable
 		return UnitsLayer.instance.GetUnits(UnitsLayer.liveAllies).Cast<AlliedUnit>().ToArray();
 	}
 
-	static GUI_BuildMenuButton RallyButton()
+	internal static GUI_BuildMenuButton RallyButton()
 	{
 		return GUI_BuildMenu.instance.getButtons().Single(b => b.priority == GUI_BuildMenu.specialButtonPriority);
 	}
 
 	// A press of the finger on the map at that point, as the player's finger makes it.
-	static void Press(Vector3 point)
+	internal static void Press(Vector3 point)
 	{
 		Input.SimulateMousePosition(Camera.main.WorldToScreenPoint(point));
 		Input.SimulateMouseButtonPress();
