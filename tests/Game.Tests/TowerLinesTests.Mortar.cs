@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static LevelScene;
+using static TowersTests;
+
+// The mortar family: the artillery, the lightning and the napalm lines.
+public partial class TowerLinesTests
+{
+	// The artillery aims at no enemy: its shells fall on its point, the first road 50 from it (down and right), and hurt
+	// only the Peasants within their 30 there; its button and a tap on the road move the point, and the next shells
+	// hurt only those at the new point.
+	[Fact]
+	public void ArtilleryShellsHurtTheEnemiesAtItsPointOnly()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Lines("ArtilleryTower"), new WaveSpec(3, 0, Enumerable.Repeat(Peasant, 15).ToArray()));
+			Frames.RunFor(1.5f);
+			settings.money = 1000;
+			Build("ArtilleryTower_lvl1");
+			// Where the enemies stand as they lose health over these seconds.
+			List<Vector3> HurtAt(float seconds)
+			{
+				var at = new List<Vector3>();
+				for (var end = Time.time + seconds; Time.time < end; )
+				{
+					var health = Enemies().ToDictionary(e => e, e => e.health);
+					Frames.Run(1);
+					at.AddRange(health.Where(h => h.Key.health < h.Value).Select(h => h.Key.transform.position));
+				}
+				return at;
+			}
+			var found = Spot + Quaternion.Euler(0, 135, 0) * Vector3.forward * 50;
+			var hurt = HurtAt(5);
+			Assert.NotEmpty(hurt);
+			Assert.All(hurt, p => Assert.InRange(Vector3.Distance(p, found), 0, 31));
+
+			Tap(Spot);
+			Click(RallyButton());
+			Press(new Vector3(20, 0, 0));
+			hurt = HurtAt(6);
+			Assert.NotEmpty(hurt);
+			Assert.All(hurt, p => Assert.InRange(Vector3.Distance(p, new Vector3(20, 0, 0)), 0, 31));
+		});
+		Assert.Empty(errors);
+	}
+}
