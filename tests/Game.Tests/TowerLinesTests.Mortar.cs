@@ -46,4 +46,31 @@ public partial class TowerLinesTests
 		});
 		Assert.Empty(errors);
 	}
+
+	// A bolt hits its target for the full 20, jumps to the nearest Berserker not yet hit for 10 and on to the next for
+	// 5, and stops after its three steps though a fourth walks as near; its three flashes go out by themselves.
+	[Fact]
+	public void LightningChainsToTheNearestEnemiesAtHalfTheDamageEachJump()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Lines("LightningTower"), new WaveSpec(3, 0, Berserker, Berserker, Berserker, Berserker, Berserker));
+			Frames.RunFor(1.5f);
+			settings.money = 1000;
+			Build("LightningTower_lvl1");
+			Dictionary<EnemyBase, int> before = null;
+			RunUntil(() =>
+			{
+				if (before != null && before.Count >= 4 && before.Any(b => b.Key.health < b.Value))
+					return true;
+				before = Enemies().ToDictionary(e => e, e => e.health);
+				return false;
+			});
+			Assert.Equal(new[] { 20, 10, 5, 0 }, before.Select(b => b.Value - b.Key.health).OrderByDescending(d => d).Take(4));
+			Assert.Equal(3, spot.tower.GetComponentsInChildren<ParticleSystem>().Length);
+			Frames.RunFor(1.1f);
+			Assert.Empty(spot.tower.GetComponentsInChildren<ParticleSystem>());
+		});
+		Assert.Empty(errors);
+	}
 }
