@@ -73,4 +73,36 @@ public partial class TowerLinesTests
 		});
 		Assert.Empty(errors);
 	}
+
+	// The shell's fire burns the Peasant that walks into it after the shell has landed; with the tower sold, the fire
+	// goes out after its 3 s and takes itself away, and the next wave's Peasant walks over its place unburnt.
+	[Fact]
+	public void NapalmFireBurnsTheEnemiesInItUntilItGoesOut()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => Lines("NapalmTower"), new WaveSpec(3, 0, Peasant, Peasant), new WaveSpec(6, 0, Peasant));
+			Frames.RunFor(1.5f);
+			settings.money = 1000;
+			Build("NapalmTower_lvl1");
+			GameObject fire = null;
+			RunUntil(() => (fire = GameObject.Find("NapalmFire(Clone)")) != null);
+			var lit = Time.time;
+			var place = fire.transform.position;
+			Tap(Spot);
+			Click(SellButton());
+			Click(SellButton());
+			var second = Enemies().OrderBy(e => e.transform.position.x).First();
+			Assert.True(second.ContainsBuff(HumanEffect.EffectType.NapalmEffect));
+			Assert.True(second.health < 30);
+
+			RunUntil(() => fire == null, 4);
+			Assert.InRange(Time.time - lit, 3, 3.6f);
+			RunUntil(() => Enemies().Length == 1 && Enemies()[0] != second);
+			var third = Enemies()[0];
+			RunUntil(() => third.transform.position.x > place.x + 30);
+			Assert.Equal(30, third.health);
+		});
+		Assert.Empty(errors);
+	}
 }
