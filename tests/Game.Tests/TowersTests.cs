@@ -505,7 +505,7 @@ public class TowersTests : IDisposable
 		Assert.Empty(errors);
 	}
 
-	static AlliedUnit[] Soldiers()
+	internal static AlliedUnit[] Soldiers()
 	{
 		return UnitsLayer.instance.GetUnits(UnitsLayer.liveAllies).Cast<AlliedUnit>().ToArray();
 	}
