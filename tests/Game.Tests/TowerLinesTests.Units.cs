@@ -56,7 +56,7 @@ public partial class TowerLinesTests
 			Build("ArchersTower_lvl1");
 			RunUntil(() => Enemies().Length == 1 && Enemies()[0].health < 30);
 			var enemy = Enemies()[0];
-			Assert.InRange(30 - enemy.health, 4, 18);                             // one to three arrows of 4-6
+			Assert.InRange(30 - enemy.health, 7, 27);                             // one to three arrows of 7-9
 			Assert.Equal(HumanBase.UnitState.Run, enemy.State);
 			Assert.Contains(Soldiers(), u => u.State == HumanBase.UnitState.RangedAttack);
 			Assert.All(Soldiers(), u => Assert.Contains(u.State, new[] { HumanBase.UnitState.RangedAttack, HumanBase.UnitState.WaitingForOpponent }));
