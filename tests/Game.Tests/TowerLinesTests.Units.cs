@@ -30,7 +30,7 @@ public partial class TowerLinesTests
 			var enemy = Enemies()[0];
 			float feared = Time.time, away = Vector3.Distance(enemy.transform.position, Path[0]);
 			int health = enemy.health;
-			Assert.InRange(health, 20, 27);                                       // a blow of 3-5
+			Assert.InRange(health, 20, 27);                                       // a blow of 3-5 (two if they fall at once)
 			Assert.True(enemy.cannotBeTarget);
 			Frames.RunFor(1);
 			Assert.True(Vector3.Distance(enemy.transform.position, Path[0]) < away - 15);
