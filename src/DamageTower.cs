@@ -264,8 +264,9 @@ public class DamageTower : TowerBase
 	protected override Vector3 getTargetPosition(Vector3? target)
 	{
 		Vector3 position;
-		// With no target unit, an explicit point wins over the stored target position.
-		if(target_ == null)
+		// With no target unit (or one gone back to the pool this frame), an explicit point wins over
+		// the stored target position.
+		if(target_ == null || !target_.gameObject.activeSelf)
 		{
 			if(target != null)
 				position = target.Value;
