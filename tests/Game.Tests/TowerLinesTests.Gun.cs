@@ -14,10 +14,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => Lines("GrenadierTower"), new WaveSpec(3, 0, Peasant, Peasant));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("GrenadierTower_lvl1");
+			Built("GrenadierTower_lvl1", () => Lines("GrenadierTower"), new WaveSpec(3, 0, Peasant, Peasant));
 			RunUntil(() => Enemies().Length == 2);
 			var enemies = Enemies();
 			var before = enemies.Select(e => e.health).ToArray();
@@ -58,10 +55,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => { stats.skills["guntower_bonusspammer"] = 1; Lines("SpamerTower"); }, new WaveSpec(3, 0, Berserker));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("SpamerTower_lvl1");
+			Built("SpamerTower_lvl1", () => { stats.skills["guntower_bonusspammer"] = 1; Lines("SpamerTower"); }, new WaveSpec(3, 0, Berserker));
 			RunUntil(() => Enemies().Length == 1 && Enemies()[0].health < 80);
 			var enemy = Enemies()[0];
 			var start = enemy.transform.position;

@@ -16,10 +16,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => { stats.skills["magetower_bonusice"] = 2; Lines("IceMageTower"); }, new WaveSpec(5, 0, Berserker));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("IceMageTower_lvl1");
+			Built("IceMageTower_lvl1", () => { stats.skills["magetower_bonusice"] = 2; Lines("IceMageTower"); }, new WaveSpec(5, 0, Berserker));
 			RunUntil(() => Enemies().Any(e => e.isParalyze));
 			var enemy = Enemies().Single();
 			var at = enemy.transform.position;
@@ -46,10 +43,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => Lines("PoisonMageTower"), new WaveSpec(3, 0, Berserker, Berserker));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("PoisonMageTower_lvl1");                               // its first shot has hit the first Berserker
+			Built("PoisonMageTower_lvl1", () => Lines("PoisonMageTower"), new WaveSpec(3, 0, Berserker, Berserker));   // its first shot has hit the first Berserker
 			var enemy = Enemies().Single();
 			Assert.True(enemy.ContainsBuff(HumanEffect.EffectType.PoisonTowerEffect));
 			var health = enemy.health;

@@ -16,10 +16,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => Lines("ArtilleryTower"), new WaveSpec(3, 0, Enumerable.Repeat(Peasant, 15).ToArray()));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("ArtilleryTower_lvl1");
+			Built("ArtilleryTower_lvl1", () => Lines("ArtilleryTower"), new WaveSpec(3, 0, Enumerable.Repeat(Peasant, 15).ToArray()));
 			// Where the enemies stand as they lose health over these seconds.
 			List<Vector3> HurtAt(float seconds)
 			{
@@ -54,10 +51,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => Lines("LightningTower"), new WaveSpec(3, 0, Berserker, Berserker, Berserker, Berserker, Berserker));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("LightningTower_lvl1");
+			Built("LightningTower_lvl1", () => Lines("LightningTower"), new WaveSpec(3, 0, Berserker, Berserker, Berserker, Berserker, Berserker));
 			Dictionary<EnemyBase, int> before = null;
 			RunUntil(() =>
 			{
@@ -81,10 +75,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => Lines("NapalmTower"), new WaveSpec(3, 0, Peasant, Peasant), new WaveSpec(6, 0, Peasant));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("NapalmTower_lvl1");
+			Built("NapalmTower_lvl1", () => Lines("NapalmTower"), new WaveSpec(3, 0, Peasant, Peasant), new WaveSpec(6, 0, Peasant));
 			GameObject fire = null;
 			RunUntil(() => (fire = GameObject.Find("NapalmFire(Clone)")) != null);
 			var lit = Time.time;

@@ -15,10 +15,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => { stats.skills["bufftower_bonuscorrupt"] = 2; Lines("CorruptionTower"); }, new WaveSpec(5, 0, Berserker));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("CorruptionTower_lvl1");
+			Built("CorruptionTower_lvl1", () => { stats.skills["bufftower_bonuscorrupt"] = 2; Lines("CorruptionTower"); }, new WaveSpec(5, 0, Berserker));
 			RunUntil(() => Enemies().Length == 1 && Enemies()[0].ContainsBuff(HumanEffect.EffectType.ResistanceReduceEffect));
 			var enemy = Enemies()[0];
 			var cast = Time.time;
@@ -39,10 +36,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => { stats.skills["bufftower_bonusdemonessa"] = 1; Lines("DemonessaTower"); }, new WaveSpec(5, 0, Peasant));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("DemonessaTower_lvl1");
+			Built("DemonessaTower_lvl1", () => { stats.skills["bufftower_bonusdemonessa"] = 1; Lines("DemonessaTower"); }, new WaveSpec(5, 0, Peasant));
 			RunUntil(() => UnitsLayer.instance.GetUnits(UnitsLayer.liveAllies).Length == 1);
 			var peasant = (EnemyBase)UnitsLayer.instance.GetUnits(UnitsLayer.liveAllies).Single();
 			var cast = Time.time;
@@ -66,11 +60,8 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => { stats.skills["bufftower_bonusshapeshifter"] = 2; Lines("ShapeshifterTower", "GunTower", "MortarTower"); },
+			Built("ShapeshifterTower_lvl1", () => { stats.skills["bufftower_bonusshapeshifter"] = 2; Lines("ShapeshifterTower", "GunTower", "MortarTower"); },
 				new WaveSpec(60, 0, Peasant));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("ShapeshifterTower_lvl1");
 			var shifter = (ShapeshifterTower)spot.tower;
 			var sprite = shifter.transform.Find("layer_0").gameObject;
 			var inner = shifter.GetComponentInChildren<Placeholder>();

@@ -22,10 +22,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => UnitsLine("BansheeTower"), new WaveSpec(5, 0, Peasant));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("BansheeTower_lvl1");
+			Built("BansheeTower_lvl1", () => UnitsLine("BansheeTower"), new WaveSpec(5, 0, Peasant));
 			RunUntil(() => Enemies().Length == 1 && Enemies()[0].ContainsBuff(HumanEffect.EffectType.FearEffect));
 			var enemy = Enemies()[0];
 			float feared = Time.time, away = Vector3.Distance(enemy.transform.position, Path[0]);
@@ -50,10 +47,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => UnitsLine("ArchersTower"), new WaveSpec(5, 0, Peasant));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("ArchersTower_lvl1");
+			Built("ArchersTower_lvl1", () => UnitsLine("ArchersTower"), new WaveSpec(5, 0, Peasant));
 			RunUntil(() => Enemies().Length == 1 && Enemies()[0].health < 30);
 			var enemy = Enemies()[0];
 			Assert.InRange(30 - enemy.health, 7, 27);                             // one to three arrows of 7-9
@@ -73,10 +67,7 @@ public partial class TowerLinesTests
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, () => { stats.skills["unitstower_bonusknights"] = 3; UnitsLine("KnightsTower"); }, new WaveSpec(5, 0, Paladin));
-			Frames.RunFor(1.5f);
-			settings.money = 1000;
-			Build("KnightsTower_lvl1");
+			Built("KnightsTower_lvl1", () => { stats.skills["unitstower_bonusknights"] = 3; UnitsLine("KnightsTower"); }, new WaveSpec(5, 0, Paladin));
 			RunUntil(() => Enemies().Length == 1 && Enemies()[0].State == HumanBase.UnitState.Fight);
 			var enemy = Enemies()[0];
 			var at = enemy.transform.position;

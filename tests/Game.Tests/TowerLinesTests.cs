@@ -19,6 +19,15 @@ public partial class TowerLinesTests : IDisposable
 		spot.GetComponent<BuildOrder>().towersToBuild = new[] { settings.availableTowers[0].gameObject };
 	}
 
+	// Level_2_1 with this scene, 1000 gold once it has started, and the tower built on the spot through the menu.
+	internal static void Built(string tower, Action scene, params WaveSpec[] waves)
+	{
+		Open("Level_2_1", 20, scene, waves);
+		Frames.RunFor(1.5f);
+		settings.money = 1000;
+		Build(tower);
+	}
+
 	// A level-3 gun tower offers its three lines at their costs, the one the level's list lacks locked; the grenadiers
 	// are raised to their third level through the menu, which earns the special tower achievement.
 	[Fact]
