@@ -8,8 +8,8 @@ using static TowersTests;
 // The units family: the Banshee, Archers and Knights towers, barracks whose three units stand on the road by them.
 public partial class TowerLinesTests
 {
-	// The towers' scene with this units line on offer and a road its units can stand on.
-	static void UnitsLine(string line)
+	// The towers' scene with this units line on offer and a road its units can stand on (the barracks' tests use it too).
+	internal static void UnitsLine(string line)
 	{
 		Lines(line);
 		GameObject.Find("Road").AddComponent<RoadPassport>();

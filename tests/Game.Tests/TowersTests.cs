@@ -523,15 +523,6 @@ public class TowersTests : IDisposable
 		Frames.Run(2);
 	}
 
-	// The towers' scene with the barracks on offer at the spot and a road its soldiers can stand on.
-	static void Barracks()
-	{
-		Scene();
-		GameObject.Find("Road").AddComponent<RoadPassport>();
-		settings.availableTowers = new[] { TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>(Path("UnitsTower", 1)) };
-		spot.GetComponent<BuildOrder>().towersToBuild = new[] { settings.availableTowers[0].gameObject };
-	}
-
 	// The barracks' three soldiers stand on the road by it. Its rally point button, then a tap on the road in its
 	// range, sends them there; a tap off the road leaves them where they are.
 	[Fact]
@@ -539,7 +530,7 @@ public class TowersTests : IDisposable
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, Barracks, new WaveSpec(60, 0, Peasant));
+			Open("Level_2_1", 20, () => TowerLinesTests.UnitsLine("UnitsTower"), new WaveSpec(60, 0, Peasant));
 			Frames.RunFor(1.5f);
 			Build("UnitsTower_lvl1");
 			var tower = (UnitsTower)spot.tower;
@@ -569,7 +560,7 @@ public class TowersTests : IDisposable
 	{
 		var errors = Errors(() =>
 		{
-			Open("Level_2_1", 20, Barracks, new WaveSpec(5, 0, Peasant));
+			Open("Level_2_1", 20, () => TowerLinesTests.UnitsLine("UnitsTower"), new WaveSpec(5, 0, Peasant));
 			Frames.RunFor(1.5f);
 			Build("UnitsTower_lvl1");
 			RunUntil(() => Enemies().Length == 1 && Enemies()[0].State == HumanBase.UnitState.Fight);
