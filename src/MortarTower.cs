@@ -170,9 +170,6 @@ public class MortarTower : DamageTower
 		var obj = base.spawnArrow(startPosition, targetPosition);
 		var comp = obj.GetComponent<ArrowPhysics>();
 		comp.damageRadius = damageRadius;
-		// Overrides the projectile damage set by the base class with the type-specific upgraded
-		// value.
-		comp.damage = upgradedDamage;
 
 		comp.stunChance = stunChance;
 		comp.stunDuration = stunDuration;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,18 +9,35 @@ using static TowersTests;
 public partial class TowerLinesTests
 {
 	// One grenadier shell hurts both Peasants walking 20 apart within its 25 radius: the one it falls on by most of
-	// the 10-16 roll, the one near the edge by no less than half a roll (the Grenadier's floor).
-	[Fact]
-	public void GrenadierShellHurtsEveryEnemyInItsRadius()
+	// the 10-16 roll (twice that on a crit), the one near the edge by no less than half a roll (the Grenadier's floor).
+	// Then Peasants come 4 s apart (the lives raised so that the level lasts): with the crit-chance skill at its top
+	// level (0.15) a shell of doubled damage comes within the next 80 shells, and at level 0 none of the next 10 is.
+	[Theory]
+	[InlineData(0, 10)]
+	[InlineData(3, 80)]
+	public void GrenadierShellHurtsEveryEnemyInItsRadius(int critLevel, int shells)
 	{
 		var errors = Errors(() =>
 		{
-			Built("GrenadierTower_lvl1", () => Lines("GrenadierTower"), new WaveSpec(3, 0, Peasant, Peasant));
+			Built("GrenadierTower_lvl1", () => { stats.skills["guntower_critchance"] = critLevel; Lines("GrenadierTower"); },
+				new WaveSpec(3, 0, Peasant, Peasant), new WaveSpec(8, 0, Enumerable.Repeat(Peasant, 50).ToArray()));
+			WavesManager.instance.waves[1].divisions[0].spawnInterval = 4;
+			settings.health = 100;
 			RunUntil(() => Enemies().Length == 2);
 			var enemies = Enemies();
 			var before = enemies.Select(e => e.health).ToArray();
 			RunUntil(() => enemies.Select(e => e.health).SequenceEqual(before) == false);
-			Assert.All(enemies.Select((e, i) => before[i] - e.health), loss => Assert.InRange(loss, 10 / 2, 16));
+			Assert.All(enemies.Select((e, i) => before[i] - e.health), loss => Assert.InRange(loss, 10 / 2, critLevel == 0 ? 16 : 32));
+
+			var fired = new Dictionary<ArrowPhysics, float>();
+			RunUntil(() =>
+			{
+				foreach (var shell in Object.FindObjectsOfType<ArrowPhysics>().Where(a => !fired.ContainsKey(a)))
+					fired[shell] = shell.damage;
+				return fired.Count >= shells || fired.Values.Any(d => d > 16);
+			}, shells * 2.5f);
+			Assert.Equal(critLevel > 0, fired.Values.Any(d => d > 16));
+			Assert.All(fired.Values, d => Assert.True(d <= 16 || d >= 20 && d <= 32));
 		});
 		Assert.Empty(errors);
 	}
