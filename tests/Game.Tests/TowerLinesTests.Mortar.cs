@@ -44,26 +44,38 @@ public partial class TowerLinesTests
 		Assert.Empty(errors);
 	}
 
-	// A bolt hits its target for the full 20, jumps to the nearest Berserker not yet hit for 10 and on to the next for
-	// 5, and stops after its three steps though a fourth walks as near; its three flashes go out by themselves.
+	// The road starts 160 back, out of the tower's reach. A bolt hits its target for the full 20, jumps to the nearest
+	// Berserker not yet hit for 10 and on to the next for 5, and stops after its three steps though a fourth walks as
+	// near; its three flashes go out by themselves. In the next wave the Berserkers walk 50 apart: the bolt strikes the
+	// first as it comes in reach, and its first jump, from that one, reaches the one behind.
 	[Fact]
 	public void LightningChainsToTheNearestEnemiesAtHalfTheDamageEachJump()
 	{
 		var errors = Errors(() =>
 		{
-			Built("LightningTower_lvl1", () => Lines("LightningTower"), new WaveSpec(3, 0, Berserker, Berserker, Berserker, Berserker, Berserker));
-			Dictionary<EnemyBase, int> before = null;
-			RunUntil(() =>
+			Built("LightningTower_lvl1", () => { Lines("LightningTower"); GameObject.Find("Waypoint_1").transform.position = new Vector3(-160, 0, 0); },
+				new WaveSpec(3, 0, Berserker, Berserker, Berserker, Berserker, Berserker), new WaveSpec(20, 0, Berserker, Berserker));
+			WavesManager.instance.waves[1].divisions[0].spawnInterval = 2;
+			// What each enemy lost to the first bolt that hurts one while at least this many walk.
+			IEnumerable<int> Struck(int walking)
 			{
-				if (before != null && before.Count >= 4 && before.Any(b => b.Key.health < b.Value))
-					return true;
-				before = Enemies().ToDictionary(e => e, e => e.health);
-				return false;
-			});
-			Assert.Equal(new[] { 20, 10, 5, 0 }, before.Select(b => b.Value - b.Key.health).OrderByDescending(d => d).Take(4));
+				Dictionary<EnemyBase, int> before = null;
+				RunUntil(() =>
+				{
+					if (before != null && before.Count >= walking && before.Any(b => b.Key.health < b.Value))
+						return true;
+					before = Enemies().ToDictionary(e => e, e => e.health);
+					return false;
+				});
+				return before.Select(b => b.Value - b.Key.health).OrderByDescending(d => d);
+			}
+			Assert.Equal(new[] { 20, 10, 5, 0 }, Struck(4).Take(4));
 			Assert.Equal(3, spot.tower.GetComponentsInChildren<ParticleSystem>().Length);
 			Frames.RunFor(1.1f);
 			Assert.Empty(spot.tower.GetComponentsInChildren<ParticleSystem>());
+
+			RunUntil(() => Enemies().Length == 0);
+			Assert.Equal(new[] { 20, 10 }, Struck(2).Take(2));
 		});
 		Assert.Empty(errors);
 	}
