@@ -585,6 +585,8 @@ public class TowersTests : IDisposable
 			var menu = MenuTests.Menu();
 			foreach (var level in new[] { 1, 2, 3 })
 				stats.addToList(StatisticsController.Lists.Towers, "MortarTower_lvl" + level);     // as the first level saves them
+			stats.addToList(StatisticsController.Lists.Towers, "LightningTower_lvl1");            // a line and the slowing totem met later
+			stats.addToList(StatisticsController.Lists.Towers, "SlowTower_lvl1");
 			// The scene's library screen, its tabs and its towers page: the list, its scroll list and the description.
 			var library = menu.libObjs;
 			var controller = MenuTests.LibraryScreen(menu);
@@ -609,8 +611,10 @@ public class TowersTests : IDisposable
 			Frames.Run(1);
 			var avatars = controller.towers.GetComponentsInChildren<GUI_AvatarSelector>();
 			Assert.Equal(20, avatars.Length);                                // five trees: a base line and its three branches each
-			Assert.Equal(new[] { 8 }, Enumerable.Range(0, 20).Where(i => avatars[i].isActive));         // the third tree's base line
-			Assert.Equal(new[] { "Unknown", "MortarTowerIcon", "Unknown" }, avatars.Skip(7).Take(3).Select(a => a.icon.GetCurAnim().name));
+			Assert.Equal(new[] { 8, 10, 16 }, Enumerable.Range(0, 20).Where(i => avatars[i].isActive));  // the mortar, the lightning, the totem
+			Assert.Equal(new[] { "Unknown", "MortarTowerIcon", "Unknown", "LightningTowerIcon" }, avatars.Skip(7).Take(4).Select(a => a.icon.GetCurAnim().name));
+			Assert.Equal(new[] { "MortarTowerColor", "MortarTowerColor" }, new[] { 8, 10 }.Select(i => avatars[i].circle.GetCurAnim().name));
+			Assert.Equal(new[] { "BuffTowerIcon", "BuffTowerColor" }, new[] { avatars[16].icon, avatars[16].circle }.Select(s => s.GetCurAnim().name));
 			Assert.True(avatars[8].isSelect);
 			Assert.Equal("Mortar", description.transform.Find("Title").GetComponent<SpriteText>().Text);
 			Assert.Equal(new[] { "Mortar", "Heavy mortar", "Great mortar" },
