@@ -9,7 +9,8 @@ using static TowersTests;
 public partial class TowerLinesTests
 {
 	// One grenadier shell hurts both Peasants walking 20 apart within its 25 radius: the one it falls on by most of
-	// the 10-16 roll (twice that on a crit), the one near the edge by no less than half a roll (the Grenadier's floor).
+	// the 10-16 roll (twice that on a crit), the one near the edge by no less than half a roll (the Grenadier's floor)
+	// or all it has left.
 	// Then Peasants come 4 s apart (the lives raised so that the level lasts): with the crit-chance skill at its top
 	// level (0.15) a shell of doubled damage comes within the next 80 shells, and at level 0 none of the next 10 is.
 	[Theory]
@@ -27,7 +28,8 @@ public partial class TowerLinesTests
 			var enemies = Enemies();
 			var before = enemies.Select(e => e.health).ToArray();
 			RunUntil(() => enemies.Select(e => e.health).SequenceEqual(before) == false);
-			Assert.All(enemies.Select((e, i) => before[i] - e.health), loss => Assert.InRange(loss, 10 / 2, critLevel == 0 ? 16 : 32));
+			Assert.All(enemies.Select((e, i) => new[] { before[i] - e.health, Mathf.Min(10 / 2, before[i]) }),
+				loss => Assert.InRange(loss[0], loss[1], critLevel == 0 ? 16 : 32));
 
 			var fired = new Dictionary<ArrowPhysics, float>();
 			RunUntil(() =>
