@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Threading;
 using UnityEngine;
 
 // What a new start of the game gives the tests: an empty scene at time 0, a data folder of its own,
@@ -11,6 +14,7 @@ static class GameTest
 	public static string Restart(params Type[] freshStatics)
 	{
 		Frames.Reset();
+		EndLastGame();
 		var path = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(path);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", path);
@@ -18,12 +22,49 @@ static class GameTest
 		return path;
 	}
 
+	// The classes whose statics have been reset: their static constructors have run, so reading them runs none.
+	static readonly HashSet<Type> started = new HashSet<Type>();
+
+	// The last test's game ends with it, as with its process: the tasks left on its task queues (texture loads,
+	// profile saves) run out on their worker threads, and what those hand to the main thread is dropped, so none of
+	// it lands in the next test's frames or log.
+	static void EndLastGame()
+	{
+		foreach (var type in started)
+			foreach (var queue in TaskQueues(type))
+				RunOut(queue, false);
+		ResetStatics(typeof(HomeThreadHelper));
+	}
+
+	static IEnumerable<AsyncTaskQueue> TaskQueues(Type type)
+	{
+		return type.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(AsyncTaskQueue))
+			.Select(f => (AsyncTaskQueue)f.GetValue(null)).Where(q => q != null).ToList();
+	}
+
+	// Waits until the queue has run the tasks it holds; with stop, its worker thread then ends (nothing in the game
+	// ends it, and a reset leaves it behind).
+	static void RunOut(AsyncTaskQueue queue, bool stop)
+	{
+		var done = new ManualResetEventSlim();      // not disposed: the worker may still be inside Set
+		queue.executeAsyncTask(o =>
+		{
+			if (stop)
+				typeof(AsyncTaskQueue).GetField("itIsTimeToGo_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(queue, true);
+			done.Set();
+		}, null);
+		Xunit.Assert.True(done.Wait(60000));
+	}
+
 	// Clears the statics of those classes and runs their static constructors again, as a new process would
-	// on first use.
+	// on first use; the task queues they held run out and stop.
 	public static void ResetStatics(params Type[] types)
 	{
 		foreach (var type in types)
 		{
+			foreach (var queue in TaskQueues(type))
+				RunOut(queue, true);
+			started.Add(type);
 			foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!field.IsLiteral && !field.IsInitOnly)
 					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
