@@ -19,12 +19,13 @@ static class LevelScene
 	}
 
 	// One wave: seconds before it starts, its early-start gold, and the library paths of its units
-	// (one division on the spawn point, one unit a second).
+	// (one division on the spawn point, one unit every spawnInterval seconds).
 	public class WaveSpec
 	{
 		public float timeToStart;
 		public int waveCost;
 		public string[] units;
+		public float spawnInterval = 1;
 		public WaveSpec(float timeToStart, int waveCost, params string[] units)
 		{
 			this.timeToStart = timeToStart;
@@ -177,6 +178,7 @@ static class LevelScene
 				wave.waveCost = spec.waveCost;
 				var division = Child(wave.gameObject, "Division_1", Vector3.zero, typeof(Division)).GetComponent<Division>();
 				division.spawnPoint = spawn;
+				division.spawnInterval = spec.spawnInterval;
 				division.units = spec.units.Select(p => TheGame.instance.objectsLibrary.getObjectByPath(p)).ToArray();
 				wave.divisions = new[] { division };
 				return wave;

@@ -21,8 +21,7 @@ public partial class TowerLinesTests
 		var errors = Errors(() =>
 		{
 			Built("GrenadierTower_lvl1", () => { stats.skills["guntower_critchance"] = critLevel; Lines("GrenadierTower"); },
-				new WaveSpec(3, 0, Peasant, Peasant), new WaveSpec(8, 0, Enumerable.Repeat(Peasant, 50).ToArray()));
-			WavesManager.instance.waves[1].divisions[0].spawnInterval = 4;
+				new WaveSpec(3, 0, Peasant, Peasant), new WaveSpec(8, 0, Enumerable.Repeat(Peasant, 50).ToArray()) { spawnInterval = 4 });
 			settings.health = 100;
 			RunUntil(() => Enemies().Length == 2);
 			var enemies = Enemies();

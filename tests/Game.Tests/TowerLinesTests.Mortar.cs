@@ -54,8 +54,7 @@ public partial class TowerLinesTests
 		var errors = Errors(() =>
 		{
 			Built("LightningTower_lvl1", () => { Lines("LightningTower"); GameObject.Find("Waypoint_1").transform.position = new Vector3(-160, 0, 0); },
-				new WaveSpec(3, 0, Berserker, Berserker, Berserker, Berserker, Berserker), new WaveSpec(20, 0, Berserker, Berserker));
-			WavesManager.instance.waves[1].divisions[0].spawnInterval = 2;
+				new WaveSpec(3, 0, Berserker, Berserker, Berserker, Berserker, Berserker), new WaveSpec(20, 0, Berserker, Berserker) { spawnInterval = 2 });
 			// What each enemy lost to the first bolt that hurts one while at least this many walk.
 			IEnumerable<int> Struck(int walking)
 			{
