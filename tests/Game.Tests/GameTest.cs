@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 
@@ -30,10 +31,17 @@ static class GameTest
 	// it lands in the next test's frames or log.
 	static void EndLastGame()
 	{
+		RunOutTaskQueues();
+		ResetStatics(typeof(HomeThreadHelper));
+	}
+
+	// Lets the task queues of the classes reset so far run out their tasks (a profile save serializes the profile on
+	// its worker thread), as the game's frames, milliseconds apart, give them time to before the next change.
+	public static void RunOutTaskQueues()
+	{
 		foreach (var type in started)
 			foreach (var queue in TaskQueues(type))
 				RunOut(queue, false);
-		ResetStatics(typeof(HomeThreadHelper));
 	}
 
 	static IEnumerable<AsyncTaskQueue> TaskQueues(Type type)
@@ -42,22 +50,29 @@ static class GameTest
 			.Select(f => (AsyncTaskQueue)f.GetValue(null)).Where(q => q != null).ToList();
 	}
 
+	// The worker thread of each task queue, as seen running a task of ours.
+	static readonly ConditionalWeakTable<AsyncTaskQueue, Thread> workers = new ConditionalWeakTable<AsyncTaskQueue, Thread>();
+
 	// Waits until the queue has run the tasks it holds; with stop, its worker thread then ends (nothing in the game
-	// ends it, and a reset leaves it behind).
+	// ends it, and a reset leaves it behind). A queue whose worker has ended (a task threw) runs nothing more: it has
+	// run out.
 	static void RunOut(AsyncTaskQueue queue, bool stop)
 	{
 		var done = new ManualResetEventSlim();      // not disposed: the worker may still be inside Set
 		queue.executeAsyncTask(o =>
 		{
+			workers.AddOrUpdate(queue, Thread.CurrentThread);
 			if (stop)
 				typeof(AsyncTaskQueue).GetField("itIsTimeToGo_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(queue, true);
 			done.Set();
 		}, null);
-		Xunit.Assert.True(done.Wait(60000));
+		Thread worker;
+		Xunit.Assert.True(SpinWait.SpinUntil(() => done.IsSet || workers.TryGetValue(queue, out worker) && !worker.IsAlive, 60000));
 	}
 
 	// Clears the statics of those classes and runs their static constructors again, as a new process would
-	// on first use; the task queues they held run out and stop.
+	// on first use; the task queues they held run out and stop, and the new ones run out what the constructors gave
+	// them (which shows their workers).
 	public static void ResetStatics(params Type[] types)
 	{
 		foreach (var type in types)
@@ -76,6 +91,8 @@ static class GameTest
 				cctor.GetILGenerator().Emit(OpCodes.Ret);
 				cctor.Invoke(null, null);
 			}
+			foreach (var queue in TaskQueues(type))
+				RunOut(queue, false);
 		}
 	}
 

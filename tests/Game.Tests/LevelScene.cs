@@ -95,11 +95,14 @@ static class LevelScene
 		Load(level);
 	}
 
-	// Loads the level scene again (as SceneLoader does, without the fade), keeping the player's data.
+	// Loads the level scene again (as SceneLoader does, without the fade), keeping the player's data. The saves the
+	// scene and the test have queued run out before its first frame, and those of that frame before the test goes on.
 	public static void Load(string level)
 	{
 		Application.LoadLevel(level);
+		GameTest.RunOutTaskQueues();
 		Frames.Run(1);
+		GameTest.RunOutTaskQueues();
 	}
 
 	public static EnemyBase[] Enemies()
@@ -239,6 +242,7 @@ static class LevelScene
 			go.GetComponent<UIButton>().scriptWithMethodToInvoke = GameObject.Find("GUI_InGame").GetComponent<GUI_InGame>();
 			go.GetComponent<UIButton>().methodToInvoke = "showSkilltree";
 		}, typeof(GUI_Upgrade), typeof(UIButton));
+		GameTest.RunOutTaskQueues();          // the new player's first save, before a test's own writes
 		if (extras != null)
 			extras();
 	}
