@@ -12,9 +12,11 @@ using UnityEngine;
 // ObjectLibrary's prefabs.
 static class LevelScene
 {
-	// Runs frames until done; the test fails if it is not done within the seconds.
+	// Runs frames until done; the test fails if it is not done within the seconds. The saves queued before (a won or
+	// lost level's) run out first.
 	internal static void RunUntil(Func<bool> done, float seconds = 10)
 	{
+		GameTest.RunOutTaskQueues();
 		Xunit.Assert.True(Frames.RunUntil(done, seconds));
 	}
 
