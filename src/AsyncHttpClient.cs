@@ -66,6 +66,7 @@ public class AsyncHttpClient : IAsyncHttpClient
             if(response != null)
             {
                 statusCode = (int)response.StatusCode;
+                response.Close();
             }
         }
         
