@@ -48,6 +48,7 @@ public class AsyncLoadableObject : MonoBehaviour
 	public int preload(string[] order = null)
 	{
 		initLoadCounter();
+		unloaded_ = false;
 		return applyToAllSprites(preloadSprite, order);
 	}
 
@@ -67,6 +68,7 @@ public class AsyncLoadableObject : MonoBehaviour
 		}
 
 		unloaded_ = true;
+		loadedMaterials_.Clear();
 		return applyToAllSprites(unloadSprite, order);
 	}
 
