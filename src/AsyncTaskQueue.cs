@@ -39,6 +39,7 @@ public class AsyncTaskQueue
 		// Each instance starts its own worker thread, and the loop below checks itItIsTimeToGo_,
 		// which nothing shown ever sets.
 		Thread newThread = new Thread(worker);
+		newThread.IsBackground = true;
 		newThread.Start();
 	}
 	
@@ -60,12 +61,19 @@ public class AsyncTaskQueue
 				}
 				if(task != null)
 				{
-					if(task.taskMethod != null)
-						task.taskMethod(task.taskParameters);
-					// The result callback is queued only after taskMethod returns, so it sees that
-					// task's work. An exception in taskMethod ends the worker thread.
-					if(task.resultMethod != null)
-						HomeThreadHelper.execute(task.resultMethod, task.resultParameters);
+					try
+					{
+						if(task.taskMethod != null)
+							task.taskMethod(task.taskParameters);
+						// The result callback is queued only after taskMethod returns, so it sees that
+						// task's work. An exception in taskMethod is logged and its callback is skipped.
+						if(task.resultMethod != null)
+							HomeThreadHelper.execute(task.resultMethod, task.resultParameters);
+					}
+					catch(Exception e)
+					{
+						Debug.LogException(e);
+					}
 				}
 				
 			}

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 
@@ -50,29 +49,23 @@ static class GameTest
 			.Select(f => (AsyncTaskQueue)f.GetValue(null)).Where(q => q != null).ToList();
 	}
 
-	// The worker thread of each task queue, as seen running a task of ours.
-	static readonly ConditionalWeakTable<AsyncTaskQueue, Thread> workers = new ConditionalWeakTable<AsyncTaskQueue, Thread>();
-
 	// Waits until the queue has run the tasks it holds; with stop, its worker thread then ends (nothing in the game
-	// ends it, and a reset leaves it behind). A queue whose worker has ended (a task threw) runs nothing more: it has
-	// run out.
+	// ends it, and a reset leaves it behind).
 	static void RunOut(AsyncTaskQueue queue, bool stop)
 	{
 		var done = new ManualResetEventSlim();      // not disposed: the worker may still be inside Set
 		queue.executeAsyncTask(o =>
 		{
-			workers.AddOrUpdate(queue, Thread.CurrentThread);
 			if (stop)
 				typeof(AsyncTaskQueue).GetField("itIsTimeToGo_", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(queue, true);
 			done.Set();
 		}, null);
-		Thread worker;
-		Xunit.Assert.True(SpinWait.SpinUntil(() => done.IsSet || workers.TryGetValue(queue, out worker) && !worker.IsAlive, 60000));
+		Xunit.Assert.True(done.Wait(60000));
 	}
 
 	// Clears the statics of those classes and runs their static constructors again, as a new process would
 	// on first use; the task queues they held run out and stop, and the new ones run out what the constructors gave
-	// them (which shows their workers).
+	// them.
 	public static void ResetStatics(params Type[] types)
 	{
 		foreach (var type in types)

@@ -47,7 +47,7 @@ public class GeneratorTests : IDisposable
 	}
 
 	// A new profile's saves run on ProfilesManager's worker thread, which serializes the profile: a change made
-	// meanwhile breaks that thread. Waits until the saves queued so far are done.
+	// meanwhile makes that save fail. Waits until the saves queued so far are done.
 	static StatisticsController SavedProfile()
 	{
 		var stat = StatisticsController.instance;
