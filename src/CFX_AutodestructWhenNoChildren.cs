@@ -4,8 +4,8 @@ public class CFX_AutodestructWhenNoChildren : MonoBehaviour
 {
     void Update()
     {
-        // Destroys this object once its last child is gone. Any PlayingSound on it is handed to
-        // the sound pool first.
+        // Destroys this object once its last child is gone. If it carries a PlayingSound, it is
+        // handed to the sound pool instead.
         if (transform.GetChildCount() == 0)
         {
             var sound = transform.GetComponent<PlayingSound>();
@@ -13,7 +13,10 @@ public class CFX_AutodestructWhenNoChildren : MonoBehaviour
             {
                 PoolsAggregator.instance.soundsPool.recycleGameObject(sound.gameObject);
             }
-            Destroy(gameObject);
+            else
+            {
+                Destroy(gameObject);
+            }
         }
     }
 }
