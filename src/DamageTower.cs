@@ -26,13 +26,13 @@ public class DamageTower : TowerBase
 
 	public override float upgradedReloadTime {
 		get {
-			float upgradedReloadTime_ = 0;
+			float upgradedReloadTime_ = ReloadTime;
 			switch ( towerType ){
 				
 			case TowerBase.TowerType.GunTower:
 			case TowerBase.TowerType.Sniper:
 			case TowerBase.TowerType.Spamer:
-				// Types not listed here get a reload time of zero.
+				// Types not listed here keep the base reload time.
 				upgradedReloadTime_ = ReloadTime*SkillTreeController.instance.getSkillValue(TDSkillTree.Skill.GuntowerSpeed);
 				break;
 				
@@ -288,7 +288,7 @@ public class DamageTower : TowerBase
 	
 	protected override void Fire(Vector3? target = null)
 	{
-		base.Fire();
+		base.Fire(target);
 		
 		if(shootSound!=null)
 			playSound(shootSound);
