@@ -55,9 +55,9 @@ public static class DifficultCalc {
 					}			
 				}
 				// Rewritten after each opened page, so the last one keeps the running total; 6 of
-				// 12 levels gives 0.5. A chapter whose opened skills have no levels divides by
+				// 12 levels gives 0.5. A chapter whose opened skills have no levels scores
 				// zero.
-				ChapterCoefs[i] = (typeSkillCurrent * 1.0f) / typeSkillMax;
+				ChapterCoefs[i] = typeSkillMax > 0 ? (typeSkillCurrent * 1.0f) / typeSkillMax : 0f;
 			}		
 		}
 
