@@ -96,13 +96,13 @@ public class EnemyBase : HumanBase {
     }
 
     /// <summary>
-    /// The division count drops here as well as on death; a unit that reaches the end only counts
-    /// as a win while it is hostile.
+    /// While the unit is hostile, the division count drops here as well as on death, and reaching
+    /// the end counts as a win.
     /// </summary>
     protected override void OnNoMoreWaypoints()
     {
         base.OnNoMoreWaypoints();
-        if(ParentDivision != null)
+        if(!isAllied && ParentDivision != null)
         {
             ParentDivision.DecreaseUnitsCount();
         }
