@@ -37,6 +37,11 @@ public class FightingEffect : MonoBehaviour
             {
                 foreach (var human in units)
                 {
+                    if (alreadyCountedHumans.Contains(human))
+                    {
+                        continue;
+                    }
+
                     // A HashSet removes duplicates when one unit has several colliders.
                     HashSet<HumanBase> humansInRange =
                         new HashSet<HumanBase>(
