@@ -592,7 +592,7 @@ public class GUI_MainMapController : MonoBehaviour
                             }
                         }
                     }
-                    if(prevMapStarCount > starsForUnlockLevel)
+                    if(prevMapStarCount >= starsForUnlockLevel)
                     {
                     
                         float iconUnlockTime = mapIcon.Unlock(showIconUnlockTime);

@@ -141,4 +141,33 @@ public class MapTests
 		});
 		Assert.Empty(errors);
 	}
+
+	// In the shareware build a mission opens once the one before it has the stars it asks for (5), not one more:
+	// Level_1_2 won with 3 stars and then 2 in another mode opens Level_1_3.
+	[Fact]
+	public void SharewareMissionOpensWithTheStarsItAsksFor()
+	{
+		var errors = Errors(() =>
+		{
+			GameTest.ResetStatics(typeof(Tips), typeof(PopupList), typeof(GUI_MapIcon));
+			MenuTests.Menu(false, scene =>
+			{
+				TheGame.buildConfiguration.gameType = BuildConfiguration.GameTypeShareware;
+				var stats = StatisticsController.instance;
+				stats.addOtherCounter(StatisticsController.Counters.MainMapOpenCount, 2);
+				foreach (var opened in new[] { "Level_1_2", "Level_1_2_Unlock" })
+					stats.addToList(StatisticsController.Lists.OpenedMaps, opened);
+				stats.addCompletedLevel("Level_1_2", 3, 0);
+				stats.addCompletedLevel("Level_1_2", 2, 1);
+				stats.addOtherCounter("Level_1_2_ShowedStars", 5);
+				TheGame.firstLaunch = false;
+				var missions = scene.mapObjs.transform.Find("MissionSelect").gameObject;
+				foreach (var level in new[] { "Level_1_2", "Level_1_3" })
+					Icon(missions, level, scene);
+			});
+			var next = GameObject.Find("MissionSelect").transform.Find("Level_1_3").GetComponent<GUI_MapIcon>();
+			MenuTests.RunUntil(() => next.isShowed && next.isUnlock);
+		});
+		Assert.Empty(errors);
+	}
 }
