@@ -82,7 +82,7 @@ public class GUI_MapIcon : MonoBehaviour {
 				infernoObjects_ = new PackedSprite[0];
 				GameObject infernoMap = GameObject.Find("InfernoMap");
 				if (infernoMap != null) {
-					GameObject icon = infernoMap.transform.FindChild(name).gameObject;
+					Transform icon = infernoMap.transform.FindChild(name);
 					if (icon != null) {
 						infernoObjects_ = icon.GetComponentsInChildren<PackedSprite>(true);
 					}
