@@ -34,8 +34,8 @@ public class GameCircles : IGameService
 
 	public bool IsAvaliable
 	{
-		// Always false, so the overlay methods below always authenticate first instead of showing.
-		get { return false; }
+		// False until the service is ready, so the overlay methods below authenticate first instead of showing.
+		get { return AGSClient.IsServiceReady(); }
 	}
 
 	public void Authenticate()

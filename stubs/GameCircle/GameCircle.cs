@@ -59,6 +59,8 @@ public class AGSClient
 	public static event Action ServiceReadyEvent;
 	public static event Action<string> ServiceNotReadyEvent;
 
+	public static bool IsServiceReady() { return false; }
+
 	public static void Init(bool supportsLeaderboards, bool supportsAchievements, bool supportsWhispersync)
 	{
 		if (ServiceNotReadyEvent != null) ServiceNotReadyEvent(AGSRequestResponse.NotReady);
