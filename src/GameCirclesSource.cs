@@ -147,6 +147,8 @@ public class GameCirclesSource : IScoreSource
 
         public void onScoreReceive(AGSRequestScoresResponse obj)
         {
+            if (obj.leaderboardId != "Level_" + level_)
+                return;
             if (obj.IsError())
             {
                 log_.Log(String.Format("GameCircles scores receive error: {0}", obj.error));

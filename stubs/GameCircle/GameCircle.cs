@@ -45,6 +45,7 @@ public class AGSRequestBatchFriendsResponse : AGSRequestResponse
 
 public class AGSRequestScoresResponse : AGSRequestResponse
 {
+	public string leaderboardId;
 	public List<AGSScore> scores;
 }
 
@@ -86,7 +87,7 @@ public class AGSLeaderboardsClient
 
 	public static void RequestScores(string leaderboardId, LeaderboardScope scope, int userData)
 	{
-		if (RequestScoresCompleted != null) RequestScoresCompleted(new AGSRequestScoresResponse { error = AGSRequestResponse.NotReady, scores = new List<AGSScore>() });
+		if (RequestScoresCompleted != null) RequestScoresCompleted(new AGSRequestScoresResponse { error = AGSRequestResponse.NotReady, leaderboardId = leaderboardId, scores = new List<AGSScore>() });
 	}
 
 	public static void ShowLeaderboardsOverlay() { }
