@@ -369,7 +369,7 @@ namespace GameGenerator
             var socialGroup = this.randomSocialGroup(wave.totalWeight);
             var relationWeights = new Dictionary<string, string>();
             
-            // A wave with no usable social group produces null. generate() then dereferences it.
+            // A wave with no usable social group produces null. generate() then skips it.
             if (socialGroup == null)
             {
                 return null;
@@ -526,6 +526,11 @@ namespace GameGenerator
             {
                 context_.waveIndex = waveNumber++;
                 var generatedWave = generateWave(wave);
+                if (generatedWave == null)
+                {
+                    continue;
+                }
+                
                 if (generatedLevel.waves.Count == 0)
                 {
                     // The first wave keeps waveCost at its default. Only later waves are priced.
