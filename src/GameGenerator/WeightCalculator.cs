@@ -19,7 +19,8 @@ namespace GameGenerator
             if (weightConst != null)
             {
                 float castValue = 0;
-                weightConst.Cast.TryGetValue(cast, out castValue);
+                if (weightConst.Cast != null)
+                    weightConst.Cast.TryGetValue(cast, out castValue);
                 weight = (hp + hp * res/weightConst.n) * (1 + castValue) + (fly ? 1 : 0) * weightConst.Fly + (shoot ? 1 : 0) * weightConst.Shoot;
             }
             return weight;
