@@ -208,12 +208,13 @@ public class GameSettings : MonoBehaviour {
 	private void changeTowersList()
 	{
 		string[] _curTowers = StatisticsController.instance.getValuesFromList( StatisticsController.Lists.Towers );
-		// The array ends up holding whatever ConvertAll returns. An entry is null when no library
-		// path contains that tower name, and the null reaches towerIsAvailable.
+		// A name with no library path whose last part equals it gives null, and null entries are
+		// left out of the array.
 		Array.Clear(availableTowers,0,availableTowers.Length);
 		Array.Resize(ref availableTowers,_curTowers.Length);
 		availableTowers = Array.ConvertAll( _curTowers, ( string input ) => 
-			{ return TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>( Array.Find<string>( TheGame.instance.objectsLibrary.towers, ( string obj ) => { return obj.Contains( input ); } ) ); } );
+			{ string _path = Array.Find<string>( TheGame.instance.objectsLibrary.towers, ( string obj ) => { return obj.Substring( obj.LastIndexOf( '/' ) + 1 ) == input || System.IO.Path.GetFileNameWithoutExtension( obj ) == input; } );
+			  return _path == null ? null : TheGame.instance.objectsLibrary.getObjectByPath<BuildOrder>( _path ); } ).Where( t => t != null ).ToArray();
 	}
 	
 	public bool towerIsAvailable(BuildOrder tower)
