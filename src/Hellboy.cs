@@ -65,7 +65,7 @@ public class Hellboy : Ability {
 				// This counter is decremented on every summon.
 				StatisticsController.instance.addAbilityLandmarkRewindCount("Hellboy", -1);
 				OnlineStat_AbilityUse();
-				executeInternal(ray.origin);
+				executeInternal(hit.point);
 			}
 		}
 	}
@@ -127,6 +127,8 @@ public class Hellboy : Ability {
 		
 		isCast = true;
 		executeInternal(snapshot.position);
+		delay = snapshot.delay + Time.time;
+		bornTime = Time.time + snapshot.lifeTime;
 	}
 	
 	protected override void onWaveSnapshot(WavesManager.WaveSnapshot waveSnapshot) {
