@@ -55,6 +55,8 @@ public class Landmark_Frostland_3_1 : Landmark
     /// </summary>
     void setAlpha(float newalpha)
     {
+        if(frozenLayer == null)
+            return;
         Color color = frozenLayer.gameObject.renderer.material.color;
         color.a = newalpha;
         frozenLayer.gameObject.renderer.material.color = color;
