@@ -148,13 +148,15 @@ public class LeaderboardModel : ILeaderboardModel {
                 if (previousPosition_.ContainsKey(level))
                 {
                     int prevPosition = previousPosition_[level];
+                    int prevRank = prevPosition == 0 ? int.MaxValue : prevPosition;
+                    int rank = position == 0 ? int.MaxValue : position;
                     // A lower number is a better rank. Going from 5 to 3 gives +1, and going from
                     // 3 to 5 gives -1. The first request for a level gives 0.
-                    if (position > prevPosition)
+                    if (rank > prevRank)
                     {
                         positionChange = -1;
                     }
-                    else if(position < prevPosition)
+                    else if(rank < prevRank)
                     {
                         positionChange = +1;
                     }
