@@ -46,6 +46,7 @@ public class MobsAbilities : MonoBehaviour
     abilityEffect = template.abilityEffect;
     abilityPower = template.abilityPower;
     castTarget = template.castTarget;
+    onSelfOnly = template.onSelfOnly;
     castOffset = template.castOffset;
     summonMob = template.summonMob;
   }
