@@ -157,13 +157,14 @@ public class PlayGames : IGameService {
 			}
 			// The plugin increments by a delta, so the new absolute value is turned into a step
 			// difference, e.g. 7 reported against 4 completed sends 3. Lower or equal values send
-			// nothing. The cache is never refreshed, so repeated reports are measured against the
-			// first fetched count.
+			// nothing. The cached count is updated after each increment, so repeated reports are
+			// measured against the last reported value.
 			var prevValue = achieve.completedSteps;
 			
 			if(achieveValue > prevValue)
 		    {
                 PlayGameServices.incrementAchievement(achieveId, achieveValue - prevValue);
+                achieve.completedSteps = achieveValue;
 		    }
 		}
 	}
