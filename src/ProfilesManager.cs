@@ -119,28 +119,31 @@ public class ProfilesManager
 	}
 
 	/// <summary>
-	/// Renames plural counter keys to singular. Add throws if the singular key already exists, so a
-	/// profile holding both names stops the migration.
+	/// Renames plural counter keys to singular. If the singular key already exists, the larger value
+	/// is kept.
 	/// </summary>
 	private static void UpdateFrom10(ValrorioProfile storage)
 	{
 		// transfer achievements
-		int value;
+		int value, current;
 		if (storage.counters.TryGetValue("AllComplete1Stars", out value))
 		{
-			storage.counters.Add("AllComplete1Star", value);
+			storage.counters.TryGetValue("AllComplete1Star", out current);
+			storage.counters["AllComplete1Star"] = Math.Max(value, current);
 			storage.counters.Remove("AllComplete1Stars");
 		}
 
 		if (storage.counters.TryGetValue("AllComplete2Stars", out value))
 		{
-			storage.counters.Add("AllComplete2Star", value);
+			storage.counters.TryGetValue("AllComplete2Star", out current);
+			storage.counters["AllComplete2Star"] = Math.Max(value, current);
 			storage.counters.Remove("AllComplete2Stars");
 		}
 
 		if (storage.counters.TryGetValue("AllComplete3Stars", out value))
 		{
-			storage.counters.Add("AllComplete3Star", value);
+			storage.counters.TryGetValue("AllComplete3Star", out current);
+			storage.counters["AllComplete3Star"] = Math.Max(value, current);
 			storage.counters.Remove("AllComplete3Stars");
 		}
 	}
@@ -555,7 +558,7 @@ public class ProfilesManager
 				// A selected profile missing from the cloud, or last saved by another device,
 				// forces a reload.
 				ValrorioProfile p = documentNames.Contains(current) ? loadProfile(current) : null;
-				if (p == null || p.syncDeviceId != SystemInfo.deviceUniqueIdentifier)
+				if (p == null || p.syncDeviceId != deviceId_)
 					shouldReload = true;
 			}
 

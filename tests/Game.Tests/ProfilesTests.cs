@@ -87,7 +87,7 @@ public class ProfilesTests
 		var path = GameTest.Restart(singletons);
 		PlayerPrefs.SetString("Storage", EncryptionController.encrypt(
 			"{\"souls\":7,\"counters\":{\"AllComplete2Stars\":3},\"levels\":[{\"ident\":\"Level_1_2\",\"grade\":2}]}"));
-		PlayerPrefs.SetString("profile0", EncryptionController.encrypt("{\"souls\":1}"));
+		PlayerPrefs.SetString("profile0", EncryptionController.encrypt("{\"souls\":1,\"counters\":{\"AllComplete1Stars\":2,\"AllComplete1Star\":5}}"));
 		PlayerPrefs.SetString("profile1", EncryptionController.encrypt("{\"souls\":2}"));
 		PlayerPrefs.Save();
 
@@ -99,6 +99,7 @@ public class ProfilesTests
 		Assert.Equal(3, old.counters["AllComplete2Star"]);
 		Assert.False(old.counters.ContainsKey("AllComplete2Stars"));
 		Assert.Equal(2, old.levels.Single().grades[0]);
+		Assert.Equal(5, stats.profilesList().Single(p => p.souls == 1).counters["AllComplete1Star"]);   // both names: the larger
 		Assert.Contains(stats.currentProfileName, stats.profilesList().Select(p => p.profileName));
 	}
 
