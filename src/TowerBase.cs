@@ -323,8 +323,8 @@ public class TowerBase : ObjectWithState
     }
 
     protected virtual void Fire(Vector3? target = null) {
-        // Uses the base ReloadTime, not upgradedReloadTime.
-        nextFireTime_ = Time.time + ReloadTime;
+        // Uses upgradedReloadTime, so reload upgrades apply.
+        nextFireTime_ = Time.time + upgradedReloadTime;
         var tr = getTargetPosition(target);
         // The index is 1-based, so it is reduced by one below; an empty positions array puts the
         // muzzle at the tower origin.

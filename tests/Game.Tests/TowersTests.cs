@@ -216,6 +216,32 @@ public class TowersTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	// With the crossbow speed skill at its top level (0.85) the tower reloads in 0.85 s, not 1 s: the first arrows
+	// of its fourth series hit the Paladin about 3.4 s after its first, not 3.9 s.
+	[Fact]
+	public void TowerReloadsFasterWithTheSpeedSkill()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => { stats.skills["guntower_speed"] = 3; Scene(); }, new WaveSpec(4, 0, Paladin));
+			Frames.RunFor(1.5f);
+			Build("GunTower_lvl1");
+			RunUntil(() => Enemies().Length == 1);
+			var enemy = Enemies()[0];
+			var health = enemy.health;
+			var hits = new System.Collections.Generic.List<float>();
+			RunUntil(() =>
+			{
+				if (enemy.health != health)
+					hits.Add(Time.time);
+				health = enemy.health;
+				return hits.Count == 7;
+			});
+			Assert.InRange(hits[6] - hits[0], 3.2f, 3.6f);
+		});
+		Assert.Empty(errors);
+	}
+
 	// Skills at level 2: towers sell for 0.6 of their cost (not 0.5). A tower the player cannot pay for can be
 	// previewed, but its Accept does nothing until the money is there.
 	[Fact]
