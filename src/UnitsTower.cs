@@ -169,8 +169,8 @@ public class UnitsTower : TowerBase, BuildMenuExtender, IUnitsCommunication {
 	void Update() {
         var freeSlot = findFreeSlot();
         if (freeSlot != -1) {
-            // timeToRespawn_ is set in Bye, so a lost unit comes back one ReloadTime after it
-            // leaves.
+            // timeToRespawn_ is set in Bye, so a lost unit comes back one upgradedReloadTime after
+            // it leaves.
             if (timeToRespawn_ < Time.time) {
                 var idx = findFreeSlot();
                 if (idx != -1) {
@@ -317,8 +317,8 @@ public class UnitsTower : TowerBase, BuildMenuExtender, IUnitsCommunication {
 	
 	public void Bye(IUnitsCommunication sender) {
 		removeUnit(sender);
-        // Uses the base ReloadTime, not upgradedReloadTime.
-        timeToRespawn_ = Time.time + ReloadTime;
+        // Uses upgradedReloadTime, so the respawn skill applies.
+        timeToRespawn_ = Time.time + upgradedReloadTime;
 	}
 	
 	public void LetsFight(IUnitsCommunication sender) {

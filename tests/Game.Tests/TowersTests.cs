@@ -580,6 +580,23 @@ public class TowersTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	// With the respawn skill at its top level (0.7) a soldier who falls is back 7 s later, not 10.
+	[Fact]
+	public void BarracksSoldierComesBackSoonerWithTheRespawnSkill()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => { stats.skills["unitstower_respawn"] = 3; TowerLinesTests.UnitsLine("UnitsTower"); }, new WaveSpec(60, 0, Peasant));
+			Frames.RunFor(1.5f);
+			Build("UnitsTower_lvl1");
+			Soldiers()[0].kill();
+			var fell = Time.time;
+			RunUntil(() => Soldiers().Length == 3, 12);
+			Assert.InRange(Time.time - fell, 6.8f, 7.5f);
+		});
+		Assert.Empty(errors);
+	}
+
 	// The soldiers stop a Peasant on the road by the barracks and their blows kill it there; it hits back at them.
 	[Fact]
 	public void BarracksSoldiersKillTheEnemyTheyHoldWhileItHitsBack()
