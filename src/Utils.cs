@@ -285,7 +285,7 @@ public static class Utils
                 {
                     // The last element also matches when value is at or past it, so overshoot
                     // snaps to the final pair.
-                    if((notchArray[i] > value && notchArray[i - 1] < value) ||
+                    if((notchArray[i] > value && notchArray[i - 1] <= value) ||
                         ((i + 1) == notchArray.Length && value >= notchArray[i]) )
                     {
                         if (attachMod == AttachMod.Near)
@@ -403,9 +403,18 @@ public static class Utils
                 using (var inStream = inSpecialDownloadedFile.GetInputStream(zipEntry))
                 {
                     byte[] output = new byte[size];
-                    // A single Read may return fewer bytes than size; the rest of the buffer is
-                    // then left zero.
-                    int readSize = inStream.Read(output, 0, size);
+                    // A single Read may return fewer bytes than size, so reading repeats until the
+                    // buffer is full or the stream ends.
+                    int readSize = 0;
+                    while (readSize < size)
+                    {
+                        int chunk = inStream.Read(output, readSize, size - readSize);
+                        if (chunk <= 0)
+                        {
+                            break;
+                        }
+                        readSize += chunk;
+                    }
                     return output;
                 }
             }
