@@ -162,17 +162,8 @@ public class VALRORIOSocial
     
     public static void login(bool requestReauth = false, bool withPreLogout = false)
     {
-        // isFBTryLogin flips each call. The first call marks a pending attempt; a second call
-        // while one is pending clears it and sets isFBLogin directly.
-        if(!StatisticsController.instance.sharedData.isFBTryLogin)
-        {
-            StatisticsController.instance.sharedData.isFBTryLogin = true;
-        }
-        else
-        {
-            StatisticsController.instance.sharedData.isFBTryLogin = false;
-            StatisticsController.instance.sharedData.isFBLogin = true;
-        }
+        // Each call marks a pending attempt; isFBLogin is set only once a session opens.
+        StatisticsController.instance.sharedData.isFBTryLogin = true;
         
         StatisticsController.instance.saveStorage();
         
@@ -265,8 +256,7 @@ public class VALRORIOSocial
     private static void onFacebookSessionOpenError(Prime31.P31Error error)
     {
         Debug.Log("FB login error: " + error.message);
-        // The failed attempt is no longer pending, so the next login marks a new one instead of
-        // counting as logged in.
+        // The failed attempt is no longer pending.
         StatisticsController.instance.sharedData.isFBTryLogin = false;
         StatisticsController.instance.saveStorage();
         if(onLoginError != null)
@@ -286,6 +276,14 @@ public class VALRORIOSocial
     private static void onReauthorizationSucceeded()
     {
         Debug.Log("Reauthorization success");
+        Facebook.instance.getSessionPermissionsOnServer((string error, List<string> permissions) =>
+        {
+            if(String.IsNullOrEmpty(error) && permissions != null)
+            {
+                StatisticsController.instance.sharedData.isFBPublish = permissions.Exists((obj) => obj.ToString() == "publish_actions");
+                StatisticsController.instance.saveStorage();
+            }
+        });
         if(onReauthorization != null)
         {
             onReauthorization();
@@ -295,6 +293,8 @@ public class VALRORIOSocial
     private static void onReauthorizationFailed(Prime31.P31Error error)
     {
 		Debug.Log("FB publish error: " + error.message);
+        StatisticsController.instance.sharedData.isFBPublish = false;
+        StatisticsController.instance.saveStorage();
     }
     
     #endregion
