@@ -30,11 +30,13 @@ public class WaveManagerGenerator
     Wave CreateWave (GameGenerator.GeneratedWave waveToGen, WavesManager manager, int id)
     {
         var waveObj = new UnityEngine.GameObject("Wave_" + (id + 1).ToString());
+        waveObj.SetActive(false);
         var wave = waveObj.AddComponent<Wave>();
 
         waveObj.transform.parent = manager.transform;
         wave.timeToStart = waveToGen.timeToStart;
         wave.waveCost = waveToGen.waveCost;
+        waveObj.SetActive(true);
         wave.divisions = new Division[waveToGen.divisions.Count];
         for (int i = 0; i < waveToGen.divisions.Count; i++)
         {

@@ -170,6 +170,21 @@ public class GeneratorTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	// With the wave-time skill at level 1 (0.9) the generated waves come sooner, as the level's own would: wave 1 after
+	// 54 s and wave 2 27 s later.
+	[Fact]
+	public void GeneratedWavesComeSoonerWithTheWaveTimeSkill()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => StatisticsController.instance.skills["player_wavetime"] = 1, new WaveSpec(5, 10, Peasant));
+			GameSettings.modeSettings = TheGame.gameModeSettings[1];
+			Load("Level_2_1");
+			Assert.Equal(new[] { 54f, 27f }, WavesManager.instance.waves.Take(2).Select(w => (float)Math.Round(w.timeToStart, 3)));
+		});
+		Assert.Empty(errors);
+	}
+
 	// The briefing offers Veteran on any level with a star in Normal: on Level_1_4 its five waves come from the
 	// level's files, on the level's spawn point, and are played out.
 	[Fact]
