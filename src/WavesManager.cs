@@ -40,6 +40,7 @@ public class WavesManager : MonoBehaviour {
 	public class ExtraWaveManagerSnapshot {
 	        public int waveIndex { get; set; }
 	        public float timeToStart { get; set; }
+	        public StateType state { get; set; }
 	}
 	
 	/// <summary>
@@ -245,6 +246,7 @@ public class WavesManager : MonoBehaviour {
 				wm.waveIndex = addWM.currentWave;
 				// Also stored as remaining time so rewind can rebase it on the new Time.time.
 				wm.timeToStart = addWM.nextWaveTime - Time.time;
+				wm.state = addWM.State;
 			}
 		}
 		
@@ -281,14 +283,7 @@ public class WavesManager : MonoBehaviour {
         nextWaveTime_ = Time.time + inProgressWave.timeToStart;
 
         // State changes
-        if (currentWave_ + 1 == waves.Length)
-        {
-            State = StateType.NoMoreWaves;
-        }
-        else
-        {
-            State = StateType.Playing;
-        }
+        State = StateType.Playing;
 
         GUI_Startwave.instance.updateButtons(waves[currentWave_]);
 		
@@ -306,6 +301,7 @@ public class WavesManager : MonoBehaviour {
 			            	
 	        	addWM.currentWave_ = wm.waveIndex;
 	        	addWM.inProgressWave = addWM.waves[addWM.currentWave_];
+	        	((WavesManager)addWM).State = wm.state;
 				
 				Landmark_Desert_2_2 landmark = FindObjectOfType(typeof(Landmark_Desert_2_2)) as Landmark_Desert_2_2;
 				

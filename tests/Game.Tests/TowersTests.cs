@@ -427,6 +427,31 @@ public class TowersTests : IDisposable
 		Assert.Empty(errors);
 	}
 
+	// Rewound to the start of the last wave, the time machine plays that wave again: it comes by its timer and the
+	// wave counter shows the wave before it until then.
+	[Fact]
+	public void RewindToTheLastWavePlaysItAgainByItsTimer()
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, TimeMachine, new WaveSpec(5, 0, Peasant), new WaveSpec(10, 0, Peasant));
+			stats.Souls = 600;
+			RunUntil(() => WavesManager.instance.State == WavesManager.StateType.NoMoreWaves, 20);
+			GUI_Info.instance.Rewind();
+			RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(WaveListItem)).Length == 2);
+			var dialog = ((WaveSelectorDialog)UnityEngine.Object.FindObjectOfType(typeof(WaveSelectorDialog))).transform;
+			Frames.RunFor(1);
+			TapOK(dialog);
+			Assert.Equal(600 - 500, stats.Souls);
+			Frames.Run(3);
+			Assert.Empty(Enemies());
+			Assert.Equal(1, WavesManager.instance.waveToShow);
+			RunUntil(() => Enemies().Length == 1, 25);
+			Assert.Equal(2, WavesManager.instance.waveToShow);
+		});
+		Assert.Empty(errors);
+	}
+
 	static string Path(string tower, int level)
 	{
 		return "Objects/Towers/" + tower + "/" + tower + "_lvl" + level;
