@@ -70,6 +70,11 @@ public class WindowWithCounter : Window
 		
 		bonus = soulsBonus;
 		isAnimate = true;
+		if (currentCounterId >= currentAwards.Count)
+		{
+			setTotal();
+			return;
+		}
 		executeCounter(currentCounterId);
 	}
 	
