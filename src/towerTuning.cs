@@ -48,6 +48,7 @@ public class towerTuning : MonoBehaviour
 	 }
 	 if(idx == -1)
 	 {
+	  setCurrentPosition();
 	  return;
 	 }
 	 
@@ -60,6 +61,7 @@ public class towerTuning : MonoBehaviour
 	 }
 	 else
 	 {
+		setCurrentPosition();
 		return;
 	 }
 	 
