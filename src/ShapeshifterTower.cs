@@ -136,8 +136,8 @@ public class ShapeshifterTower : TowerBase, BuildMenuExtender
 			GUI_BuildMenu.instance.closeMenuWithCheck();
 		}
 
-		// Next shift after ReloadTime, e.g. 10 s reload shifting at 5 s schedules 15 s.
-		nextShapeTime = Time.time + this.ReloadTime;
+		// Next shift after upgradedReloadTime, e.g. 10 s reload shifting at 5 s schedules 15 s.
+		nextShapeTime = Time.time + upgradedReloadTime;
 		if (shapeEffect)
 		{
 			var effect = Instantiate(shapeEffect) as GameObject ;
