@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-// Issue 10: the mission briefing's modes and the generated waves of the Softcore modes above 0.
+// The mission briefing's modes and the generated waves of the Softcore modes above 0.
 public class GeneratorTests : IDisposable
 {
 	public void Dispose() { Close(); }

@@ -5,7 +5,7 @@ using Xunit;
 using static LevelScene;
 using static TowersTests;
 
-// Issue 26: landmarks that act through triggers: the fire river, the frozen river, the blizzard, the prison gate.
+// Landmarks that act through triggers: the fire river, the frozen river, the blizzard, the prison gate.
 public class LandmarksTests : IDisposable
 {
 	public void Dispose() { Close(); }

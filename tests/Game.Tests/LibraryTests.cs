@@ -5,7 +5,7 @@ using GameGenerator;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the outside libraries (JsonFx, NCalc, iTween) as the game's own code uses them.
+// The outside libraries (JsonFx, NCalc, iTween) as the game's own code uses them.
 public class LibraryTests
 {
 	[Fact]

@@ -6,8 +6,8 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: the game's own types that were missing (serializer registry, ObjectWithState, pools, Stat, payment
-// verification, PurchaseProcessor) as the game's code joins them.
+// The game's own types (serializer registry, ObjectWithState, pools, Stat, payment verification, PurchaseProcessor)
+// as the game's code joins them.
 public class OwnTypesTests
 {
 	[Fact]

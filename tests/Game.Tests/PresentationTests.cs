@@ -5,7 +5,7 @@ using Xunit;
 using static LevelScene;
 using static TowersTests;
 
-// Issue 31: what the levels present through their own tips (the Tips prefab: no "Tips" object in the scene): an
+// What the levels present through their own tips (the Tips prefab: no "Tips" object in the scene): an
 // ability's button, the rewind, Hellboy's cutscene.
 public class PresentationTests : IDisposable
 {

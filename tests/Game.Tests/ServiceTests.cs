@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the game's store, sign-in and social code over the vendor plug-ins' stand-ins, which answer unpaid and
+// The game's store, sign-in and social code over the vendor plug-ins' stand-ins, which answer unpaid and
 // never signed in.
 public class ServiceTests
 {

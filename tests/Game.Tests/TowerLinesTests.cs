@@ -5,7 +5,7 @@ using Xunit;
 using static LevelScene;
 using static TowersTests;
 
-// Issue 34: the specialised tower lines a level-3 base tower upgrades into, and what each line does to the enemies.
+// The specialised tower lines a level-3 base tower upgrades into, and what each line does to the enemies.
 public partial class TowerLinesTests : IDisposable
 {
 	public void Dispose() { Close(); }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-// Issue 9: towers built, upgraded and sold through the build menu; abilities; landmarks; rewind.
+// Towers built, upgraded and sold through the build menu; abilities; landmarks; rewind.
 public class TowersTests : IDisposable
 {
 	public void Dispose() { Close(); }

@@ -6,8 +6,8 @@ using Xunit;
 using static LevelScene;
 using static TowersTests;
 
-// Issue 21: effects on enemies, Hellboy's blows, a unit that changes side, abilities aimed by a tap on the map. Issue
-// 31: scene objects that act on units through triggers. Issue 35: the unit preview screen.
+// Effects on enemies, Hellboy's blows, a unit that changes side, abilities aimed by a tap on the map; scene objects
+// that act on units through triggers; the unit preview screen.
 public class UnitsTests : IDisposable
 {
 	public void Dispose() { Close(); }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static LevelScene;
 
-// Issue 27: the level's map dragged and pinched with a finger, or zoomed by the wheel; InputController hands the
+// The level's map dragged and pinched with a finger, or zoomed by the wheel; InputController hands the
 // gestures to Zoom.
 public class ZoomTests : IDisposable
 {
