@@ -36,8 +36,8 @@ public class AsyncTaskQueue
 	
 	public AsyncTaskQueue()
 	{
-		// Each instance starts its own worker thread, and the loop below checks itItIsTimeToGo_,
-		// which nothing shown ever sets.
+		// Each instance starts its own worker thread, and the loop below checks itIsTimeToGo_,
+		// which nothing sets.
 		Thread newThread = new Thread(worker);
 		newThread.IsBackground = true;
 		newThread.Start();

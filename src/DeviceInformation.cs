@@ -11,7 +11,7 @@ public class DeviceInformation : IDeviceScreen, IDeviceInformation
 	}
 	
 	/// <summary>
-	/// Nothing shown sets this value, so it keeps its default.
+	/// Nothing sets this value, so it keeps its default.
 	/// </summary>
 	public InternalIPhoneGeneration iPhoneGeneration
 	{

@@ -34,7 +34,8 @@ public class GameCircles : IGameService
 
 	public bool IsAvaliable
 	{
-		// False until the service is ready, so the overlay methods below authenticate first instead of showing.
+		// False until the service is ready, so the overlay methods below authenticate first instead of
+		// showing.
 		get { return AGSClient.IsServiceReady(); }
 	}
 

@@ -147,7 +147,7 @@ public class MaterialLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// The shown code always reports High, so defaultImageSize is always x4.
+    /// Always reports High, so defaultImageSize is always x4.
     /// </summary>
     public static DeviceClass currentDeviceClass
     {
