@@ -150,7 +150,7 @@ public class LM_Rain : LandmarkAbility
             {
                 do
                 {
-                    lightningPosition = getRandomPoint((int)Random.Range(0, roadTriggerObject.Length), hitEnemy);
+                    lightningPosition = getRandomPoint(Random.Range(0, roadTriggerObject.Length), hitEnemy);
                     attemptCount1++;
                 }
                 while (!checkLightningPosition(lightningPosition) && attemptCount1 <= 5);

@@ -161,7 +161,7 @@ public class StatisticsController : IStatisticsController
 	{
 		get
 		{
-			return selectedProfile != null ? (string)selectedProfile.profileName : null;
+			return selectedProfile != null ? selectedProfile.profileName : null;
 		}
 	}
 

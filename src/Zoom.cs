@@ -352,9 +352,9 @@ public class Zoom : MonoBehaviour {
 		foreach(ParalaxObject pp in objectsForParalax) {
 			if(pp.paralaxObject != null) {									// Если объект в списке не существует будет выкидывать ошибку
 				pp.paralaxObject.transform.position = pp.defaultWorldPosition + new Vector3(
-					pp.scrollSides == ScrollSides.X || pp.scrollSides == ScrollSides.XY ? (cam.WorldToScreenPoint(pp.defaultWorldPosition).x - (float)pp.defaultScreenPosition.x) * (float)pp.paralaxMod : 0,
+					pp.scrollSides == ScrollSides.X || pp.scrollSides == ScrollSides.XY ? (cam.WorldToScreenPoint(pp.defaultWorldPosition).x - pp.defaultScreenPosition.x) * pp.paralaxMod : 0,
 					0,
-					pp.scrollSides == ScrollSides.Y || pp.scrollSides == ScrollSides.XY ? (cam.WorldToScreenPoint(pp.defaultWorldPosition).y - (float)pp.defaultScreenPosition.y) * (float)pp.paralaxMod : 0) * (float)(pp.movementAlong ? 1 : -1);
+					pp.scrollSides == ScrollSides.Y || pp.scrollSides == ScrollSides.XY ? (cam.WorldToScreenPoint(pp.defaultWorldPosition).y - pp.defaultScreenPosition.y) * pp.paralaxMod : 0) * (float)(pp.movementAlong ? 1 : -1);
 			}
 		}
 		
