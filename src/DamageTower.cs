@@ -52,8 +52,7 @@ public class DamageTower : TowerBase
 
 	public virtual float upgradedTeleportDistance {
 		get {
-			float teleportDistance_ = teleportDistance;
-			return teleportDistance_;
+			return teleportDistance;
 		}
 	}
 	

@@ -251,9 +251,7 @@ public class EasyPlay : MonoBehaviour
 		{
 			return health;
 		} else {
-			float multiplier = healthMultiplier_;
-
-			return health * multiplier;
+			return health * healthMultiplier_;
 		}
 	}
 

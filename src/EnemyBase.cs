@@ -114,8 +114,7 @@ public class EnemyBase : HumanBase {
 	
 	public override int Damage(HumanBase sender, int amount, DamageType damageType = DamageType.Unresistable, DamageTypeExt damageTypeExt = DamageTypeExt.Default, float armorreduce = 0.0f, bool isBlooded = true)
 	{
-		int res = base.Damage(sender, amount, damageType, damageTypeExt, armorreduce, isBlooded);
-		return res;
+		return base.Damage(sender, amount, damageType, damageTypeExt, armorreduce, isBlooded);
 	}
 
     protected override void OnDie()

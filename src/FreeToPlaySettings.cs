@@ -26,8 +26,7 @@ public class FreeToPlaySettings : ScriptableObject, IGameMode
 	/// </summary>
 	public static FreeToPlaySettings load()
 	{
-		FreeToPlaySettings obj = Resources.Load(ResourcePath) as FreeToPlaySettings;
-		return obj;
+		return Resources.Load(ResourcePath) as FreeToPlaySettings;
 	}
 
 	public float enemyHealthMultiplier

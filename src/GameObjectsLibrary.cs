@@ -65,8 +65,7 @@ public class GameObjectsLibrary : MonoBehaviour {
 		int indexResult = GetLevelIndexByName (levelName);
 		// Level indices are 1-based, so the lookup subtracts 1. Returns null when the name is
 		// unknown.
-		LevelMeta result = indexResult == -1 ? null : levels[indexResult - 1];
-		return result;
+		return indexResult == -1 ? null : levels[indexResult - 1];
 	}
 
 	/// <summary>

@@ -500,8 +500,7 @@ public class HintParser : UnityEngine.MonoBehaviour {
             break;
             case "stars":
                 {
-					int star_value = StatisticsController.instance.TotalStars;
-					value = star_value.ToString();
+					value = StatisticsController.instance.TotalStars.ToString();
                 }
             break;
 			case "souls":

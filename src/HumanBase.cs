@@ -49,8 +49,7 @@ public class HumanBase : MonoBehaviour, IUnitsCommunication
 
 		public eventEffect deepCopy()
 		{
-			eventEffect copy = (eventEffect)MemberwiseClone();
-			return copy; 
+			return (eventEffect)MemberwiseClone();
 		}
 	}
 

@@ -279,8 +279,7 @@ public class LM_Rain : LandmarkAbility
     {
         GameObject result = null;
 
-        Vector3 lightningMousePos = lightningPosition;
-        Ray ray = Camera.main.ScreenPointToRay(lightningMousePos);
+        Ray ray = Camera.main.ScreenPointToRay(lightningPosition);
         
         RaycastHit hitInfo;
         if (Physics.Raycast(ray, out hitInfo, 1000.0f, (int)GameSettings.instance.roadLayer))

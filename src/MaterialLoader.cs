@@ -131,8 +131,7 @@ public class MaterialLoader : MonoBehaviour
         get
         {
             var imageSize = ImageSize.Auto;
-            var deviceClassValue = currentDeviceClass;
-            switch(deviceClassValue)
+            switch(currentDeviceClass)
             {
                 case DeviceClass.Low:
                     imageSize = ImageSize.x2;
@@ -153,8 +152,7 @@ public class MaterialLoader : MonoBehaviour
     {
         get
         {
-            var defaultMemSize = DeviceClass.High;
-            return defaultMemSize;
+            return DeviceClass.High;
         }
     }
 }

@@ -71,9 +71,7 @@ public class Placeholder : MonoBehaviour
 	public static Placeholder create()
 	{
 		var obj		= new GameObject("Placeholder", new System.Type[]{typeof(Placeholder)});
-		var comp	= obj.GetComponent<Placeholder>();
-
-		return comp;
+		return obj.GetComponent<Placeholder>();
 	}
 
 	/*	--------------------------------------------------------------------------------------------

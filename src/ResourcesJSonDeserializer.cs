@@ -4,9 +4,7 @@ public static class ResourcesJSonDeserializer
 {
     public static T ReadJSonFromText<T>(string text)
     {
-        T ret = JsonFx.Json.JsonReader.Deserialize<T>(text);
-
-        return ret;
+        return JsonFx.Json.JsonReader.Deserialize<T>(text);
     }
     
     /// <summary>

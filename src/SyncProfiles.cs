@@ -34,8 +34,7 @@ public class SyncProfiles {
     /// </summary>
     public static string uid()
     {
-        var rnd = rnd_;
-        return DateTime.UtcNow.Ticks.ToString() + rnd.Next().ToString();
+        return DateTime.UtcNow.Ticks.ToString() + rnd_.Next().ToString();
     }
 
     /// <summary>

@@ -112,9 +112,7 @@ public class TheGame : ILevelManager
             if (objectsMeta_ == null)
             {
                 var obj = Resources.Load(objectsMetaJson) as TextAsset;
-                var jsonString = obj.text;
-
-                objectsMeta_ = JsonFx.Json.JsonReader.Deserialize<ObjectsMeta>(jsonString);
+                objectsMeta_ = JsonFx.Json.JsonReader.Deserialize<ObjectsMeta>(obj.text);
             }
 
             return objectsMeta_;

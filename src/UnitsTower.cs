@@ -149,8 +149,7 @@ public class UnitsTower : TowerBase, BuildMenuExtender, IUnitsCommunication {
 
 		base.Start();
 		
-		var gameSetting = GameSettings.instance;
-		roadLayer_ = gameSetting.roadLayer;
+		roadLayer_ = GameSettings.instance.roadLayer;
 
         // An exit point already copied in through setSharedData is kept; otherwise a new one is
         // looked up.

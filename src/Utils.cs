@@ -344,8 +344,7 @@ public static class Utils
 
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            string temp = Application.dataPath;
-            cacheDirectory = temp.Replace("/Data", string.Empty);
+            cacheDirectory = Application.dataPath.Replace("/Data", string.Empty);
             int idx = cacheDirectory.LastIndexOf("/");
             cacheDirectory = cacheDirectory.Substring(0, cacheDirectory.Length - (cacheDirectory.Length - idx));
             cacheDirectory += "/Library/Caches/";

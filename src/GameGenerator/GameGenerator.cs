@@ -42,8 +42,7 @@ namespace GameGenerator {
                 return null;
             }
             
-            T serializationResult = serializationAggregator_.deserialize<T>(code);
-            return serializationResult;
+            return serializationAggregator_.deserialize<T>(code);
         }
 
         /// <summary>
