@@ -213,8 +213,8 @@ public class ArtilleryTower : MortarTower, BuildMenuExtender, IUnitsCommunicatio
 		if(!autoShot)
 			return;
 		
-		// Fires only in state 0 once the reload time has passed.
-		if(State == 0 && Time.time > nextFireTime_)
+		// Fires only while idle once the reload time has passed.
+		if(State == TowerState_Idle && Time.time > nextFireTime_)
 		{
 			targetPosition_ = artPoint;
 			fireSeries(upgradedInSeriesCount);
@@ -292,6 +292,6 @@ public class ArtilleryTower : MortarTower, BuildMenuExtender, IUnitsCommunicatio
 	public void landmarkFire(Vector3 firePoint)
 	{
 		targetPosition_ = firePoint;
-		changeState(1, true);
+		changeState(TowerState_Attack, true);
 	}
 }

@@ -231,25 +231,25 @@ public class GUI_BuildMenuButton : MonoBehaviour
 		{
 			for(int i = 0; i < buttons.Length; i++)
 			{
-				// Swaps priorities 7 and 8 when the menu overflows at the top, and rotates 8, 7
-				// and 5 when it overflows on the left, so those buttons keep their place beside
-				// the cut.
+				// Swaps the upgrade and sell priorities when the menu overflows at the top, and
+				// rotates upgrade, sell and special when it overflows on the left, so those buttons
+				// keep their place beside the cut.
 				if(SidePie.y > 0)
 				{
-					if(buttons[i].priority == 8)
-						buttons[i].priority = 7;
-					else if(buttons[i].priority == 7)
-						buttons[i].priority = 8;
+					if(buttons[i].priority == GUI_BuildMenu.upgradeButtonPriority)
+						buttons[i].priority = GUI_BuildMenu.sellButtonPriority;
+					else if(buttons[i].priority == GUI_BuildMenu.sellButtonPriority)
+						buttons[i].priority = GUI_BuildMenu.upgradeButtonPriority;
 				}
 				
 				if(SidePie.x < 0)
 				{
-					if(buttons[i].priority == 8)
-						buttons[i].priority = 0;
-					else if(buttons[i].priority == 7)
-						buttons[i].priority = 5;
-					else if(buttons[i].priority == 5)
-						buttons[i].priority = 7;
+					if(buttons[i].priority == GUI_BuildMenu.upgradeButtonPriority)
+						buttons[i].priority = GUI_BuildMenu.initialButtonPriority;
+					else if(buttons[i].priority == GUI_BuildMenu.sellButtonPriority)
+						buttons[i].priority = GUI_BuildMenu.specialButtonPriority;
+					else if(buttons[i].priority == GUI_BuildMenu.specialButtonPriority)
+						buttons[i].priority = GUI_BuildMenu.sellButtonPriority;
 				}
 			}
 			

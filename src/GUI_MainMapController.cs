@@ -863,22 +863,22 @@ public class GUI_MainMapController : MonoBehaviour
             if (zoom)
             {
                 iTween.ValueTo(cam.gameObject, iTween.Hash(
-                                "from", cam.orthographicSize, "to", camSize, "time", 2f, "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "changeCamSize", "onupdatetarget", gameObject
+                                "from", cam.orthographicSize, "to", camSize, "time", switchModTime, "easetype", iTween.EaseType.easeInOutQuad, "onupdate", "changeCamSize", "onupdatetarget", gameObject
                             ));
             }
             if (camVignetting)
             {
                 iTween.ValueTo(cam.gameObject, iTween.Hash(
-                                "from", camVignetting.enabled ? camVignetting.intensity : 0f, "to", vignetting, "time", 2f, "onupdate", "changeVignetting", "onupdatetarget", gameObject
+                                "from", camVignetting.enabled ? camVignetting.intensity : 0f, "to", vignetting, "time", switchModTime, "onupdate", "changeVignetting", "onupdatetarget", gameObject
                             ));
                 iTween.ValueTo(cam.gameObject, iTween.Hash(
-                                "from", camVignetting.blur, "to", blur, "time", 2f, "onupdate", "changeBlur", "onupdatetarget", gameObject
+                                "from", camVignetting.blur, "to", blur, "time", switchModTime, "onupdate", "changeBlur", "onupdatetarget", gameObject
                             ));
             }
             if (camSaturation)
             {
                 iTween.ValueTo(cam.gameObject, iTween.Hash(
-                                "from", camSaturation.saturation, "to", saturation, "time", 2f, "onupdate", "changeSaturation", "onupdatetarget", gameObject
+                                "from", camSaturation.saturation, "to", saturation, "time", switchModTime, "onupdate", "changeSaturation", "onupdatetarget", gameObject
                             ));
             }
             changeVolcanoInsideAlphaWithCheck(logoFadeTo == 0 ? 1 : 0, switchModTime);
