@@ -80,10 +80,10 @@ public class Landmark_Volcano_4_1 : Landmark
 		{
 			// Seconds since the run began; the run is timed to end exactly when cooldown ends,
 			// e.g. cooldown 30 and t 4 start it 26 s in.
-			float currDeltaDist = (Time.time - coolingStartedAt - (cooldown - t)) ;
-			if(currDeltaDist >= 0)
+			float runTime = (Time.time - coolingStartedAt - (cooldown - t)) ;
+			if(runTime >= 0)
 			{
-				float currDist = currDeltaDist * V;
+				float currDist = runTime * V;
 				Vector3 newPos = Vector3.zero;
 				Vector3 start = path1.position;
 				Vector3 target = path2.position;
