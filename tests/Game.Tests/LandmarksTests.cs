@@ -204,4 +204,33 @@ public class LandmarksTests : IDisposable
 		});
 		Assert.Empty(errors);
 	}
+
+	// The time machine takes the prison gate's wave manager back with the level's. Rewound to a wave that began before
+	// the gate's wave came, the gate's wave comes again; rewound to one that began after it, that wave does not come
+	// twice.
+	[Theory]
+	[InlineData(10, 2)]
+	[InlineData(30, 1)]
+	public void RewindTakesThePrisonGatesWaveBackWithTheChosenWave(float secondWave, int gateWaves)
+	{
+		var errors = Errors(() =>
+		{
+			Open("Level_2_1", 20, () => { TimeMachine(); PrisonGate(); }, new WaveSpec(5, 0, Peasant), new WaveSpec(secondWave, 0, Peasant),
+				new WaveSpec(100, 0, Peasant));
+			var gate = WavesManager.instance.additionalWaveManager[0];
+			var started = 0;
+			gate.onWaveStartedEvent += wave => started++;
+			stats.Souls = 600;
+			RunUntil(() => WavesManager.instance.waveToShow == 2 && started == 1, 60);
+			GUI_Info.instance.Rewind();
+			RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(WaveListItem)).Length == 2);
+			var dialog = ((WaveSelectorDialog)UnityEngine.Object.FindObjectOfType(typeof(WaveSelectorDialog))).transform;
+			Frames.RunFor(1);
+			TapOK(dialog);
+			Assert.Equal(600 - 332, stats.Souls);
+			Frames.RunFor(40);
+			Assert.Equal(gateWaves, started);
+		});
+		Assert.Empty(errors);
+	}
 }

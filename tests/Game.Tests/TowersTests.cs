@@ -78,7 +78,7 @@ public class TowersTests : IDisposable
 	}
 
 	// The HUD panels the time machine's dialog slides in and the camera effects of its rewind.
-	static void TimeMachine()
+	internal static void TimeMachine()
 	{
 		Scene();
 		Make("ButtonUpgrade", null, typeof(GUI_Upgrade));
@@ -379,7 +379,7 @@ public class TowersTests : IDisposable
 		Assert.Equal(0, settings.money);
 	}
 
-	static void TapOK(Transform dialog)
+	internal static void TapOK(Transform dialog)
 	{
 		Over(dialog.Find("OKButton"));
 		UIManager.instance.SimulatePointer(POINTER_INFO.INPUT_EVENT.PRESS, null);
