@@ -60,5 +60,12 @@ public class ServiceTests
 		Assert.Equal(1, errors);
 		Assert.Equal(0, logins);
 		Assert.False(VALRORIOSocial.isLogin());
+
+		// An attempt that never heard back (the game closed during it) is still pending: a failed login now leaves the
+		// player logged out too.
+		StatisticsController.instance.sharedData.isFBTryLogin = true;
+		VALRORIOSocial.login();
+		Assert.Equal(2, errors);
+		Assert.False(VALRORIOSocial.isLogin());
 	}
 }
