@@ -281,10 +281,13 @@ public class ArtilleryTower : MortarTower, BuildMenuExtender, IUnitsCommunicatio
 	{
 		base.DestroyTower();
 		
-		// Clears the range display left by the menu if the tower goes while a point is being
-		// placed.
+		// If the tower goes while a point is being placed, the placing ends: the tap handler goes,
+		// the menu is released and its range display cleared.
 		if(isMovingRallyPoint_)
 		{
+			GameSettings.instance.onTap -= onTap;
+			isMovingRallyPoint_ = false;
+			GUI_BuildMenu.instance.ReleaseMenu();
 			GUI_BuildMenu.instance.resetRange();
 		}
 	}
