@@ -80,6 +80,10 @@ public class GUI_SKTDialog : MonoBehaviour
     public void OpenDialog()
     {
 		BackButton.instance.isEnable = false;
+		if(materialLoader_ == null)
+		{
+			materialLoader_ = GetComponent<MaterialLoader>();
+		}
 		if(materialLoader_ != null)
 		{
 			// Removing before adding keeps repeated opens from registering asyncOpen more than
