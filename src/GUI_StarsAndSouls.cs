@@ -14,7 +14,10 @@ public class GUI_StarsAndSouls : MonoBehaviour
         get
         {
             // Lazy lookup of the scene instance; returns null if none is in the scene.
-            if (!instance_) instance_ = (FindObjectOfType(typeof(GUI_StarsAndSouls)) as GUI_StarsAndSouls).GetComponent<GUI_StarsAndSouls>();
+            if (!instance_) {
+                GUI_StarsAndSouls found = FindObjectOfType(typeof(GUI_StarsAndSouls)) as GUI_StarsAndSouls;
+                if (found) instance_ = found.GetComponent<GUI_StarsAndSouls>();
+            }
             return instance_;
         }
     }
