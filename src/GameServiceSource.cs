@@ -30,7 +30,7 @@ public class GameServiceSource : IScoreSource
         storage_ = storage;
         this.statController = statController;
         initialize();
-        log_.Log (leaderboardIDs.Count.ToString());
+        log_.Log (leaderboardIDs != null ? leaderboardIDs.Count.ToString() : "0");
     }
 
     private Dictionary<string, string> leaderboardIDs
