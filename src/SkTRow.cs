@@ -26,7 +26,7 @@ public class SkTRow : MonoBehaviour
 		foreach (var symbol in rowData) {
 			if (symbol != null) {
 				SkTSymbol symbolController;
-				if (needInit) {
+				if (needInit || _symbols[col] == null) {
 					var spot = transform.Find("symbol" + (col + 1) + "_spot");
 					var prefab = Resources.Load("SkillTree/SkT_Symbol") as GameObject;
 					var symbolObj = Object.Instantiate(prefab) as GameObject;
@@ -35,6 +35,7 @@ public class SkTRow : MonoBehaviour
 					_symbols[col] = symbolController;
 				} else {
 					symbolController = _symbols[col];
+					symbolController.gameObject.SetActive(true);
 				}
 
 				symbolController.HideAllConnectors();
@@ -52,8 +53,8 @@ public class SkTRow : MonoBehaviour
 				}
 
 				symbolController.Populate(symbol, rowIdx == 0, lockedRow);
-			} else {
-				_symbols[col] = null;
+			} else if (_symbols[col] != null) {
+				_symbols[col].gameObject.SetActive(false);
 			}
 			col++;
 		}
