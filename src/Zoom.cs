@@ -333,8 +333,9 @@ public class Zoom : MonoBehaviour {
 
 	public void addScrollAbsolute(float x = 0, float y = 0) {
 		// Queues the offset to the target x/z, which Update then reaches gradually.
-		scrollTranslate.x -= cam.transform.position.x - x;
-		scrollTranslate.y -= cam.transform.position.z - y;
+		float mod = scrollMod == 0 ? 1 : scrollMod * pixelsInUnityPoint;
+		scrollTranslate.x -= (cam.transform.position.x - x) / mod;
+		scrollTranslate.y -= (cam.transform.position.z - y) / mod;
 	}
 
 	public void changeZoomAbsolute(float zoom) {
