@@ -222,10 +222,7 @@ public class LandmarksTests : IDisposable
 			gate.onWaveStartedEvent += wave => started++;
 			stats.Souls = 600;
 			RunUntil(() => WavesManager.instance.waveToShow == 2 && started == 1, 60);
-			GUI_Info.instance.Rewind();
-			RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(WaveListItem)).Length == 2);
-			var dialog = ((WaveSelectorDialog)UnityEngine.Object.FindObjectOfType(typeof(WaveSelectorDialog))).transform;
-			Frames.RunFor(1);
+			var dialog = TimeMachineDialog(2);
 			TapOK(dialog);
 			Assert.Equal(600 - 332, stats.Souls);
 			Frames.RunFor(40);

@@ -379,6 +379,16 @@ public class TowersTests : IDisposable
 		Assert.Equal(0, settings.money);
 	}
 
+	// The HUD's rewind button opens the time machine's dialog, listing the waves started so far.
+	internal static Transform TimeMachineDialog(int waves)
+	{
+		GUI_Info.instance.Rewind();
+		RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(WaveListItem)).Length == waves);
+		var dialog = ((WaveSelectorDialog)UnityEngine.Object.FindObjectOfType(typeof(WaveSelectorDialog))).transform;
+		Frames.RunFor(1);
+		return dialog;
+	}
+
 	internal static void TapOK(Transform dialog)
 	{
 		Over(dialog.Find("OKButton"));
@@ -407,10 +417,7 @@ public class TowersTests : IDisposable
 			RunUntil(() => settings.health == 19);
 			Assert.Equal(30 + 5 + 35, settings.money);
 
-			GUI_Info.instance.Rewind();
-			RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(WaveListItem)).Length == 2);
-			var dialog = ((WaveSelectorDialog)UnityEngine.Object.FindObjectOfType(typeof(WaveSelectorDialog))).transform;
-			Frames.RunFor(1);
+			var dialog = TimeMachineDialog(2);
 			TapOK(dialog);
 			Assert.Equal(300, stats.Souls);
 			dialog.Find("HorizontalSelector/ScrollList").GetComponent<UIScrollList>().SimulateSelect(0);
@@ -437,10 +444,7 @@ public class TowersTests : IDisposable
 			Open("Level_2_1", 20, TimeMachine, new WaveSpec(5, 0, Peasant), new WaveSpec(10, 0, Peasant));
 			stats.Souls = 600;
 			RunUntil(() => WavesManager.instance.State == WavesManager.StateType.NoMoreWaves, 20);
-			GUI_Info.instance.Rewind();
-			RunUntil(() => UnityEngine.Object.FindObjectsOfType(typeof(WaveListItem)).Length == 2);
-			var dialog = ((WaveSelectorDialog)UnityEngine.Object.FindObjectOfType(typeof(WaveSelectorDialog))).transform;
-			Frames.RunFor(1);
+			var dialog = TimeMachineDialog(2);
 			TapOK(dialog);
 			Assert.Equal(600 - 500, stats.Souls);
 			Frames.Run(3);
