@@ -56,9 +56,12 @@ namespace GameGenerator {
             var modesPath = string.Format("Levels/{0}/mode{1:00}", levelName, mode);
             var path = string.Format("{0}/{1}", modesPath, WavesFileName);
             
-            // A missing waves file gives null, and the foreach then throws.
+            // A missing waves file gives null, and the mode then weighs 0.
             var waves = loadAsset<IEnumerable<Wave>>(path);
             var result = 0;
+            if (waves == null) {
+                return result;
+            }
             foreach (var wave in waves) {
                 result += wave.totalWeight;
             }

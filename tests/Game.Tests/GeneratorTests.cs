@@ -235,13 +235,14 @@ public class GeneratorTests : IDisposable
 		}
 	}
 
-	// A mode's weight (the briefing's difficulty mark) is the sum of its waves' weights in its two-digit folder; a mode
-	// with its waves but no level file (Level_2_1's Hardcore) is not generated.
+	// A mode's weight (the briefing's difficulty mark) is the sum of its waves' weights in its two-digit folder, and 0
+	// without them; a mode with its waves but no level file (Level_2_1's Hardcore) is not generated.
 	[Fact]
 	public void ModeWeightSumsItsWavesAndAModeWithoutItsLevelFileGeneratesNothing()
 	{
 		GameTest.Restart(typeof(TheGame));
 		Assert.Equal(180 + 300 + 420 + 540, TheGame.gameGeneratorParameters.getModeWeight("Level_2_1", 3));
+		Assert.Equal(0, TheGame.gameGeneratorParameters.getModeWeight("Level_2_1", 5));   // no waves file: no weight
 		var log = new List<string>();
 		Application.LogCallback listen = (m, s, t) => log.Add(m);
 		Application.logMessageReceived += listen;
