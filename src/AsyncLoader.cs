@@ -96,6 +96,11 @@ public class AsyncLoader : MonoBehaviour
 	private Dictionary<Material, int> loadedMaterials_ = new Dictionary<Material, int>();
 	public Dictionary<Material, int> loadedMaterials { get { return loadedMaterials_; } }
 
+	/// <summary>
+	/// Loads started and not yet finished; a later request for the same material waits on them.
+	/// </summary>
+	private Dictionary<Material, LoadTextureData> loadingMaterials_ = new Dictionary<Material, LoadTextureData>();
+
 	protected static AsyncLoader instance_;
 
 	public static AsyncLoader instance
@@ -262,7 +267,11 @@ public class AsyncLoader : MonoBehaviour
 		}
 		else if (onDone != null)
 		{
-			onDone(material);
+			LoadTextureData loading;
+			if (loadingMaterials_.TryGetValue(material, out loading))
+				loading.callback += onDone;
+			else
+				onDone(material);
 		}
 
 		// The count rises on every call, including the one that starts the load.
@@ -271,6 +280,7 @@ public class AsyncLoader : MonoBehaviour
 
 	void asyncLoadTask(LoadTextureData taskData)
 	{
+		loadingMaterials_[taskData.material] = taskData;
 		// The first action reads the file on a worker; the second, in which the texture and
 		// callbacks are touched, is expected to run on the main thread.
 		TheGame.taskQueue.executeAsyncTask(() => {
@@ -284,6 +294,7 @@ public class AsyncLoader : MonoBehaviour
 				Debug.LogException(e);
 			}
 		}, () => {
+			loadingMaterials_.Remove(taskData.material);
 			try
 			{
 				if (taskData.textureData != null)

@@ -99,6 +99,27 @@ public class MenuTests
 		return dialog.transform;
 	}
 
+	// Two screens whose loaders share one material: the second hears it is in only when the first's load has ended.
+	[Fact]
+	public void SecondLoaderOfAMaterialHearsOfItWhenTheLoadEnds()
+	{
+		Menu();
+		var screen = GameTest.Make("First");
+		Loader(screen, "Shared");
+		var first = screen.GetComponent<MaterialLoader>();
+		var second = GameTest.Make("Second").AddComponent<MaterialLoader>();
+		second.materialLoaderEnabled = true;
+		second.materials = first.materials;
+		bool firstLoaded = false, secondLoaded = false;
+		first.onLoad += () => firstLoaded = true;
+		second.onLoad += () => secondLoaded = true;
+		first.load();
+		second.load();
+		Assert.False(secondLoaded);
+		RunUntil(() => firstLoaded);
+		Assert.True(secondLoaded);
+	}
+
 	[Fact]
 	public void VolumesAreSavedOnOkayAndRestoredOnCancelOrBack()
 	{
