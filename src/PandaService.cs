@@ -50,6 +50,9 @@ public class PandaService : IPandaService
 
 	private string userId_ = string.Empty;
 	private string authToken_ = string.Empty;
+	// Once registration has failed, calls no longer wait for a token: they go out without one and
+	// report the server's refusal through their own callbacks.
+	private bool registrationFailed_;
 
 	private List<Action> pendingActions_ = new List<Action>();
 
@@ -247,13 +250,19 @@ public class PandaService : IPandaService
 				{
 				}
 			}
+			else
+			{
+				log_.Log(String.Format("Panda: registeration failed! ({0}): {1}", statusCode, responseBody));
+				registrationFailed_ = true;
+				executePendingActions();
+			}
 		}
 
 	}
 
 	public void registerPushToken(string pushToken)
 	{
-		if (String.IsNullOrEmpty(authToken_))
+		if (String.IsNullOrEmpty(authToken_) && !registrationFailed_)
 		{
 			addPendingAction(()=>registerPushToken(pushToken));
 			return;
@@ -297,7 +306,7 @@ public class PandaService : IPandaService
 
 	public void updateUser(string fb_id, string gc_id)
 	{
-		if (String.IsNullOrEmpty(authToken_))
+		if (String.IsNullOrEmpty(authToken_) && !registrationFailed_)
 		{
 			addPendingAction(() => updateUser(fb_id, gc_id));
 			return;
@@ -338,7 +347,7 @@ public class PandaService : IPandaService
 	
 	public void setScoreForLevel(int level, int score, bool isUpdate, Action<string> callback)
 	{
-		if (String.IsNullOrEmpty(authToken_))
+		if (String.IsNullOrEmpty(authToken_) && !registrationFailed_)
 		{
 			addPendingAction(()=>setScoreForLevel(level, score, isUpdate, callback));
 			return;
@@ -397,7 +406,7 @@ public class PandaService : IPandaService
 
 	public void getTopScore(SocialNetwork network, int level, string[] friendsId, Action<IEnumerable<PandaScore>> callback)
 	{
-		if (String.IsNullOrEmpty(authToken_))
+		if (String.IsNullOrEmpty(authToken_) && !registrationFailed_)
 		{
 			addPendingAction(()=>getTopScore(network, level, friendsId, callback));
 			return;
@@ -474,7 +483,7 @@ public class PandaService : IPandaService
 
 	public void getLeaders(SocialNetwork network, string[] friendsId, Action<IEnumerable<LevelLeader>> callback)
 	{
-		if (String.IsNullOrEmpty(authToken_))
+		if (String.IsNullOrEmpty(authToken_) && !registrationFailed_)
 		{
 			addPendingAction(()=>getLeaders(network, friendsId, callback));
 			return;

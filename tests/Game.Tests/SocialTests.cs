@@ -110,6 +110,27 @@ public class SocialTests
 		PandaServer.Stop();
 	}
 
+	// The game server refuses every call (503): a score call made while the registration waited reports the refusal.
+	[Fact]
+	public void ScoreCallReportsTheRefusalWhenTheRegistrationFails()
+	{
+		StartGame(serverUp: false);
+		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		var server = new System.Net.HttpListener();
+		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		server.Start();
+		ThreadPool.QueueUserWorkItem(_ => { try { while (true) { var call = server.GetContext(); call.Response.StatusCode = 503; call.Response.Close(); } } catch (Exception) { } });
+		TheGame.buildConfiguration.pandaServer = "127.0.0.1:" + port;
+		string error = "none yet";
+		StartServices().setScoreForLevel(2, 3, true, e => error = e);
+		Assert.True(Wait(() => error != "none yet"));
+		Assert.StartsWith("503:", error);
+		server.Close();
+	}
+
 	[Fact]
 	public void LeadersOfSeveralLevelsAreCachedForTheirOwnNetwork()
 	{
