@@ -230,7 +230,8 @@ public class HintParser : UnityEngine.MonoBehaviour {
             goToOutput.transform.localPosition = new UnityEngine.Vector3(goToOutput.transform.position.x + horizontalOffset, goToOutput.transform.position.y, goToOutput.transform.position.z - verticalOffset);
         }
         currentString.Add(goToOutput);
-        if (textFormat.aligment == SpriteText.Alignment_Type.Left) {
+        // The offset moves on past each piece, but for centred lines with a width, placed below.
+        if (width == 0 || textFormat.aligment != SpriteText.Alignment_Type.Center) {
             horizontalOffset += goToOutput.renderer.bounds.size.x;
         }
         // Centered lines are placed again from the left on each add, so the whole line stays

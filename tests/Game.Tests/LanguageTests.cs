@@ -126,5 +126,10 @@ public class LanguageTests
 		centred.hintPlane = HintParser.Plane.XY;
 		centred.setString("<font name=\"GUI/Text/TextLine\" size=\"10\" align=\"center\">aa<br/>bbbb</font>");
 		Assert.Equal("aa:10@45,0 bbbb:10@40,-10.5", Layout(centred.outputObject, true));
+
+		// right-aligned words follow each other along their line
+		var right = Hint<HintParser>(100);
+		right.setString("<font name=\"GUI/Text/TextLine\" size=\"10\" align=\"right\">aa bb</font>");
+		Assert.Equal("aa:10@0,0 bb:10@20,0", Layout(right.outputObject));
 	}
 }
