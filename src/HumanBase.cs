@@ -943,7 +943,7 @@ public class HumanBase : MonoBehaviour, IUnitsCommunication
 		foreach (eventEffect effect in animationEvent.effects)
 		{
 			// The effect offset is chosen by the current direction, which is 1-based.
-			if (CurrentRotation - 1 <= effect.parameters.Length && CurrentRotation - 1 >= 0)
+			if (CurrentRotation - 1 < effect.parameters.Length && CurrentRotation - 1 >= 0)
 			{
 				GameObject effectPartcile = Instantiate(effect.particle) as GameObject;
 				effectPartcile.transform.position = gameObject.transform.position + effect.parameters[CurrentRotation - 1].position;
