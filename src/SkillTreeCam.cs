@@ -23,10 +23,10 @@ public class SkillTreeCam : Zoom {
         GetComponent<InputController>().onEndScroll += onScrollEnded;
         onZoom += Zoom;
 
-        // Run the snap once at start so the camera begins on a notch, then remember the scroll
-        // modifier it zeroes.
-        onScrollEnded();
+        // Remember the scroll modifier before the snap zeroes it, then run the snap once at start
+        // so the camera begins on a notch.
         tempScrollMod = scrollMod;
+        onScrollEnded();
 	}
 
     private void onScrollStarted() 
