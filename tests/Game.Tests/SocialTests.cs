@@ -87,15 +87,21 @@ public class SocialTests
 		PandaServer.Stop();
 	}
 
-	[Fact]
-	public void ScoreCallMadeBeforeRegistrationRunsOnceTheRetriedRegistrationGetsItsToken()
+	// A port of its own: while it is closed, no other test run on this machine answers in its place.
+	static int FreePort()
 	{
-		StartGame(serverUp: false);
-		// A port of its own: while it is closed, no other test run on this machine answers in its place.
 		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
+		return port;
+	}
+
+	[Fact]
+	public void ScoreCallMadeBeforeRegistrationRunsOnceTheRetriedRegistrationGetsItsToken()
+	{
+		StartGame(serverUp: false);
+		int port = FreePort();
 		TheGame.buildConfiguration.pandaServer = "127.0.0.1:" + port;
 		var model = StartServices();
 		string error = "none yet";
@@ -115,10 +121,7 @@ public class SocialTests
 	public void ScoreCallReportsTheRefusalWhenTheRegistrationFails()
 	{
 		StartGame(serverUp: false);
-		var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		int port = FreePort();
 		var server = new System.Net.HttpListener();
 		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		server.Start();
