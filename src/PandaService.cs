@@ -252,7 +252,6 @@ public class PandaService : IPandaService
 			}
 			else
 			{
-				log_.Log(String.Format("Panda: registeration failed! ({0}): {1}", statusCode, responseBody));
 				registrationFailed_ = true;
 				executePendingActions();
 			}
